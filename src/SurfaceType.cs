@@ -1,0 +1,5 @@
+internal enum SurfaceType
+{
+	Normal = 0,
+	Sand = 1
+}

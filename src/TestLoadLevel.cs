@@ -1,0 +1,9 @@
+using BezierSolution;
+using BzKovSoft.CharacterSlicer.Utils;
+using VeldeFen.Debug;
+using UnityEngine;
+
+public class TestLoadLevel : MonoBehaviour
+{
+    public string commandString = "";
+}

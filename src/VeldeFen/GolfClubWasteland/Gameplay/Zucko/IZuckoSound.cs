@@ -1,0 +1,11 @@
+namespace VeldeFen.GolfClubWasteland.Gameplay.Zucko
+{
+	public interface IZuckoSound
+	{
+		void PlayScratching();
+		void PlayLookAround();
+		void PlayStretching();
+		void PlayDancing();
+		void PaySteps();
+	}
+}

@@ -1,0 +1,8 @@
+namespace VeldeFen.Subtitles
+{
+	public interface IPlayerSubtitle
+	{
+		float PlayingTime { get; }
+		bool IsPlaying { get; }
+	}
+}

@@ -1,0 +1,10 @@
+namespace com.veldefen.input
+{
+    public interface IGuide
+    {
+        bool ShouldLoadGuide();
+        void CompletePressDown();
+        bool IsShotBlocked();
+        void CancelTouch();
+    }
+}
