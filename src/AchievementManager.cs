@@ -65,7 +65,7 @@ public class AchievementManager : MonoBehaviour
 
             for (int i = 0; i < (int)AchievementID.COUNT; i++)
             {
-                if (GamePrefManager.GetAchievementID(((AchievementID)i).ToString()) == 1)
+                if (GamePrefManager.GetAchievementID(((AchievementID)i).ToString(), 0) == 1)
                 {
                     completedAchievements.Add((AchievementID)i);
                 }
@@ -94,7 +94,7 @@ public class AchievementManager : MonoBehaviour
 #if UNITY_PS4
         platformTarget = SocialPlatformTarget.PS4;
 #elif UNITY_XBOXONE
-        platformTarget = SocialPlatformTarget.Xbox;
+        platformTarget = SocialPlatformTarget.XBOX;
 #else
         platformTarget = SocialPlatformTarget.Steam;
 #endif
@@ -140,7 +140,7 @@ public class AchievementManager : MonoBehaviour
             platform = handle.Result.GetComponent<ISocialPlatform>();
             platform.transform.SetParent(transform);
         }
-        KKDebug.Log("[AchievementManager] Finish Load!");
+        Log.D("[AchievementManager] Finish Load!");
     }
 
     public void TryTriggerInHoleAchievements()
@@ -189,7 +189,7 @@ public class AchievementManager : MonoBehaviour
         if (!completedAchievements.Contains(achID))
         {
             completedAchievements.Add(achID);
-            GamePrefManager.SetAchievementID(achID.ToString());
+            GamePrefManager.SetAchievementID(achID.ToString(), 1);
             if (platform != null)
                 platform.UnlockAchievement(achID);
         }

@@ -5,6 +5,7 @@ using FMODUnity;
 using Spine;
 using Spine.Unity;
 using UnityEngine;
+using AnimationState = Spine.AnimationState;
 
 /// <summary>
 /// Pressed only by a ball moving fast enough along the switch's x facing; subclasses decide what a

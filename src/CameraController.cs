@@ -1,6 +1,4 @@
 using Commons;
-using VeldeFen.PubSub;
-using DG.Tweening;
 using System;
 using System.Collections;
 using UnityEngine;

@@ -1,11 +1,8 @@
 using System.Linq;
-using I2.Loc;
 using UnityEngine;
 using VeldeFen;
-using UI;
 using UnityEngine.UI;
 using VeldeFen.GolfClubWasteland;
-using LogInfo;
  
 
  

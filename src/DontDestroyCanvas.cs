@@ -1,6 +1,5 @@
 using UnityEngine;
 using VeldeFen;
-using UI;
 using VeldeFen.GolfClubWasteland;
 
 public class DontDestroyCanvas : MonoBehaviour

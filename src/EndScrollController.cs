@@ -1,6 +1,6 @@
 using System.Collections;
 using VeldeFen;
-using VeldeFen.Commons;
+using Commons;
 using UnityEngine;
 
 

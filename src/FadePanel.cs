@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using Commons;
-using UI;
 using UnityEngine;
 
 public class FadePanel : MonoBehaviour
@@ -25,7 +24,7 @@ public class FadePanel : MonoBehaviour
             callback();
     }
 
-    protected virtual IEnumerator FadeOut(Action callback)
+    protected virtual IEnumerator FadeOut(Action callback = null)
     {
         fadeContent.interactable = false;
         yield return StartCoroutine(FadeInElement(fadeContent, 1f, 0f, fadeTime));

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using VeldeFen.GolfClubWasteland;
+using VeldeFen.Debug;
 
 /// <summary>
 /// Static wrapper over Belbelia.PlayerPrefs. Every key is VERSION plus a fixed name, and booleans
@@ -146,7 +147,7 @@ public class GamePrefManager
     public static float GetRadioTime()
     {
         var time = Belbelia.PlayerPrefs.GetFloat(RADIO_TIME, 0f);
-        KKDebug.Log($"[Belbelia] [GamePrefManager] GetRadioTime: {time}");
+        Log.D($"[Belbelia] [GamePrefManager] GetRadioTime: {time}");
 
         return time;
     }
@@ -156,7 +157,7 @@ public class GamePrefManager
     /// </summary>
     public static void SetRadioTime(float radioTime, bool save = true)
     {
-        KKDebug.Log($"[Belbelia] [GamePrefManager] SetRadioTime: {radioTime}");
+        Log.D($"[Belbelia] [GamePrefManager] SetRadioTime: {radioTime}");
 
         Belbelia.PlayerPrefs.SetFloat(RADIO_TIME, radioTime);
 
@@ -233,10 +234,10 @@ public class GamePrefManager
     public static string GetCurrentLanguage()
     {
         var language = Belbelia.PlayerPrefs.GetString(LANGUAGE, Application.systemLanguage.ToString());
-        KKDebug.LogWarning("The loaded language is " + language + ", you may need to call platform " +
+        Log.W("The loaded language is " + language + ", you may need to call platform " +
                             " specific functions to recover console language. ");
         
-        KKDebug.Log("The loaded language is " + language);
+        Log.D("The loaded language is " + language);
 
         SetCurrentLanguage(language);
 
@@ -374,9 +375,9 @@ public class GamePrefManager
     /// </summary>
     public static void SaveGame()
     {
-        KKDebug.Log("GamePrefManager.Save() Start");
+        Log.D("GamePrefManager.Save() Start");
         Belbelia.PlayerPrefs.Save();
-        KKDebug.Log("GamePrefManager.Save() End");
+        Log.D("GamePrefManager.Save() End");
     }
     
     public static bool AreSubtitlesOn()

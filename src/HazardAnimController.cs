@@ -4,6 +4,7 @@ using Spine.Unity;
 using FMOD.Studio;
 using System;
 using FMODUnity;
+using AnimationState = Spine.AnimationState;
 
 /// <summary>
 /// When the ball enters, plays a one-shot animation at the ball's x, with optional sound.

@@ -200,7 +200,7 @@ public class InGameGui : FadePanel, IMenuInput {
 
                 GameManager.endLoadSharedAssets = true;
 
-                KKDebug.Log($"[TIME => ] {Time.realtimeSinceStartup.ToString()}  [belbelia InGameGui] Setting the ThreadPriority to normal!");
+                Log.D($"[TIME => ] {Time.realtimeSinceStartup.ToString()}  [belbelia InGameGui] Setting the ThreadPriority to normal!");
                 Application.backgroundLoadingPriority = ThreadPriority.Normal;
             });
         }
@@ -367,7 +367,7 @@ public class InGameGui : FadePanel, IMenuInput {
     }
 
     public void OnLevelSelect(int level) {
-        KKDebug.Log("LEVEL SELECTED " + level.ToString());
+        Log.D("LEVEL SELECTED " + level.ToString());
         this.fullScreenScroll.gameObject.SetActive(false);
         this.menuButtons.gameObject.SetActive(false);
 
@@ -378,13 +378,13 @@ public class InGameGui : FadePanel, IMenuInput {
 
         scoreText.Hide();
 
-        this.fullScreenScroll.Refresh();
+        this.fullScreenScroll.Refresh(OnLevelSelect);
 
         GameManager.instance.LoadLevel(level);
     }
 
     public void OnLevelSelectReset(int level, Action callback = null) {
-        KKDebug.Log("LEVEL SELECTED " + level.ToString());
+        Log.D("LEVEL SELECTED " + level.ToString());
         this.fullScreenScroll.gameObject.SetActive(false);
         this.menuButtons.gameObject.SetActive(false);
 
@@ -476,7 +476,7 @@ public class InGameGui : FadePanel, IMenuInput {
     }
     
     public void CheckGuide() {
-        KKDebug.Log("CHECK GUIDE");
+        Log.D("CHECK GUIDE");
         if (guide.ShouldLoadGuide()) {
             guide.ShowGuide();
         }
@@ -657,7 +657,7 @@ public class InGameGui : FadePanel, IMenuInput {
     }
 
     public static void Pause(bool active) {
-        KKDebug.Log("Menu Switch => " + active.ToString());
+        Log.D("Menu Switch => " + active.ToString());
         if (!active && instance.menuBackground.gameObject.activeInHierarchy) {
             active = true;
         }
@@ -765,7 +765,7 @@ public class InGameGui : FadePanel, IMenuInput {
     }
 
     public void Cancel() {
-        KKDebug.Log("Cancel pressed");
+        Log.D("Cancel pressed");
 
         if (this.isInTransition) {
             return;
@@ -876,7 +876,7 @@ public class InGameGui : FadePanel, IMenuInput {
     }
 
     public void SecondarySelect(int direction) {
-        KKDebug.Log("SecondarySelect " + direction.ToString());
+        Log.D("SecondarySelect " + direction.ToString());
 
         if (settingsPanel.gameObject.activeInHierarchy) {
             settingsPanel.SecondarySelect(direction);

@@ -1,6 +1,7 @@
 using FMOD.Studio;
 using FMODUnity;
 using UnityEngine;
+using VeldeFen.Debug;
 
 public class IntroAnimSoundCntroller : MonoBehaviour
 {
@@ -18,7 +19,7 @@ public class IntroAnimSoundCntroller : MonoBehaviour
         // Timeline positions are in milliseconds, so playback begins 4 seconds into the sequence.
         soundInstance.setTimelinePosition(4000);
 
-        KKDebug.Log("OPENING SOUND!!");
+        Log.D("OPENING SOUND!!");
 
         soundInstance.start();
         soundInstance.release();
@@ -40,12 +41,12 @@ public class IntroAnimSoundCntroller : MonoBehaviour
         int current = GetSoundTime();
         if (syncIndex == 0 && current < 12600)
         {
-            KKDebug.Log("Intro sound Out of sync!!");
+            Log.D("Intro sound Out of sync!!");
             soundInstance.setTimelinePosition(12600);
         }
         if (syncIndex == 1 && current < 22000)
         {
-            KKDebug.Log("Intro sound Out of sync!!");
+            Log.D("Intro sound Out of sync!!");
             soundInstance.setTimelinePosition(22000);
         }
     }

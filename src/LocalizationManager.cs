@@ -5,6 +5,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.ResourceManagement.AsyncOperations;
+using VeldeFen.Debug;
 
 public class LocalizationManager : MonoBehaviour
 {
@@ -86,7 +87,7 @@ public class LocalizationManager : MonoBehaviour
     private Dictionary<string, string> LoadLocalizedText(TextAsset languageTextAsset)
     {
         Dictionary<string, string> _localizedTexts = new Dictionary<string, string>();
-        KKDebug.Log("[Localization Manager] LoadLocalizedText Loading Text Asset! => " + languageTextAsset.name);
+        Log.D("[Localization Manager] LoadLocalizedText Loading Text Asset! => " + languageTextAsset.name);
         if (languageTextAsset != null)
         {
             string[] dataLines = languageTextAsset.ToString().Split('\n');
@@ -113,14 +114,14 @@ public class LocalizationManager : MonoBehaviour
         {
             SystemLanguage lang = instance.languageList[i].languageID;
             bool finished = false;
-            KKDebug.Log($"[Localization Manager] PreloadLanguageAssets Start to Preload language{lang}");
+            Log.D($"[Localization Manager] PreloadLanguageAssets Start to Preload language{lang}");
             yield return instance.GetLanguage(lang, (textAsset) =>
             {
                 instance.allLocalizedLanguages[lang] = instance.LoadLocalizedText(textAsset);
                 finished = true;
             });
             yield return new WaitUntil(() => finished);
-            KKDebug.Log($"[Localization Manager] PreloadLanguageAssets Preload language {lang}");
+            Log.D($"[Localization Manager] PreloadLanguageAssets Preload language {lang}");
         }
         
         instance.isReady = true;
@@ -136,7 +137,7 @@ public class LocalizationManager : MonoBehaviour
 
         if (key == null)
         {
-            KKDebug.LogError("[Belbelia] Localized Key is null");
+            Log.E("[Belbelia] Localized Key is null");
             Debug.Break();
         }
 
@@ -149,7 +150,7 @@ public class LocalizationManager : MonoBehaviour
         string returnKey = TryGetLocalizedByPlatform(key);
         if (key == null)
         {
-            KKDebug.LogError("[Belbelia] Localized Key is null");
+            Log.E("[Belbelia] Localized Key is null");
             Debug.Break();
         }
         return returnKey;
@@ -160,7 +161,7 @@ public class LocalizationManager : MonoBehaviour
         string returnKey = TryGetLocalizedByPlatform(key);
         if (key == null)
         {
-            KKDebug.LogError("[Belbelia] Localized Key is null");
+            Log.E("[Belbelia] Localized Key is null");
             Debug.Break();
         }
         return returnKey;
@@ -194,14 +195,14 @@ public class LocalizationManager : MonoBehaviour
             yield break;
         yield return StartCoroutine(GetLanguage(currentLanguage, textAsset =>
         {
-            KKDebug.Log("[belbelia localization] Changing language, loading the saved language!! ");
+            Log.D("[belbelia localization] Changing language, loading the saved language!! ");
             LoadLocalizedText(textAsset);
         }));
     }
 
     public void ChangeLanguage(SystemLanguage newLanguage,bool save = true)
     {
-        KKDebug.Log($"[Localization Manager] Changing Language to {newLanguage} save = {save} ");
+        Log.D($"[Localization Manager] Changing Language to {newLanguage} save = {save} ");
 
         currentLanguage = newLanguage;
 
@@ -223,7 +224,7 @@ public class LocalizationManager : MonoBehaviour
 
             if (containsLang == null)
             {
-                KKDebug.LogWarning("<color=red>The language " + systemLang.ToString() + " isn't registered, changing to fallback [English] </color>");
+                Log.W("<color=red>The language " + systemLang.ToString() + " isn't registered, changing to fallback [English] </color>");
                 systemLang = SystemLanguage.English;
             }
         }
@@ -250,7 +251,7 @@ public class LocalizationManager : MonoBehaviour
         if (handle.Status == AsyncOperationStatus.Succeeded)
             callback?.Invoke(handle.Result);
         else
-            KKDebug.Log("Language file not found.");
+            Log.D("Language file not found.");
     }
 
     public IEnumerator GetCutsceneSubtitleFile(Action<TextAsset> callback)
@@ -263,14 +264,14 @@ public class LocalizationManager : MonoBehaviour
         if (handle.Status == AsyncOperationStatus.Succeeded)
             callback?.Invoke(handle.Result);
         else
-            KKDebug.Log("Cutscene Subtitle file not found.");
+            Log.D("Cutscene Subtitle file not found.");
     }
 
 
     public IEnumerator GetRadioSubtitle(int episode, Action<TextAsset> callback)
     {
 
-        KKDebug.Log("GetRadioSubtitle");
+        Log.D("GetRadioSubtitle");
 
         var language = languageList.Find(p => p.languageID == currentLanguage);
 
@@ -284,7 +285,7 @@ public class LocalizationManager : MonoBehaviour
         if (handle.Status == AsyncOperationStatus.Succeeded)
             callback?.Invoke(handle.Result);
         else
-            KKDebug.Log("Radio Subtitle file not found.");
+            Log.D("Radio Subtitle file not found.");
     }
     
     public void ForceSystemLanguage()

@@ -1,5 +1,4 @@
 using System;
-using bl_Stealth;
 using UnityEngine;
 
 public class PostProcessing : MonoBehaviour

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
+using VeldeFen.Debug;
 
 public class PressAnyKeyToContinue : MonoBehaviour
 {
@@ -35,7 +36,7 @@ public class PressAnyKeyToContinue : MonoBehaviour
 
         anyInputAction = new InputAction(null, InputActionType.PassThrough, "/*/<button>");
 
-        KKDebug.Log("Controls Count ==> " + anyInputAction.controls.Count.ToString());
+        Log.D("Controls Count ==> " + anyInputAction.controls.Count.ToString());
 
         anyInputAction.performed += AnyInputAction_performed;
 
@@ -53,12 +54,12 @@ public class PressAnyKeyToContinue : MonoBehaviour
 
     private void AnyInputAction_performed(InputAction.CallbackContext obj)
     {
-        KKDebug.Log("Pressed!");
+        Log.D("Pressed!");
 
 
-        KKDebug.Log("value type=> " + obj.valueType);
-        KKDebug.Log("action => " + obj.action);
-        KKDebug.Log("Called from controller => " + obj.control);
+        Log.D("value type=> " + obj.valueType);
+        Log.D("action => " + obj.action);
+        Log.D("Called from controller => " + obj.control);
 
         // The device that pressed becomes the active device before the control scheme is chosen.
         PlatformInputManager.instance.SetActiveDeviceUID(obj.control.device.deviceId);

@@ -2,6 +2,7 @@ using System.Collections;
 using VeldeFen.Subtitles;
 using FMODUnity;
 using UnityEngine;
+using VeldeFen.Debug;
 
 public class Radio : MonoBehaviour, IPlayerSubtitle
 {
@@ -75,7 +76,7 @@ public class Radio : MonoBehaviour, IPlayerSubtitle
     {
         RadioEnabled = GamePrefManager.IsRadioOn();
         radioTime = GamePrefManager.GetRadioTime();
-        KKDebug.Log($"[Belbelia] [Radio] SetRadioStart: {radioTime}");
+        Log.D($"[Belbelia] [Radio] SetRadioStart: {radioTime}");
         radioVolume = GamePrefManager.GetRadioVol();
         SetRadioVolume(radioVolume);
         var currentEpisode = GamePrefManager.GetRadioEpisode();
@@ -213,7 +214,7 @@ public class Radio : MonoBehaviour, IPlayerSubtitle
 
     private void OnApplicationQuit()
     {
-        KKDebug.Log("OnApplicationQuit");
+        Log.D("OnApplicationQuit");
         RecordRadioTime();
     }
 
@@ -221,7 +222,7 @@ public class Radio : MonoBehaviour, IPlayerSubtitle
     {
         if (instance == null) return;
         var time = instance.PlayingTime;
-        KKDebug.Log($"[Belbelia] [Radio] RecordRadioTime: {time}");
+        Log.D($"[Belbelia] [Radio] RecordRadioTime: {time}");
         if (time != 0)
         {
             GamePrefManager.SetRadioTime(time, save);

@@ -1,6 +1,4 @@
 using Commons;
-using Controller;
-using DG.Tweening;
 using FMODUnity;
 using System.Collections;
 using UnityEngine;

@@ -415,7 +415,7 @@ public class SceneController : MonoBehaviour
     {
         if (GamePrefManager.AreSmartBallsSelected())
         {
-            Level currentLevel = GameManager.instance.GetCurrentLevel();
+            SceneListItem currentLevel = GameManager.instance.GetCurrentLevel();
             return numberOfStrikes >= currentLevel.Pair;
         }
 

@@ -1,4 +1,3 @@
-using Cozy.SystemTime;
 using VeldeFen.GolfClubWasteland;
 using System.Collections.Generic;
 using UnityEngine;

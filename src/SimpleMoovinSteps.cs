@@ -1,5 +1,4 @@
 using Commons;
-using DG.Tweening;
 using FMODUnity;
 using System;
 using System.Collections;

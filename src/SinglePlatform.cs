@@ -1,8 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using VeldeFen.Debug;
-using Controller;
-using DG.Tweening;
 
 public class SinglePlatform : ControlObjectFinished
 {

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using VeldeFen.Debug;
 
 public class SocialUtil : MonoBehaviour
 {
@@ -12,14 +13,14 @@ public class SocialUtil : MonoBehaviour
     public void OpenSteamPage()
     {
         (AchievementManager.instance.platform as SteamPlatform).OpenSteamPage();
-        KKDebug.Log("[OpenSteamPage]");
+        Log.D("[OpenSteamPage]");
     }
 
 
     public void OpenCubSteamPage()
     {
         (AchievementManager.instance.platform as SteamPlatform).OpenSteamPageForCub();
-        KKDebug.Log("[OpenSteamPage - CUB]");
+        Log.D("[OpenSteamPage - CUB]");
     }
 
     private void OnEnable()

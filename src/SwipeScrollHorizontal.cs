@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Commons;
-using UI;
 using UnityEngine;
 
 public abstract class SwipeScrollHorizontal : MonoBehaviour

@@ -1,5 +1,3 @@
-using BezierSolution;
-using BzKovSoft.CharacterSlicer.Utils;
 using VeldeFen.Debug;
 using UnityEngine;
 

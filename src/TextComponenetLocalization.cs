@@ -2,6 +2,7 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
+using VeldeFen.Debug;
 
 [RequireComponent(typeof(Text))]
 public class TextComponenetLocalization : MonoBehaviour
@@ -44,7 +45,7 @@ public class TextComponenetLocalization : MonoBehaviour
         if (defaultTextSize == -1)
         {
             defaultTextSize = myText.fontSize;
-            KKDebug.Log("Default size => " + defaultTextSize.ToString());
+            Log.D("Default size => " + defaultTextSize.ToString());
         }
 
         if (LocalizationManager.instance == null)

@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using VeldeFen.Debug;
-using Controller;
 using FMODUnity;
 
 public class ThreePlatforms : ControlObjectFinished

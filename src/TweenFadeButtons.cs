@@ -1,8 +1,5 @@
 using System;
 using VeldeFen.GolfClubWasteland;
-using I2.Loc;
-using TMPro;
-using UI;
 using UnityEngine; 
 using UnityEngine.UI; 
 

@@ -1,7 +1,6 @@
 using System;
 using VeldeFen.Debug;
 using VeldeFen.GolfClubWasteland.Gameplay.Zucko;
-using VeldeFen.GolfClubWasteland.Gameplay.Zucko.Sound;
 using Spine;
 using Spine.Unity;
 using UnityEngine;

@@ -194,7 +194,7 @@ public class ZuckoController : MonoBehaviour, PlayerPositionInterface, IPlayerIn
 		return false;
 	}
 
-	public void AimCancel(Action cancelFinished)
+	public void AimCancel(Action cancelFinished = null)
 	{
 		currentVector = Vector2.zero;
 		ChangeZuckoState(ZuckoStates.IDLE);
@@ -442,7 +442,7 @@ public class ZuckoController : MonoBehaviour, PlayerPositionInterface, IPlayerIn
 		animationController.Slide(delayUp, up);
 	}
 
-	public void MoveZuckoTo(Vector3 position, Action targetReachedCallback, Action touchDown = null, bool onlyWalk = false)
+	public void MoveZuckoTo(Vector3 position, Action targetReachedCallback = null, Action touchDown = null, bool onlyWalk = false)
 	{
 		this.onlyWalk = onlyWalk;
 		if (zuckoState == ZuckoStates.IDLE || zuckoState == ZuckoStates.IDLE_IN_FLIGHT || zuckoState == ZuckoStates.IN_EXTRA_ANIMATION)

@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Text;
 using UnityEngine;
+using VeldeFen.Debug;
 
 namespace Belbelia
 {
@@ -15,7 +16,7 @@ namespace Belbelia
 
         private void Awake()
         {
-            VelnoTro.Log("[Belbelia] PlayerPrefs Awake");
+            Log.D("[Belbelia] PlayerPrefs Awake");
             if (instance == null)
             {
                 instance = this;
@@ -30,14 +31,14 @@ namespace Belbelia
 
         private void Init()
         {
-            VelnoTro.Log("[Belbelia] PlayerPrefs Init");
+            Log.D("[Belbelia] PlayerPrefs Init");
             storableItems = new Dictionary<string, string>();
             LoadFile();
         }
 
         public static void Save()
         {
-            VelnoTro.Log("[Belbelia] PlayerPrefs Save");
+            Log.D("[Belbelia] PlayerPrefs Save");
             var list = new ListOfItemsToSave();
             foreach (var key in storableItems.Keys)
             {
@@ -64,10 +65,10 @@ namespace Belbelia
 
         private string LoadJsonString()
         {
-            VelnoTro.Log("[Belbelia] PlayerPrefs LoadFile");
+            Log.D("[Belbelia] PlayerPrefs LoadFile");
             var path = GetSaveFilePath() + fileName;
 
-            VelnoTro.Log("[Belbelia] savefile path is $" + path);
+            Log.D("[Belbelia] savefile path is $" + path);
 
             if (File.Exists(path))
             {
@@ -98,44 +99,44 @@ namespace Belbelia
 
         private static string GetSaveFilePath()
         {
-            VelnoTro.Log("[Belbelia] PlayerPrefs GetSaveFilePath");
+            Log.D("[Belbelia] PlayerPrefs GetSaveFilePath");
             var path = "";
             path = Application.persistentDataPath;
 
-            VelnoTro.Log("[Belbelia] PersistentDataPath is $" + path);
+            Log.D("[Belbelia] PersistentDataPath is $" + path);
 
             return path;
         }
 
         public static void DeleteAll()
         {
-            VelnoTro.Log("[Belbelia] PlayerPrefs DeleteAll");
+            Log.D("[Belbelia] PlayerPrefs DeleteAll");
             storableItems.Clear();
         }
 
         public static void DeleteKey(string key)
         {
-            VelnoTro.Log("[Belbelia] PlayerPrefs DeleteKey key: " + key);
+            Log.D("[Belbelia] PlayerPrefs DeleteKey key: " + key);
             storableItems.Remove(key);
         }
 
         public static float GetFloat(string key, float defaultValue = 0)
         {
-            VelnoTro.Log($"[Belbelia] PlayerPrefs Getfloat key: {key} defaultValue:{defaultValue}");
+            Log.D($"[Belbelia] PlayerPrefs Getfloat key: {key} defaultValue:{defaultValue}");
             string value;
             if (TryGetValue(key, out value))
             {
-                VelnoTro.Log("[Belbelia] [PlayerPrefs] Getfloat Stored value: " + value);
+                Log.D("[Belbelia] [PlayerPrefs] Getfloat Stored value: " + value);
                 return float.Parse(value, CultureInfo.InvariantCulture);
             }
 
-            VelnoTro.Log($"[Belbelia] [PlayerPrefs] Getfloat DefaultValue: {defaultValue}");
+            Log.D($"[Belbelia] [PlayerPrefs] Getfloat DefaultValue: {defaultValue}");
             return defaultValue;
         }
 
         public static int GetInt(string key, int defaultValue = 0)
         {
-            VelnoTro.Log($"[Belbelia] PlayerPrefs GetInt key: {key} defaultValue:{defaultValue}");
+            Log.D($"[Belbelia] PlayerPrefs GetInt key: {key} defaultValue:{defaultValue}");
             string value;
             if (TryGetValue(key, out value))
             {
@@ -151,7 +152,7 @@ namespace Belbelia
 
         public static string GetString(string key, string defaultValue = "")
         {
-            VelnoTro.Log("[Belbelia] PlayerPrefs GetString key: " + key + " defaultValue:" + defaultValue);
+            Log.D("[Belbelia] PlayerPrefs GetString key: " + key + " defaultValue:" + defaultValue);
             string value;
             if (TryGetValue(key, out value))
                 return value;
@@ -161,25 +162,25 @@ namespace Belbelia
 
         public static bool HasKey(string key)
         {
-            VelnoTro.Log("[Belbelia] PlayerPrefs HasKey key: " + key);
+            Log.D("[Belbelia] PlayerPrefs HasKey key: " + key);
             return storableItems.ContainsKey(key);
         }
 
         public static void SetFloat(string key, float value)
         {
-            VelnoTro.Log($"[Belbelia] PlayerPrefs SetFloat key: {key} value {value}");
+            Log.D($"[Belbelia] PlayerPrefs SetFloat key: {key} value {value}");
             AddOrUpdateValue(key, value.ToString(CultureInfo.InvariantCulture), value.GetType());
         }
 
         public static void SetInt(string key, int value)
         {
-            VelnoTro.Log($"[Belbelia] PlayerPrefs SetInt key: {key} value {value}");
+            Log.D($"[Belbelia] PlayerPrefs SetInt key: {key} value {value}");
             AddOrUpdateValue(key, value.ToString(), value.GetType());
         }
 
         public static void SetString(string key, string value)
         {
-            VelnoTro.Log("[Belbelia] PlayerPrefs SetString key: " + key + " value " + value);
+            Log.D("[Belbelia] PlayerPrefs SetString key: " + key + " value " + value);
             AddOrUpdateValue(key, value.ToString(), value.GetType());
         }
 
@@ -188,8 +189,8 @@ namespace Belbelia
             value = null;
             if (storableItems != null && storableItems.TryGetValue(key, out value))
             {
-                VelnoTro.Log("Get Storable Item " + key);
-                VelnoTro.Log("Get Storable Item " + value);
+                Log.D("Get Storable Item " + key);
+                Log.D("Get Storable Item " + value);
                 return true;
             }
 
@@ -198,15 +199,15 @@ namespace Belbelia
 
         private static void AddOrUpdateValue(string key, string value, System.Type type)
         {
-            VelnoTro.Log("[Belbelia] PlayerPrefs AddOrUpdateValue key: " + key + " value " + value);
+            Log.D("[Belbelia] PlayerPrefs AddOrUpdateValue key: " + key + " value " + value);
             if (storableItems.ContainsKey(key))
             {
-                VelnoTro.Log("Alredy contais " + key + " new value " + value);
+                Log.D("Alredy contais " + key + " new value " + value);
                 storableItems[key] = value;
             }
             else
             {
-                VelnoTro.Log("New key " + key + " new value " + value);
+                Log.D("New key " + key + " new value " + value);
                 storableItems.Add(key, value);
             }
         }

@@ -9,5 +9,6 @@ namespace Commons
         
         public static readonly AnimationCurve SMOOTH_ANIMATION_CURVE = AnimationCurve.EaseInOut(0, 0, 1, 1);
         public static readonly WaitForEndOfFrame WAIT_FOR_END_OF_FRAME = new WaitForEndOfFrame();
+        public static readonly float DEG090 = 90f;
     }
 }

@@ -91,7 +91,7 @@ namespace Gameplay.ActiveSceneElements.Implementations
             cameraController.SetStateCancelable();
             Vector3 cameraPosition = transform.position;
             cameraPosition.z = cameraController.transform.position.z > cameraPositionZ ? cameraPositionZ : cameraController.transform.position.z;
-            StartCoroutine(cameraController.MoveCameraSmooth(cameraPosition, 2.25f, easeInterval: 0.25f));
+            StartCoroutine(cameraController.MoveCameraSmooth(cameraPosition, 2.25f, delay: 0.25f));
 
             animator.enabled = false;
 
@@ -150,7 +150,7 @@ namespace Gameplay.ActiveSceneElements.Implementations
 
             cameraPosition = secondCameraPosition.position;
             cameraPosition.z = cameraController.transform.position.z;
-            StartCoroutine(cameraController.MoveCameraSmooth(cameraPosition, cameraMoveDuration, easeInterval: cameraMoveDelay));
+            StartCoroutine(cameraController.MoveCameraSmooth(cameraPosition, cameraMoveDuration, delay: cameraMoveDelay));
             spineAnimationState.SetAnimation(0, flightLoopWithBall, loop: true);
             PlayBirdSound(FLY_OFF);
             PlayBirdSound(SCREAM);

@@ -64,7 +64,7 @@ namespace Gameplay.ActiveSceneElements.Implementations
             isOn = true;
             cameraController.SetStateCancelable();
             Vector3 cameraLook = cameraLookAt.position; cameraLook.z = -30f;
-            StartCoroutine(cameraController.MoveCameraSmooth(cameraLook, 2f, easeInterval: 1f));
+            StartCoroutine(cameraController.MoveCameraSmooth(cameraLook, 2f, delay: 1f));
             zucko.MoveZuckoTo(ball.transform.position, null, () => StartCoroutine(PlayerReachPosition()), false);
         }
         

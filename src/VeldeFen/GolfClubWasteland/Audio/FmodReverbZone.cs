@@ -1,5 +1,5 @@
 using System.Collections;
-using VeldeFen.GolfClubWasteland.Commons;
+using Commons;
 using FMODUnity;
 using UnityEngine;
 

@@ -1,5 +1,5 @@
 using VeldeFen.GolfClubWasteland.Audio;
-using VeldeFen.GolfClubWasteland.Commons;
+using Commons;
 using FMOD.Studio;
 using FMODUnity;
 using Spine;

@@ -9,7 +9,7 @@ namespace com.veldefen.input
 
         void PrepareForShot();
         void Aim(Vector2 aimDelta);
-        void AimCancel(Action cancelFinished);
+        void AimCancel(Action cancelFinished = null);
 
         bool Shoot(Vector2 shootDelta);
     }

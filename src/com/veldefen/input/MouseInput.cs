@@ -160,9 +160,9 @@ namespace com.veldefen.input
                     }
                     else if (Input.GetMouseButtonUp(0))
                     {
-                        // If Shoot returns false, the state stays BLOCKED, and this method ignores
+                        // If Shoot returns true, the state becomes BLOCKED, and this method ignores
                         // input in that state.
-                        SwitchInputStateTo(playerInput.Shoot(CalculateDeltaVector(Input.mousePosition, firstFingerInitialPosition)) ? State.FREE : State.BLOCKED);
+                        SwitchInputStateTo(playerInput.Shoot(CalculateDeltaVector(Input.mousePosition, firstFingerInitialPosition)) ? State.BLOCKED : State.FREE);
                     }
                     else
                     {

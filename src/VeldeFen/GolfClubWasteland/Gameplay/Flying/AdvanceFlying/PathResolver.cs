@@ -1,4 +1,3 @@
-using VeldeFen.GolfClubWasteland.Gameplay.Flying.NormalFlying;
 using UnityEngine;
 
 namespace VeldeFen.GolfClubWasteland.Gameplay.Flying.AdvanceFlying

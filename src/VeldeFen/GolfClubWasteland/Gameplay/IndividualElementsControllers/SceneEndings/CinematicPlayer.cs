@@ -1,6 +1,4 @@
 using System;
-using VeldeFen.GolfClubWasteland.Commons;
-using VeldeFen.GolfClubWasteland.Control;
 using VeldeFen.GolfClubWasteland.Gameplay.Zucko;
 using VeldeFen.Subtitles;
 using FMODUnity;
