@@ -63,6 +63,8 @@ namespace UnityEngine
         public string text { get; }
 
         public TextAsset(string text) => this.text = text;
+
+        public override string ToString() => text;
     }
 }
 

@@ -16,7 +16,7 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public Transform transform { get; }
+        public Transform transform { get; private set; }
         public GameObject gameObject => this;
         public Scene scene => new Scene(dontDestroyOnLoad ? "DontDestroyOnLoad" : SceneManager.GetActiveScene().name);
 
@@ -87,7 +87,19 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             if (type == typeof(RectTransform))
+            {
+                if (!(transform is RectTransform))
+                {
+                    var rect = new RectTransform();
+                    rect.Reset(this);
+                    transform.CopyTo(rect);
+                    rect.SetParent(transform.parent, false);
+                    transform.SetParent(null, false);
+                    components[components.IndexOf(transform)] = rect;
+                    transform = rect;
+                }
                 return transform;
+            }
             var component = (Component)Activator.CreateInstance(type);
             component.Reset(this);
             components.Add(component);

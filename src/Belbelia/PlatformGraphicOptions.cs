@@ -1,0 +1,11 @@
+using System;
+using System.Collections.Generic;
+
+namespace Belbelia
+{
+    [Serializable]
+    public class PlatformGraphicOptions
+    {
+        public List<GraphicOption> options;
+    }
+}

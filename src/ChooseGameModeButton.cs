@@ -1,0 +1,8 @@
+using UnityEngine.UI;
+
+public class ChooseGameModeButton : Button
+{
+    public void SetInticColor()
+    {
+    }
+}

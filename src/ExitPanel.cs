@@ -1,0 +1,7 @@
+public class ExitPanel : FadePanel
+{
+    public void Close()
+    {
+        gameObject.SetActive(false);
+    }
+}
