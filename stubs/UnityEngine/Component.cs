@@ -22,6 +22,8 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) => owner.GetComponent(type);
 
+        public bool TryGetComponent<T>(out T component) => (component = owner.GetComponent<T>()) != null;
+
         public T[] GetComponents<T>() => owner.GetComponents<T>();
 
         public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);

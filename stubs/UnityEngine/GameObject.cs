@@ -108,6 +108,8 @@ namespace UnityEngine
             return component;
         }
 
+        public bool TryGetComponent<T>(out T component) => (component = GetComponent<T>()) != null;
+
         public T GetComponent<T>() => components.Where(c => !c.isDestroyed).OfType<T>().FirstOrDefault();
 
         public Component GetComponent(Type type) => components.FirstOrDefault(c => !c.isDestroyed && type.IsInstanceOfType(c));

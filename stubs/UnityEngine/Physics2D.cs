@@ -51,10 +51,18 @@ namespace UnityEngine
                 if (!body.simulated || body.bodyType != RigidbodyType2D.Dynamic)
                     continue;
                 body.velocity += Physics2D.gravity * body.gravityScale * dt;
+                foreach (var constant in body.GetComponents<ConstantForce2D>())
+                    if (constant.enabled)
+                        body.velocity += constant.force / body.mass * dt;
                 body.transform.position += (Vector3)(body.velocity * dt);
                 body.transform.Rotate(new Vector3(0f, 0f, body.angularVelocity * dt));
             }
         }
+    }
+
+    public sealed class ConstantForce2D : Behaviour
+    {
+        public Vector2 force { get; set; }
     }
 
     public struct ContactPoint2D

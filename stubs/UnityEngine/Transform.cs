@@ -35,7 +35,17 @@ namespace UnityEngine
 
         public Vector3 lossyScale => parentTransform == null ? localScale : Scale(parentTransform.lossyScale, localScale);
 
-        public Vector3 right => rotation * Vector3.right;
+        public Vector3 right
+        {
+            get => rotation * Vector3.right;
+            set
+            {
+                var to = value.normalized;
+                var q = new Quaternion(0f, -to.z, to.y, 1f + to.x);
+                var length = (float)System.Math.Sqrt(q.y * q.y + q.z * q.z + q.w * q.w);
+                rotation = length < 1e-6f ? new Quaternion(0f, 0f, 1f, 0f) : new Quaternion(0f, q.y / length, q.z / length, q.w / length);
+            }
+        }
         public Vector3 up => rotation * Vector3.up;
         public Vector3 forward => rotation * Vector3.forward;
 

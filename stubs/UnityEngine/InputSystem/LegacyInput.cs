@@ -1,0 +1,78 @@
+// Stand-in for UnityEngine's legacy Input, KeyCode, Touch and TouchPhase: reads mouse, keys and touches that the host sets; Down/Up hold in the frame after the change.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum KeyCode
+    {
+        None = 0,
+        LeftControl = 306,
+        LeftAlt = 308,
+        Mouse0 = 323,
+        Mouse1 = 324,
+        Mouse2 = 325
+    }
+
+    public enum TouchPhase
+    {
+        Began,
+        Moved,
+        Stationary,
+        Ended,
+        Canceled
+    }
+
+    public struct Touch
+    {
+        public int fingerId { get; set; }
+        public Vector2 position { get; set; }
+        public Vector2 deltaPosition { get; set; }
+        public float deltaTime { get; set; }
+        public int tapCount { get; set; }
+        public TouchPhase phase { get; set; }
+    }
+
+    public static class Input
+    {
+        private static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
+        private static readonly Dictionary<KeyCode, int> downFrame = new Dictionary<KeyCode, int>();
+        private static readonly Dictionary<KeyCode, int> upFrame = new Dictionary<KeyCode, int>();
+        private static Touch[] touchList = new Touch[0];
+
+        public static Vector3 mousePosition { get; private set; }
+        public static int touchCount => touchList.Length;
+
+        public static Touch GetTouch(int index) => touchList[index];
+
+        public static bool GetKey(KeyCode key) => held.Contains(key);
+        public static bool GetKeyDown(KeyCode key) => downFrame.TryGetValue(key, out var f) && f == Time.frameCount;
+        public static bool GetKeyUp(KeyCode key) => upFrame.TryGetValue(key, out var f) && f == Time.frameCount;
+
+        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
+
+        public static void ResetInputAxes()
+        {
+            held.Clear();
+            downFrame.Clear();
+            upFrame.Clear();
+            touchList = new Touch[0];
+        }
+
+        public static void SetKey(KeyCode key, bool down)
+        {
+            if (down ? !held.Add(key) : !held.Remove(key))
+                return;
+            (down ? downFrame : upFrame)[key] = Time.frameCount + 1;
+        }
+
+        public static void SetMouse(Vector3 position, bool button0)
+        {
+            mousePosition = position;
+            SetKey(KeyCode.Mouse0, button0);
+        }
+
+        public static void SetTouches(params Touch[] touches) => touchList = touches ?? new Touch[0];
+    }
+}
