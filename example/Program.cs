@@ -11,9 +11,16 @@ namespace Example
         {
             Application.persistentDataPath = args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "golf-example");
             Directory.CreateDirectory(Application.persistentDataPath);
-            Scenes.BuildFirstScene();
-            Engine.Run(2f);
+            Scenes.StartGame();
+            Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<PressAnyKeyToContinue>() != null, 60f);
+            Console.WriteLine("Scene: " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + ", press any key at " + Time.time);
+            Engine.Run(0.5f);
+            UnityEngine.InputSystem.Mouse.current.leftButton.SetValue(1f);
+            Engine.Run(5f);
+            Console.WriteLine("Main menu: " + ((Component)Scenes.Get(InGameGui.instance, "storySplashScreen")).gameObject.activeInHierarchy);
             GamePrefManager.SaveGame();
+            Console.WriteLine("Exceptions: " + Engine.Exceptions.Count);
+            foreach (var e in Engine.Exceptions) Console.WriteLine(e);
             Console.WriteLine("Saved to " + Path.Combine(Application.persistentDataPath, "savegame.sv"));
         }
     }

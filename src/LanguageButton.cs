@@ -7,6 +7,7 @@ public class LanguageButton : MonoBehaviour
     public Button button;
 
     [SerializeField] private Text label;
+    [SerializeField] private GameObject selectedMark;
 
     public void SetUp(string text, Action onClick)
     {
@@ -16,6 +17,7 @@ public class LanguageButton : MonoBehaviour
 
     public void SetSelected(bool selected)
     {
+        selectedMark.SetActive(selected);
     }
 
     public void SetNavigation(Selectable selectable, UIPanelNavigation.NavigationDirection direction)

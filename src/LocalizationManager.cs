@@ -60,7 +60,7 @@ public class LocalizationManager : MonoBehaviour
         currentLanguage = ParseCurrentLanguage(GamePrefManager.GetCurrentLanguage());
         StartCoroutine(GetLanguage(currentLanguage, textAsset =>
         {
-            LoadLocalizedText(textAsset);
+            allLocalizedLanguages[currentLanguage] = LoadLocalizedText(textAsset);
         }));
     }
 
@@ -196,7 +196,7 @@ public class LocalizationManager : MonoBehaviour
         yield return StartCoroutine(GetLanguage(currentLanguage, textAsset =>
         {
             Log.D("[belbelia localization] Changing language, loading the saved language!! ");
-            LoadLocalizedText(textAsset);
+            allLocalizedLanguages[currentLanguage] = LoadLocalizedText(textAsset);
         }));
     }
 

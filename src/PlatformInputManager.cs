@@ -1,19 +1,37 @@
 using UnityEngine;
+using UnityEngine.InputSystem;
 
+/// <summary>
+/// Keeps the device the player used last and puts the player's input on that device's control
+/// scheme: the gamepad's, or keyboard and mouse.
+/// </summary>
 public class PlatformInputManager : MonoBehaviour
 {
+    private const string GAMEPAD_SCHEME = "Gamepad";
+    private const string KEYBOARD_MOUSE_SCHEME = "Keyboard&Mouse";
+
     public static PlatformInputManager instance;
+
+    private int activeDeviceUID = -1;
 
     private void Awake()
     {
         instance = this;
+        DontDestroyOnLoad(gameObject);
+    }
+
+    public void SetActiveDeviceUID(int deviceUID)
+    {
+        activeDeviceUID = deviceUID;
     }
 
     public static void SetCorrectControlSchemeForPlayer()
     {
-    }
+        var playerInput = FindObjectOfType<PlayerInput>();
+        var device = instance != null ? InputSystem.GetDeviceById(instance.activeDeviceUID) : null;
+        if (playerInput == null || device == null)
+            return;
 
-    public void SetActiveDeviceUID(int deviceId)
-    {
+        playerInput.SwitchCurrentControlScheme(device is Gamepad ? GAMEPAD_SCHEME : KEYBOARD_MOUSE_SCHEME, device);
     }
 }

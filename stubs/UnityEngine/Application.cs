@@ -18,6 +18,7 @@ namespace UnityEngine
     {
         public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "unity-persistent");
         public static string temporaryCachePath { get; set; } = Path.GetTempPath();
+        public static string streamingAssetsPath { get; set; } = "StreamingAssets";
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.BelowNormal;
     }

@@ -41,6 +41,8 @@ namespace UnityEngine
                 PhysicsStep?.Invoke(Time.fixedDeltaTime);
             }
             Broadcast("Update");
+            foreach (var animator in LiveObjects().Where(go => go.activeInHierarchy).SelectMany(go => go.components.OfType<Animator>()).ToList())
+                animator.Advance(Time.deltaTime);
             RunInvokes();
             RunCoroutines(false);
             Broadcast("LateUpdate");
@@ -78,6 +80,9 @@ namespace UnityEngine
             fixedTimeLeft = 0f;
             Time.Reset();
             SceneManagement.SceneManager.Reset();
+            foreach (var device in InputSystem.InputSystem.devices)
+                InputSystem.InputSystem.RaiseDeviceChange(device, InputSystem.InputDeviceChange.Removed);
+            Input.ResetInputAxes();
         }
 
         private static IEnumerable<MonoBehaviour> ActiveBehaviours()

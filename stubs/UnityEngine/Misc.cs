@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Animator, Animation, AudioSource, Cursor and RectTransformUtility: they keep what they are told; a played Animation clip runs for its length as time passes.
+// Stand-in for UnityEngine's Animator, Animation, AudioSource, Cursor and RectTransformUtility: they keep what they are told; an Animator plays the clips the host gives it and sends their end events; a played Animation clip runs for its length as time passes.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -17,13 +17,49 @@ namespace UnityEngine
             return hash;
         }
 
-        public void SetBool(string name, bool value) => (parameters ??= new Dictionary<int, bool>())[StringToHash(name)] = value;
+        private Dictionary<int, (float length, string endEvent)> clips;
+        private (float left, string endEvent)? playing;
+
+        // The host's part of an animator controller: the clip that a trigger, or a bool turned on, plays, and the animation event at its end.
+        public void AddClip(string parameter, float length, string endEvent) => (clips ??= new Dictionary<int, (float, string)>())[StringToHash(parameter)] = (length, endEvent);
+
+        private void Play(int id)
+        {
+            if (clips != null && clips.TryGetValue(id, out var clip))
+                playing = (clip.length, clip.endEvent);
+        }
+
+        internal void Advance(float deltaTime)
+        {
+            if (playing == null || !isActiveAndEnabled)
+                return;
+            var left = playing.Value.left - deltaTime * speed;
+            if (left > 0f)
+            {
+                playing = (left, playing.Value.endEvent);
+                return;
+            }
+            var endEvent = playing.Value.endEvent;
+            playing = null;
+            gameObject.SendMessage(endEvent);
+        }
+
+        public void SetBool(string name, bool value)
+        {
+            (parameters ??= new Dictionary<int, bool>())[StringToHash(name)] = value;
+            if (value)
+                Play(StringToHash(name));
+        }
 
         public bool GetBool(string name) => parameters != null && parameters.TryGetValue(StringToHash(name), out var value) && value;
 
         public void SetTrigger(string name) => SetTrigger(StringToHash(name));
 
-        public void SetTrigger(int id) => (parameters ??= new Dictionary<int, bool>())[id] = true;
+        public void SetTrigger(int id)
+        {
+            (parameters ??= new Dictionary<int, bool>())[id] = true;
+            Play(id);
+        }
 
         public void Rebind() { }
     }

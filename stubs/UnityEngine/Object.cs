@@ -98,7 +98,7 @@ namespace UnityEngine
             {
                 if (component is Transform)
                     continue;
-                var clone = (Component)component.MemberwiseClone();
+                var clone = component.GetType().Assembly == typeof(Object).Assembly ? (Component)component.MemberwiseClone() : NewWithSerializedFields(component);
                 clone.Reset(copy);
                 copy.components.Add(clone);
                 map[component] = clone;
@@ -108,32 +108,58 @@ namespace UnityEngine
             return copy;
         }
 
+        // A game component is copied as Unity does: a new instance, then its serialized fields.
+        private static Component NewWithSerializedFields(Component original)
+        {
+            var clone = (Component)Activator.CreateInstance(original.GetType());
+            foreach (var field in SerializedFields(original))
+                field.SetValue(clone, field.GetValue(original));
+            return clone;
+        }
+
+        private static IEnumerable<FieldInfo> SerializedFields(Component component)
+        {
+            bool own = component.GetType().Assembly != typeof(Object).Assembly;
+            for (var type = component.GetType(); type != typeof(Component); type = type.BaseType)
+                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!own || ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsInitOnly && !field.IsDefined(typeof(NonSerializedAttribute))))
+                        yield return field;
+        }
+
         private static void RemapFields(Component component, Dictionary<Object, Object> map)
         {
-            for (var type = component.GetType(); type != typeof(Component); type = type.BaseType)
+            foreach (var field in SerializedFields(component))
+                field.SetValue(component, CopyValue(field.GetValue(component), map));
+        }
+
+        // Copies a field's value as Unity's serialization does: references inside the copied hierarchy point at the copies; lists, arrays and serializable objects are copied.
+        private static object CopyValue(object value, Dictionary<Object, Object> map)
+        {
+            switch (value)
             {
-                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    var value = field.GetValue(component);
-                    if (value is Object o && map.TryGetValue(o, out var mapped))
-                        field.SetValue(component, mapped);
-                    else if (value is Array array && typeof(Object).IsAssignableFrom(field.FieldType.GetElementType()))
-                    {
-                        var copy = (Array)array.Clone();
-                        for (int i = 0; i < copy.Length; i++)
-                            if (copy.GetValue(i) is Object item && map.TryGetValue(item, out var mappedItem))
-                                copy.SetValue(mappedItem, i);
-                        field.SetValue(component, copy);
-                    }
-                    else if (value is IList list && field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>))
-                    {
-                        var copy = (IList)Activator.CreateInstance(field.FieldType);
-                        foreach (var item in list)
-                            copy.Add(item is Object o2 && map.TryGetValue(o2, out var mappedItem) ? mappedItem : item);
-                        field.SetValue(component, copy);
-                    }
-                }
+                case Object o:
+                    return map.TryGetValue(o, out var mapped) ? mapped : o;
+                case Array array:
+                    var arrayCopy = (Array)array.Clone();
+                    for (int i = 0; i < arrayCopy.Length; i++)
+                        arrayCopy.SetValue(CopyValue(arrayCopy.GetValue(i), map), i);
+                    return arrayCopy;
+                case IList list when value.GetType().IsGenericType && value.GetType().GetGenericTypeDefinition() == typeof(List<>):
+                    var listCopy = (IList)Activator.CreateInstance(value.GetType());
+                    foreach (var item in list)
+                        listCopy.Add(CopyValue(item, map));
+                    return listCopy;
+                case null:
+                    return null;
             }
+            var type = value.GetType();
+            if (type.IsValueType || !type.IsDefined(typeof(SerializableAttribute), false) || type.Namespace?.StartsWith("System") == true)
+                return value;
+            var copy = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(value, null);
+            for (var t = type; t != null && t != typeof(object); t = t.BaseType)
+                foreach (var field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    field.SetValue(copy, CopyValue(field.GetValue(copy), map));
+            return copy;
         }
     }
 

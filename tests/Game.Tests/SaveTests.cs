@@ -10,8 +10,7 @@ namespace Game.Tests
     {
         private static void StartGame()
         {
-            Engine.Reset();
-            Scenes.BuildFirstScene();
+            Scenes.StartGame();
             Engine.Step();
         }
 
