@@ -16,7 +16,7 @@ using VeldeFen.GolfClubWasteland.SceneSwitching;
 namespace Example
 {
     // The host's part of the Unity player: builds each scene's objects in code, as a scene file would.
-    public static unsafe class Scenes
+    public static unsafe partial class Scenes
     {
         private const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         private static readonly Assembly GameAssembly = typeof(GameManager).Assembly;
@@ -82,6 +82,8 @@ namespace Example
             var settings = (SettingsPanel)Get(gui, "settingsPanel");
             ((List<ScrollListElement>)Get(settings, "settingsElements")).Add(Build<LanguageSettings>("LanguageSettings", null, settings.transform));
             Localized("Title", "settingsLabel", settings.transform);
+            AddSettings(settings);
+            AddProfile((ProfilePanel)Get(gui, "profilePanel"));
             foreach (var hidden in new[] { "storySplashScreen", "chooseGameModePanel", "levelEndScreen", "guide", "fullScreenScroll", "wikiPanel", "exitPanel", "resetPanel",
                          "confdConfirmationMenuSkipSwitch", "confirmationMenuSkipSwitch", "artbookPanel", "settingsPanel", "profilePanel", "endGameCredits" })
                 ((Component)Get(gui, hidden)).gameObject.SetActive(false);
@@ -103,8 +105,13 @@ namespace Example
             menu.gameObject.SetActive(true);
         }
 
+        // The other elements of the settings panel and the profile panel (Scenes.Settings.cs).
+        static partial void AddSettings(SettingsPanel settings);
+
+        static partial void AddProfile(ProfilePanel profile);
+
         // A text whose key TextComponenetLocalization shows in the current language.
-        private static Text Localized(string name, string key, Transform parent)
+        public static Text Localized(string name, string key, Transform parent)
         {
             var holder = new GameObject(name + "Holder");
             holder.transform.SetParent(parent, false);
