@@ -17,7 +17,16 @@ namespace Example
             Engine.Run(0.5f);
             UnityEngine.InputSystem.Mouse.current.leftButton.SetValue(1f);
             Engine.Run(5f);
-            Console.WriteLine("Main menu: " + ((Component)Scenes.Get(InGameGui.instance, "storySplashScreen")).gameObject.activeInHierarchy);
+            var modes = UnityEngine.Object.FindObjectOfType<ChooseGameModePanel>();
+            Console.WriteLine("Choose a mode: " + (modes != null));
+            modes?.transform.Find("StoryMode").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Engine.Run(2f);
+            var splash = (StorySplashScreen)Scenes.Get(InGameGui.instance, "storySplashScreen");
+            Console.WriteLine("Main menu: " + splash.gameObject.activeInHierarchy);
+            splash.Confirm();
+            Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<SceneController>() != null && !InGameGui.instance.IsInMenu, 40f);
+            Engine.Run(20f);
+            Console.WriteLine("Scene: " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + ", level " + VeldeFen.GolfClubWasteland.GameManager.instance.GetCurrentLevel().Title);
             GamePrefManager.SaveGame();
             Console.WriteLine("Exceptions: " + Engine.Exceptions.Count);
             foreach (var e in Engine.Exceptions) Console.WriteLine(e);

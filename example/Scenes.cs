@@ -24,9 +24,10 @@ namespace Example
 
         public static readonly SystemLanguage[] Languages = { SystemLanguage.English, SystemLanguage.German, SystemLanguage.French };
 
-        // Starts the game as a new run of the player: an empty engine, the game's static state as at load, a mouse, then the first scene.
+        // Starts the game as a new run of the player (the last run quits first): an empty engine, the game's static state as at load, a mouse, then the first scene.
         public static void StartGame()
         {
+            Engine.Quit();
             Engine.Reset();
             foreach (var type in GameAssembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
             {
@@ -44,6 +45,8 @@ namespace Example
         {
             sceneObjects.Clear();
             SceneManager.AddBuilder("Menu", BuildMenu);
+            foreach (var level in LoadAsset<LevelsData>("LevelsData").GetActiveScenes())
+                SceneManager.AddBuilder(level.FileName, BuildLevel);
             var steamPlatform = new GameObject("SteamPlatform");
             steamPlatform.AddComponent<SteamPlatform>();
             MakeAsset(steamPlatform, true);
@@ -77,33 +80,149 @@ namespace Example
             Root<GraphicSettingsManager>();
             Root<PlatformInputManager>();
             Root<PlayerInput>();
-            var canvas = Root<DontDestroyCanvas>();
+            roots.Add(BuildCanvas());
+            foreach (var toggle in UnityEngine.Object.FindObjectsOfType<ToggleButton>(true))
+                toggle.gameObject.AddComponent<Button>();
+            Root<PreLoadScene>();
+            Engine.Activate(roots);
+        }
+
+        // The canvas with the game's menus; the first scene and the menu scene hold it, and the first one kept lives on.
+        public static GameObject BuildCanvas()
+        {
+            var canvas = Build<DontDestroyCanvas>("Canvas", null, null, false);
+            Build<UnityEngine.EventSystems.EventSystem>("EventSystem", null, canvas.transform);
             var gui = Build<InGameGui>("InGameGui", g => Set(g, "menuColors", new[] { new Color(0.9f, 0.85f, 0.7f), new Color(0.3f, 0.3f, 0.35f), new Color(0.5f, 0.6f, 0.7f), new Color(0.8f, 0.8f, 0.8f) }), canvas.transform);
             var settings = (SettingsPanel)Get(gui, "settingsPanel");
             ((List<ScrollListElement>)Get(settings, "settingsElements")).Add(Build<LanguageSettings>("LanguageSettings", null, settings.transform));
             Localized("Title", "settingsLabel", settings.transform);
             AddSettings(settings);
             AddProfile((ProfilePanel)Get(gui, "profilePanel"));
-            foreach (var hidden in new[] { "storySplashScreen", "chooseGameModePanel", "levelEndScreen", "guide", "fullScreenScroll", "wikiPanel", "exitPanel", "resetPanel",
-                         "confdConfirmationMenuSkipSwitch", "confirmationMenuSkipSwitch", "artbookPanel", "settingsPanel", "profilePanel", "endGameCredits" })
+            var modes = (ChooseGameModePanel)Get(gui, "chooseGameModePanel");
+            AddButton(modes.transform, "StoryMode", modes.SelectStoryMode);
+            AddButton(modes.transform, "ChallengeMode", modes.SelectChallengeMode);
+            ((Button)Get(modes, "ironModeButton")).onClick.AddListener(modes.SetIronMode);
+            ((Button)Get(Get(gui, "fullScreenScroll"), "skipLevelButton")).onClick.AddListener(gui.SkipLevelClicked);
+            var menuButtons = (IngameButtons)Get(gui, "menuButtons");
+            Fill(menuButtons, "buttons", 10);
+            Fill(gui.QuickMenuButtons, "buttons", 3);
+            ((Button)Get(menuButtons, "exitButton")).onClick.AddListener(menuButtons.BackToMainMenu);
+            gui.QuickMenuButtons.OpenButton.onClick.AddListener(gui.ShowIngameMenuButtons);
+            foreach (var hidden in new[] { "storySplashScreen", "chooseGameModePanel", "levelEndScreen", "guide", "wikiPanel", "exitPanel", "resetPanel",
+                         "confdConfirmationMenuSkipSwitch", "confirmationMenuSkipSwitch", "artbookPanel", "settingsPanel", "profilePanel", "endGameCredits", "buyFullGameButton" })
                 ((Component)Get(gui, hidden)).gameObject.SetActive(false);
-            Root<PreLoadScene>();
-            foreach (var root in roots)
-                root.SetActive(true);
+            return canvas.gameObject;
         }
 
         // The menu scene: the title with its intro, "press any key", and the main menu.
         public static void BuildMenu()
         {
+            sceneObjects.Clear();
             var menu = Build<MainMenu>("MainMenu", null, null, false);
             var selectMode = (SelectMode)Get(menu, "selectMode");
             var intro = (IntroAnimation)Get(selectMode, "introAnim");
             intro.animator = intro.gameObject.AddComponent<Animator>();
+            intro.animator.updateMode = AnimatorUpdateMode.UnscaledTime;
             intro.animator.AddClip("PlayIntro", 20f, "AnimFinished");
             intro.animator.AddClip("PressAnyKey", 1f, "AnimFinished");
             ((Component)Get(selectMode, "pressAnyKeyToContinueScreen")).gameObject.SetActive(false);
-            menu.gameObject.SetActive(true);
+            Engine.Activate(new[] { menu.gameObject, BuildCanvas(), Build<SoundManager>("SoundManager", null, null, false).gameObject, BuildRadio() });
         }
+
+        // The radio of the menu and of each level.
+        public static GameObject BuildRadio()
+        {
+            var radio = Build<Radio>("Radio", null, null, false);
+            SetUpRadio(radio);
+            return radio.gameObject;
+        }
+
+        // A level: its bounds, the hole, the ball, the golfer, the camera and the input, as SceneController finds them.
+        public static void BuildLevel()
+        {
+            sceneObjects.Clear();
+            var roots = new List<GameObject>();
+            var camera = Build<Camera>("Main Camera", c => c.tag = "MainCamera", null, false);
+            camera.transform.position = new Vector3(0f, 5f, -60f);
+            var cameraController = Add<CameraController>(camera.gameObject);
+            Set(cameraController, "topBottomMenuPosition", null);
+            roots.Add(camera.gameObject);
+            roots.Add(Build<InputManager>("InputManager", null, null, false).gameObject);
+            var scene = Build<SceneController>("SceneController", null, null, false);
+            Place(scene, "lowerLeftCornerLimit", new Vector3(-30f, -10f));
+            Place(scene, "upperRightCornerLimit", new Vector3(30f, 20f));
+            Place(scene, "initialBallPosition", new Vector3(-15f, 0f));
+            Set(scene, "setInitialBallPosition", true);
+            Set(cameraController, "lowerLeftCornerLimit", Get(scene, "lowerLeftCornerLimit"));
+            Set(cameraController, "upperRightCornerLimit", Get(scene, "upperRightCornerLimit"));
+            var ball = (TheBall)Get(scene, "ball");
+            Set(ball, "rb2d", ball.gameObject.AddComponent<Rigidbody2D>());
+            Set(scene, "ballCollider", ball.gameObject.AddComponent<CircleCollider2D>());
+            var hole = new GameObject("Hole");
+            hole.transform.SetParent(scene.transform, false);
+            hole.transform.position = new Vector3(15f, 0f);
+            var holeCollider = hole.AddComponent<BoxCollider2D>();
+            holeCollider.isTrigger = true;
+            Set(scene, "holeCollider", holeCollider);
+            var ground = new GameObject("Ground");
+            ground.transform.SetParent(scene.transform, false);
+            ground.transform.position = new Vector3(0f, -1f);
+            ground.AddComponent<BoxCollider2D>().size = new Vector2(60f, 1f);
+            var zones = new GameObject("WalkingZones");
+            zones.transform.SetParent(scene.transform, false);
+            var zone = new GameObject("Fairway");
+            zone.transform.SetParent(zones.transform, false);
+            zone.transform.position = new Vector3(0f, 1f);
+            zone.AddComponent<BoxCollider2D>().size = new Vector2(60f, 4f);
+            Add<WalkingZone>(zone);
+            Add<WalkingZones>(zones);
+            roots.Add(scene.gameObject);
+            AddToLevel(scene.transform);
+            roots.Add(BuildRadio());
+            Engine.Activate(roots);
+        }
+
+        // Adds a component with its serialized references filled to an object being built.
+        public static T Add<T>(GameObject go) where T : Component
+        {
+            var component = go.AddComponent<T>();
+            Wire(component, 0);
+            return component;
+        }
+
+        // A button whose onClick runs an action, as the inspector sets it.
+        public static Button AddButton(Transform parent, string name, UnityEngine.Events.UnityAction onClick)
+        {
+            var button = Build<Button>(name, null, parent);
+            button.onClick.AddListener(onClick);
+            return button;
+        }
+
+        // An array of serialized references with that many objects, as a scene file lists them.
+        private static void Fill(Component owner, string field, int count)
+        {
+            var type = FindField(owner, field).FieldType.GetElementType();
+            var array = Array.CreateInstance(type, count);
+            for (int i = 0; i < count; i++)
+            {
+                var element = (Component)Make(type, field + i, owner.transform, 1);
+                if (element is TweenFadeButtons)
+                    Set(element, "button", element.gameObject.AddComponent<Button>());
+                array.SetValue(element, i);
+            }
+            Set(owner, field, array);
+        }
+
+        private static void Place(Component owner, string field, Vector3 position)
+        {
+            var value = Get(owner, field);
+            ((value as Component)?.transform ?? ((GameObject)value).transform).position = position;
+        }
+
+        // The radio's episode data and the level's other parts (Scenes.Settings.cs).
+        static partial void SetUpRadio(Radio radio);
+
+        static partial void AddToLevel(Transform level);
 
         // The other elements of the settings panel and the profile panel (Scenes.Settings.cs).
         static partial void AddSettings(SettingsPanel settings);
@@ -161,6 +280,8 @@ namespace Example
                     var fieldType = field.FieldType;
                     if (fieldType == typeof(string))
                         value ??= "";
+                    else if (fieldType == typeof(AnimationCurve))
+                        value ??= AnimationCurve.Linear(0f, 0f, 1f, 1f);
                     else if (fieldType.IsArray)
                         value ??= Array.CreateInstance(fieldType.GetElementType(), 0);
                     else if (fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>))

@@ -274,6 +274,7 @@ public class InGameGui : FadePanel, IMenuInput {
             GameObject flag = GameObject.FindGameObjectWithTag("FlagTop");
             SceneController sceneController = FindObjectOfType<SceneController>();
             if (sceneController != null) {                
+                waitForLoad = StartCoroutine(StartLevelWhenLoaded(sceneController));
                 int colorIndex = (int)(sceneController.menuColor == ColorConsts.MenuColor.bluish ? ColorConsts.MenuColor.light : sceneController.menuColor);
                 StartCoroutine(ChangeBackgroundColor(menuColors[colorIndex]));
             }
@@ -288,6 +289,11 @@ public class InGameGui : FadePanel, IMenuInput {
         }
         IsPauseAvailable = true;
         this.wasShownSkip = false;
+    }
+
+    private IEnumerator StartLevelWhenLoaded(SceneController sceneController) {
+        yield return null;
+        sceneController.StartLevel(OnCameraMenu, OnCameraMenuFinis, CameraPanFinished);
     }
 
     public void ShowLevelEndScreen(Action onNextLevelSelected) {

@@ -2,8 +2,9 @@ using UnityEngine;
 using VeldeFen.GolfClubWasteland;
 
 /// <summary>
-/// The menu scene: the title (SelectMode) and, once the player has passed it, the story splash of
-/// the last played level with the level scroll.
+/// The menu scene: the title (SelectMode); once the player has passed it, the choice of a game
+/// mode if none is chosen yet, then the story splash of the last played level with the level
+/// scroll.
 /// </summary>
 public class MainMenu : MonoBehaviour
 {
@@ -17,6 +18,12 @@ public class MainMenu : MonoBehaviour
     private void Awake()
     {
         instance = this;
+        ChooseGameModePanel.GameModeShow += OnGameModeShow;
+    }
+
+    private void OnDestroy()
+    {
+        ChooseGameModePanel.GameModeShow -= OnGameModeShow;
     }
 
     private void Start()
@@ -33,12 +40,32 @@ public class MainMenu : MonoBehaviour
     public void FadeInMain()
     {
         selectMode.gameObject.SetActive(true);
-        selectMode.FadeInContent(ShowLevelSelect);
+        selectMode.FadeInContent(OnTitlePassed);
+    }
+
+    private void OnTitlePassed()
+    {
+        selectMode.FadeOutContent();
+        if (GamePrefManager.IsBallsTypeSelected())
+        {
+            ShowLevelSelect();
+        }
+        else
+        {
+            FindObjectOfType<ChooseGameModePanel>(true).Show();
+        }
+    }
+
+    private void OnGameModeShow(bool shown)
+    {
+        if (!shown)
+        {
+            ShowLevelSelect();
+        }
     }
 
     private void ShowLevelSelect()
     {
-        selectMode.FadeOutContent();
         InGameGui.instance.SetUpStorySplash(true, GamePrefManager.GetLastPlayedLevel());
     }
 }

@@ -28,9 +28,21 @@ namespace UnityEngine
 
         internal static IEnumerable<GameObject> LiveObjects() => objects.Where(go => !go.isDestroyed).ToList();
 
+        // Activates a loaded scene's root objects together, as a scene load does: every object is active before the first Awake runs.
+        public static void Activate(IEnumerable<GameObject> roots)
+        {
+            var all = roots.ToList();
+            foreach (var root in all)
+                root.SetActiveSilently(true);
+            foreach (var go in all.SelectMany(root => root.Hierarchy()).ToList())
+                if (go.activeInHierarchy)
+                    go.OnActiveChanged(true);
+        }
+
         public static void Step(float deltaTime = 1f / 60f)
         {
             Time.Advance(deltaTime);
+            RunDestroys();
             SceneManagement.SceneManager.LoadPending();
             RunStarts();
             fixedTimeLeft += Time.deltaTime;
@@ -42,7 +54,7 @@ namespace UnityEngine
             }
             Broadcast("Update");
             foreach (var animator in LiveObjects().Where(go => go.activeInHierarchy).SelectMany(go => go.components.OfType<Animator>()).ToList())
-                animator.Advance(Time.deltaTime);
+                animator.Advance(animator.updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime);
             RunInvokes();
             RunCoroutines(false);
             Broadcast("LateUpdate");
@@ -65,6 +77,13 @@ namespace UnityEngine
                 Step(deltaTime);
             }
             return condition();
+        }
+
+        // The player quits: every live behaviour gets OnApplicationQuit.
+        public static void Quit()
+        {
+            foreach (var behaviour in LiveObjects().SelectMany(go => go.components.OfType<MonoBehaviour>()).ToList())
+                Call(behaviour, "OnApplicationQuit");
         }
 
         public static void Reset()

@@ -54,6 +54,8 @@ namespace UnityEngine
                     pair.Key.OnActiveChanged(!pair.Value);
         }
 
+        internal void SetActiveSilently(bool value) => active = value;
+
         internal void ActivateIfNeeded()
         {
             foreach (var go in Hierarchy().ToList())

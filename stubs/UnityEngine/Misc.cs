@@ -8,6 +8,7 @@ namespace UnityEngine
         private Dictionary<int, bool> parameters;
 
         public float speed { get; set; } = 1f;
+        public AnimatorUpdateMode updateMode { get; set; }
 
         public static int StringToHash(string name)
         {
@@ -63,6 +64,8 @@ namespace UnityEngine
 
         public void Rebind() { }
     }
+
+    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
 
     public sealed class AnimationClip : Object
     {

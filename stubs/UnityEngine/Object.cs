@@ -46,11 +46,11 @@ namespace UnityEngine
                 go.transform.root.gameObject.dontDestroyOnLoad = true;
         }
 
-        public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
+        public static T FindObjectOfType<T>(bool includeInactive = false) where T : Object => FindObjectsOfType<T>(includeInactive).FirstOrDefault();
 
-        public static T[] FindObjectsOfType<T>() where T : Object
+        public static T[] FindObjectsOfType<T>(bool includeInactive = false) where T : Object
         {
-            return Engine.LiveObjects().Where(go => go.activeInHierarchy)
+            return Engine.LiveObjects().Where(go => includeInactive ? !go.isAsset && !go.transform.root.gameObject.isAsset : go.activeInHierarchy)
                 .SelectMany(go => go.components).OfType<T>().Where(c => c).ToArray();
         }
 

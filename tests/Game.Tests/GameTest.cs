@@ -3,6 +3,8 @@ using System.IO;
 using Example;
 using UnityEngine;
 using UnityEngine.InputSystem;
+using System.Linq;
+using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -36,12 +38,37 @@ namespace Game.Tests
             Engine.Run(0.5f);
         }
 
-        // Starts the game and passes the title into the main menu.
+        protected static StorySplashScreen Splash => Field<StorySplashScreen>(InGameGui.instance, "storySplashScreen");
+
+        // Presses a button as a click does.
+        protected static void Click(Button button) => button.onClick.Invoke();
+
+        protected static void Click(string name) => Click(Object.FindObjectsOfType<Button>().Single(b => b.name == name));
+
+        // Passes the title: any key, then the mode panel or the main menu.
+        protected static void PassTitle()
+        {
+            Mouse.current.leftButton.SetValue(1f);
+            Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<ChooseGameModePanel>() != null || Splash.gameObject.activeInHierarchy, 5f));
+        }
+
+        // Starts the game and passes the title into the main menu, in story mode if no mode was chosen.
         protected static void StartToMainMenu()
         {
             StartToTitle();
-            Mouse.current.leftButton.SetValue(1f);
-            Assert.True(Engine.RunUntil(() => Field<Component>(InGameGui.instance, "storySplashScreen").gameObject.activeInHierarchy, 5f));
+            PassTitle();
+            if (Object.FindObjectOfType<ChooseGameModePanel>() != null)
+                Click("StoryMode");
+            Assert.True(Engine.RunUntil(() => Splash.gameObject.activeInHierarchy, 5f));
+        }
+
+        // From the main menu, plays the level the story splash shows, until the camera has panned over it.
+        protected static void PlayLevelFromMenu()
+        {
+            var started = false;
+            SceneController.LevelIntro += intro => started |= !intro;
+            Splash.Confirm();
+            Assert.True(Engine.RunUntil(() => started, 30f));
         }
 
         public void Dispose()

@@ -50,15 +50,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AnUnsavedChangeIsLostOnRestart()
+        public void QuittingSavesWhatWasNotSavedYet()
         {
             StartGame();
+            Assert.Equal(0.9f, GamePrefManager.GetSoundVol());
             GamePrefManager.SetSoundVol(0.1f);
 
             StartGame();
 
-            Assert.Equal(0.9f, GamePrefManager.GetSoundVol());
-            Assert.True(GamePrefManager.IsRadioOn());
+            Assert.Equal(0.1f, GamePrefManager.GetSoundVol());
         }
 
         [Fact]

@@ -58,8 +58,8 @@ namespace Game.Tests
             StartToTitle();
             Assert.Equal(SystemLanguage.French, LocalizationManager.instance.currentLanguage);
 
-            Directory.Delete(SaveFolder, true);
-            Directory.CreateDirectory(SaveFolder);
+            Engine.Reset();
+            File.Delete(SaveFile);
             Application.systemLanguage = SystemLanguage.Japanese;
             StartToTitle();
             Assert.Equal(SystemLanguage.English, LocalizationManager.instance.currentLanguage);

@@ -1,9 +1,13 @@
 // Stand-in for UnityEngine.EventSystems: the EventSystem that keeps the selected object, and the pointer handler interfaces.
+using System.Collections.Generic;
+
 namespace UnityEngine.EventSystems
 {
     public class EventSystem : MonoBehaviour
     {
-        public static EventSystem current { get; set; }
+        private static readonly List<EventSystem> enabledSystems = new List<EventSystem>();
+
+        public static EventSystem current => enabledSystems.Count > 0 ? enabledSystems[enabledSystems.Count - 1] : null;
 
         public GameObject currentSelectedGameObject { get; private set; }
         public GameObject lastSelectedGameObject { get; private set; }
@@ -15,13 +19,9 @@ namespace UnityEngine.EventSystems
             currentSelectedGameObject = selected;
         }
 
-        private void OnEnable() => current = this;
+        private void OnEnable() => enabledSystems.Add(this);
 
-        private void OnDisable()
-        {
-            if (current == this)
-                current = null;
-        }
+        private void OnDisable() => enabledSystems.Remove(this);
     }
 
     public class PointerEventData
