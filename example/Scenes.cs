@@ -178,6 +178,7 @@ namespace Example
             Add<WalkingZones>(zones);
             roots.Add(scene.gameObject);
             AddToLevel(scene.transform);
+            AddAchievementObjects(scene.transform);
             roots.Add(BuildRadio());
             Engine.Activate(roots);
         }
@@ -223,6 +224,9 @@ namespace Example
         static partial void SetUpRadio(Radio radio);
 
         static partial void AddToLevel(Transform level);
+
+        // The objects of a level that trigger achievements (Scenes.Achievements.cs).
+        static partial void AddAchievementObjects(Transform level);
 
         // The other elements of the settings panel and the profile panel (Scenes.Settings.cs).
         static partial void AddSettings(SettingsPanel settings);
