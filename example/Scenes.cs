@@ -109,7 +109,7 @@ namespace Example
             ((Button)Get(menuButtons, "exitButton")).onClick.AddListener(menuButtons.BackToMainMenu);
             gui.QuickMenuButtons.OpenButton.onClick.AddListener(gui.ShowIngameMenuButtons);
             foreach (var hidden in new[] { "storySplashScreen", "chooseGameModePanel", "levelEndScreen", "guide", "wikiPanel", "exitPanel", "resetPanel",
-                         "confdConfirmationMenuSkipSwitch", "confirmationMenuSkipSwitch", "artbookPanel", "settingsPanel", "profilePanel", "endGameCredits", "buyFullGameButton" })
+                         "confdConfirmationMenuSkipSwitch", "confirmationMenuSkipSwitch", "artbookPanel", "settingsPanel", "profilePanel", "endGameCredits", "buyFullGameButton", "shootIndicator" })
                 ((Component)Get(gui, hidden)).gameObject.SetActive(false);
             return canvas.gameObject;
         }
@@ -151,12 +151,21 @@ namespace Example
             var scene = Build<SceneController>("SceneController", null, null, false);
             Place(scene, "lowerLeftCornerLimit", new Vector3(-30f, -10f));
             Place(scene, "upperRightCornerLimit", new Vector3(30f, 20f));
-            Place(scene, "initialBallPosition", new Vector3(-15f, 0f));
+            Place(scene, "initialBallPosition", new Vector3(-15f, -0.2f));
             Set(scene, "setInitialBallPosition", true);
             Set(cameraController, "lowerLeftCornerLimit", Get(scene, "lowerLeftCornerLimit"));
             Set(cameraController, "upperRightCornerLimit", Get(scene, "upperRightCornerLimit"));
+            var player = (ZuckoController)Get(scene, "player");
+            Add<FlyingController>(player.gameObject);
+            var golfer = (ZuckoAnimationController)Get(player, "animationController");
+            golfer.skeletonAnimation.skeletonDataAsset = Spine.Unity.SkeletonDataAsset.FromJson(LoadAsset<TextAsset>("Spine/Zucko").text);
             var ball = (TheBall)Get(scene, "ball");
-            Set(ball, "rb2d", ball.gameObject.AddComponent<Rigidbody2D>());
+            ball.FORCE_MULTIPLAYER = 500;
+            ball.gameObject.AddComponent<SpriteRenderer>();
+            ball.gameObject.AddComponent<TrailRenderer>();
+            var body = ball.gameObject.AddComponent<Rigidbody2D>();
+            body.Sleep();
+            Set(ball, "rb2d", body);
             Set(scene, "ballCollider", ball.gameObject.AddComponent<CircleCollider2D>());
             var hole = new GameObject("Hole");
             hole.transform.SetParent(scene.transform, false);
@@ -238,7 +247,7 @@ namespace Example
         {
             var holder = new GameObject(name + "Holder");
             holder.transform.SetParent(parent, false);
-            return Build<TextComponenetLocalization>(name, t => Set(t, "key", key), holder.transform).gameObject.AddComponent<Text>();
+            return Build<TextComponenetLocalization>(name, t => Set(t, "key", key), holder.transform).GetComponent<Text>();
         }
 
         public static T LoadAsset<T>(string address) => Addressables.LoadAssetAsync<T>(address).Result;
@@ -283,7 +292,7 @@ namespace Example
                     var value = field.GetValue(target);
                     var fieldType = field.FieldType;
                     if (fieldType == typeof(string))
-                        value ??= "";
+                        value = string.IsNullOrEmpty((string)value) && field.IsDefined(typeof(Spine.Unity.SpineAnimation)) ? field.Name : value ?? "";
                     else if (fieldType == typeof(AnimationCurve))
                         value ??= AnimationCurve.Linear(0f, 0f, 1f, 1f);
                     else if (fieldType.IsArray)

@@ -52,6 +52,7 @@ namespace Spine.Unity
         }
     }
 
+    [RequireComponent(typeof(MeshRenderer))]
     public class SkeletonAnimation : MonoBehaviour
     {
         public SkeletonDataAsset skeletonDataAsset;

@@ -102,6 +102,9 @@ namespace UnityEngine
                 }
                 return transform;
             }
+            foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
+                if (GetComponent(required.m_Type0) == null)
+                    AddComponent(required.m_Type0);
             var component = (Component)Activator.CreateInstance(type);
             component.Reset(this);
             components.Add(component);

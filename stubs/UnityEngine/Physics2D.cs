@@ -17,7 +17,19 @@ namespace UnityEngine
     {
         static Rigidbody2D() => Engine.PhysicsStep += Simulate;
 
-        public Vector2 velocity { get; set; }
+        private Vector2 currentVelocity;
+        private bool sleeping;
+
+        public Vector2 velocity
+        {
+            get => currentVelocity;
+            set
+            {
+                currentVelocity = value;
+                sleeping = false;
+            }
+        }
+
         public float angularVelocity { get; set; }
         public RigidbodyType2D bodyType { get; set; }
         public float gravityScale { get; set; } = 1f;
@@ -29,6 +41,16 @@ namespace UnityEngine
             get => bodyType == RigidbodyType2D.Kinematic;
             set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic;
         }
+
+        // A sleeping body rests where it is, as on the ground, until a force or a velocity wakes it.
+        public void Sleep()
+        {
+            velocity = Vector2.zero;
+            angularVelocity = 0f;
+            sleeping = true;
+        }
+
+        public bool IsSleeping() => sleeping;
 
         public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
             => velocity += (mode == ForceMode2D.Force ? force * Time.fixedDeltaTime : force) / mass;
@@ -48,7 +70,7 @@ namespace UnityEngine
         {
             foreach (var body in FindObjectsOfType<Rigidbody2D>())
             {
-                if (!body.simulated || body.bodyType != RigidbodyType2D.Dynamic)
+                if (!body.simulated || body.sleeping || body.bodyType != RigidbodyType2D.Dynamic)
                     continue;
                 body.velocity += Physics2D.gravity * body.gravityScale * dt;
                 foreach (var constant in body.GetComponents<ConstantForce2D>())

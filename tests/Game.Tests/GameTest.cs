@@ -49,6 +49,8 @@ namespace Game.Tests
         protected static void PassTitle()
         {
             Mouse.current.leftButton.SetValue(1f);
+            Engine.Step();
+            Mouse.current.leftButton.SetValue(0f);
             Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<ChooseGameModePanel>() != null || Splash.gameObject.activeInHierarchy, 5f));
         }
 

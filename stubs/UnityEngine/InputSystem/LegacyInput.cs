@@ -52,8 +52,11 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
 
+        public static bool touchSupported { get; set; }
+
         public static void ResetInputAxes()
         {
+            touchSupported = false;
             held.Clear();
             downFrame.Clear();
             upFrame.Clear();

@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace com.veldefen.input
 {
-    public abstract class BaseInput
+    public abstract class BaseInput : IInput
     {
         protected const float SHOT_LOCK_TIME = 0.2f;
 
@@ -29,6 +29,31 @@ namespace com.veldefen.input
             this.cameraInput = cameraInput;
             this.playerInput = playerInput;
             this.guide = guide;
+        }
+
+        public void SetEditorDebugTools(DebugCircle debugCircle)
+        {
+            this.debugCircle = debugCircle;
+        }
+
+        public void EnableHUD(bool enable)
+        {
+            SwitchInputStateTo(enable ? State.FREE : State.BLOCKED);
+        }
+
+        public void EnableShotInput(bool enable)
+        {
+            enableSingleFingerInput = enable;
+        }
+
+        public void EnableInput()
+        {
+            SwitchInputStateTo(State.FREE);
+        }
+
+        public void DisableInput()
+        {
+            SwitchInputStateTo(State.BLOCKED);
         }
 
         public virtual void InputUpdate(float deltaTime)

@@ -1,0 +1,47 @@
+using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+    public class PlayTests : GameTest
+    {
+        private static TheBall Ball => Object.FindObjectOfType<TheBall>();
+
+        private static string ScoreText => Field<Text>(Field<IngameScoreText>(InGameGui.instance, "ingameScoreText"), "scoreText").text;
+
+        // Halts the ball on the ground where it is, as a contact would.
+        private static void StopBall(float x)
+        {
+            var body = Ball.GetComponent<Rigidbody2D>();
+            Ball.transform.position = new Vector3(x, -0.2f);
+            body.Sleep();
+        }
+
+        [Fact]
+        public void AMouseDragShootsTheBallAndTheStrokeCounts()
+        {
+            StartToMainMenu();
+            PlayLevelFromMenu();
+            var start = Ball.transform.position;
+
+            Mouse.current.position.SetValue(new Vector2(960f, 540f));
+            Mouse.current.leftButton.SetValue(1f);
+            Engine.Run(0.5f);
+            Mouse.current.position.SetValue(new Vector2(720f, 380f));
+            Engine.Run(0.5f);
+            Mouse.current.leftButton.SetValue(0f);
+
+            Assert.True(Engine.RunUntil(() => Ball.GetComponent<Rigidbody2D>().velocity.x > 0f, 5f));
+            Engine.Run(0.3f);
+            Assert.True(Ball.transform.position.x > start.x);
+            Assert.True(Ball.transform.position.y > start.y);
+
+            StopBall(Ball.transform.position.x);
+            Assert.True(Engine.RunUntil(() => ScoreText.Contains("<b> 1</b>"), 5f));
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+}
