@@ -47,6 +47,7 @@ namespace Example
             SceneManager.AddBuilder("Menu", BuildMenu);
             foreach (var level in LoadAsset<LevelsData>("LevelsData").GetActiveScenes())
                 SceneManager.AddBuilder(level.FileName, BuildLevel);
+            AddSceneBuilders();
             var steamPlatform = new GameObject("SteamPlatform");
             steamPlatform.AddComponent<SteamPlatform>();
             MakeAsset(steamPlatform, true);
@@ -188,6 +189,8 @@ namespace Example
             roots.Add(scene.gameObject);
             AddToLevel(scene.transform);
             AddAchievementObjects(scene.transform);
+            AddHazards(scene.transform);
+            AddAmbience(scene.transform);
             roots.Add(BuildRadio());
             Engine.Activate(roots);
         }
@@ -234,8 +237,17 @@ namespace Example
 
         static partial void AddToLevel(Transform level);
 
-        // The objects of a level that trigger achievements (Scenes.Achievements.cs).
+        // The objects of a level that trigger achievements (Scenes.Achievements.cs), its hazards and active elements
+        // (Scenes.Hazards.cs), its sounds and animated surroundings (Scenes.Ambience.cs); SceneManager.GetActiveScene().name
+        // tells which level is being built.
         static partial void AddAchievementObjects(Transform level);
+
+        static partial void AddHazards(Transform level);
+
+        static partial void AddAmbience(Transform level);
+
+        // Builders of scenes other than the plain level, such as the ending (Scenes.Story.cs).
+        static partial void AddSceneBuilders();
 
         // The other elements of the settings panel and the profile panel (Scenes.Settings.cs).
         static partial void AddSettings(SettingsPanel settings);
