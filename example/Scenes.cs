@@ -80,7 +80,6 @@ namespace Example
             Root<AchievementManager>();
             Root<GraphicSettingsManager>();
             Root<PlatformInputManager>();
-            Root<PlayerInput>();
             roots.Add(BuildCanvas());
             foreach (var toggle in UnityEngine.Object.FindObjectsOfType<ToggleButton>(true))
                 toggle.gameObject.AddComponent<Button>();
@@ -93,12 +92,15 @@ namespace Example
         {
             var canvas = Build<DontDestroyCanvas>("Canvas", null, null, false);
             Build<UnityEngine.EventSystems.EventSystem>("EventSystem", null, canvas.transform);
+            Build<PlayerInput>("PlayerInput", null, canvas.transform);
             var gui = Build<InGameGui>("InGameGui", g => Set(g, "menuColors", new[] { new Color(0.9f, 0.85f, 0.7f), new Color(0.3f, 0.3f, 0.35f), new Color(0.5f, 0.6f, 0.7f), new Color(0.8f, 0.8f, 0.8f) }), canvas.transform);
             var settings = (SettingsPanel)Get(gui, "settingsPanel");
             ((List<ScrollListElement>)Get(settings, "settingsElements")).Add(Build<LanguageSettings>("LanguageSettings", null, settings.transform));
             Localized("Title", "settingsLabel", settings.transform);
             AddSettings(settings);
             AddProfile((ProfilePanel)Get(gui, "profilePanel"));
+            Build<ShowHideWhenInputChange>("GamepadPrompt", p => Set(p, "showWhenControllerIsConnected", true), gui.transform);
+            Build<ShowHideWhenInputChange>("MousePrompt", null, gui.transform);
             var modes = (ChooseGameModePanel)Get(gui, "chooseGameModePanel");
             AddButton(modes.transform, "StoryMode", modes.SelectStoryMode);
             AddButton(modes.transform, "ChallengeMode", modes.SelectChallengeMode);
@@ -148,7 +150,7 @@ namespace Example
             var cameraController = Add<CameraController>(camera.gameObject);
             Set(cameraController, "topBottomMenuPosition", null);
             roots.Add(camera.gameObject);
-            roots.Add(Build<InputManager>("InputManager", null, null, false).gameObject);
+            roots.Add(BuildInput());
             var scene = Build<SceneController>("SceneController", null, null, false);
             Place(scene, "lowerLeftCornerLimit", new Vector3(-30f, -10f));
             Place(scene, "upperRightCornerLimit", new Vector3(30f, 20f));
@@ -193,6 +195,26 @@ namespace Example
             AddAmbience(scene.transform);
             roots.Add(BuildRadio());
             Engine.Activate(roots);
+        }
+
+        // The level's input: the InputManager and, beside it, the player's actions as its PlayerInput invokes them.
+        private static GameObject BuildInput()
+        {
+            var manager = Build<InputManager>("InputManager", null, null, false);
+            var input = manager.gameObject.AddComponent<PlayerInput>();
+            input.actions = ScriptableObject.CreateInstance<InputActionAsset>();
+            input.defaultActionMap = "Gameplay";
+            var gameplay = input.actions.AddActionMap("Gameplay");
+            void Bind(string name, InputActionType type, string binding, Action<InputAction.CallbackContext> handler)
+            {
+                var action = gameplay.AddAction(name, type, binding);
+                action.started += handler;
+                action.performed += handler;
+                action.canceled += handler;
+            }
+            Bind("Aim", InputActionType.Value, "<Gamepad>/leftStick", manager.Aim);
+            Bind("Shot", InputActionType.Button, "<Gamepad>/buttonSouth", manager.Shot);
+            return manager.gameObject;
         }
 
         // Adds a component with its serialized references filled to an object being built.

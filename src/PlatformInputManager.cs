@@ -3,7 +3,8 @@ using UnityEngine.InputSystem;
 
 /// <summary>
 /// Keeps the device the player used last and puts the player's input on that device's control
-/// scheme: the gamepad's, or keyboard and mouse.
+/// scheme: the gamepad's, or keyboard and mouse. A device plugged in becomes the one in use; when
+/// the one in use goes, the first device left takes over.
 /// </summary>
 public class PlatformInputManager : MonoBehaviour
 {
@@ -18,6 +19,30 @@ public class PlatformInputManager : MonoBehaviour
     {
         instance = this;
         DontDestroyOnLoad(gameObject);
+    }
+
+    private void OnEnable()
+    {
+        InputSystem.onDeviceChange += OnDeviceChange;
+    }
+
+    private void OnDisable()
+    {
+        InputSystem.onDeviceChange -= OnDeviceChange;
+    }
+
+    private void OnDeviceChange(InputDevice device, InputDeviceChange change)
+    {
+        if (change == InputDeviceChange.Added || change == InputDeviceChange.Reconnected)
+        {
+            SetActiveDeviceUID(device.deviceId);
+        }
+        else if (device.deviceId == activeDeviceUID)
+        {
+            SetActiveDeviceUID(InputSystem.devices.Count > 0 ? InputSystem.devices[0].deviceId : -1);
+        }
+
+        SetCorrectControlSchemeForPlayer();
     }
 
     public void SetActiveDeviceUID(int deviceUID)

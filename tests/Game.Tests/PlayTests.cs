@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
@@ -42,6 +43,43 @@ namespace Game.Tests
             StopBall(Ball.transform.position.x);
             Assert.True(Engine.RunUntil(() => ScoreText.Contains("<b> 1</b>"), 5f));
             Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void AGamepadAimsWithTheStickAndShootsWithTheButton()
+        {
+            StartToMainMenu();
+            PlayLevelFromMenu();
+            var pad = InputSystem.AddDevice<Gamepad>();
+
+            pad.leftStick.SetValue(new Vector2(0.6f, 0.4f));
+            Engine.Run(1f);
+            pad.leftStick.SetValue(new Vector2(0.6f, 0.4f));
+            pad.buttonSouth.SetValue(1f);
+
+            Assert.True(Engine.RunUntil(() => Ball.GetComponent<Rigidbody2D>().velocity.x > 0f, 5f));
+            Assert.True(VeldeFen.GolfClubWasteland.GameManager.IsControllerInUse);
+        }
+
+        [Fact]
+        public void PluggingAndUnpluggingAGamepadSwitchesThePrompts()
+        {
+            StartToMainMenu();
+            var gamepadPrompt = Object.FindObjectsOfType<ShowHideWhenInputChange>(true).Single(p => p.name == "GamepadPrompt").gameObject;
+            var mousePrompt = Object.FindObjectsOfType<ShowHideWhenInputChange>(true).Single(p => p.name == "MousePrompt").gameObject;
+            Assert.True(mousePrompt.activeSelf);
+            Assert.False(gamepadPrompt.activeSelf);
+
+            var pad = InputSystem.AddDevice<Gamepad>();
+            Engine.Run(0.2f);
+            Assert.True(gamepadPrompt.activeSelf);
+            Assert.False(mousePrompt.activeSelf);
+            Assert.False(Cursor.visible);
+
+            InputSystem.RaiseDeviceChange(pad, InputDeviceChange.Removed);
+            Engine.Run(0.2f);
+            Assert.True(mousePrompt.activeSelf);
+            Assert.True(Cursor.visible);
         }
     }
 }

@@ -87,13 +87,13 @@ namespace UnityEngine.InputSystem
                 phase = InputActionPhase.Waiting;
         }
 
-        internal static void Actuate(ButtonControl control, float value)
+        internal static void Actuate(InputControl control, object value, bool actuated)
         {
             foreach (var action in enabledActions.ToList())
             {
                 if (!control.device.enabled || !action.Binds(control))
                     continue;
-                if (action.type == InputActionType.PassThrough || control.isPressed)
+                if (action.type == InputActionType.PassThrough || actuated)
                     action.Perform(value, control);
                 else
                     action.Cancel(control);

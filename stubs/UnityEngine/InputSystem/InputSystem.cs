@@ -124,10 +124,12 @@ namespace UnityEngine.InputSystem
         public Gamepad()
         {
             buttonSouth = Add(new ButtonControl(), "buttonSouth");
+            leftStick = Add(new Vector2Control(), "leftStick");
         }
 
         public static Gamepad current { get; private set; }
         public ButtonControl buttonSouth { get; }
+        public Vector2Control leftStick { get; }
 
         public override void MakeCurrent() => current = this;
 
@@ -151,7 +153,14 @@ namespace UnityEngine.InputSystem.DualShock
 
 namespace UnityEngine.InputSystem.Controls
 {
-    public class Vector2Control : InputControl<Vector2> { }
+    public class Vector2Control : InputControl<Vector2>
+    {
+        public override void SetValue(Vector2 value)
+        {
+            base.SetValue(value);
+            InputAction.Actuate(this, value, value != Vector2.zero);
+        }
+    }
 
     public class ButtonControl : InputControl<float>
     {
@@ -172,7 +181,7 @@ namespace UnityEngine.InputSystem.Controls
                 pressFrame = Time.frameCount + 1;
             else
                 releaseFrame = Time.frameCount + 1;
-            InputAction.Actuate(this, value);
+            InputAction.Actuate(this, value, isPressed);
         }
     }
 }
