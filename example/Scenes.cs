@@ -82,7 +82,8 @@ namespace Example
             Root<PlatformInputManager>();
             roots.Add(BuildCanvas());
             foreach (var toggle in UnityEngine.Object.FindObjectsOfType<ToggleButton>(true))
-                toggle.gameObject.AddComponent<Button>();
+                if (toggle.GetComponent<Button>() == null)
+                    toggle.gameObject.AddComponent<Button>();
             Root<PreLoadScene>();
             Engine.Activate(roots);
         }
@@ -160,6 +161,8 @@ namespace Example
             Set(cameraController, "upperRightCornerLimit", Get(scene, "upperRightCornerLimit"));
             var player = (ZuckoController)Get(scene, "player");
             Add<FlyingController>(player.gameObject);
+            Set(player, "FlightDistance", 8f);
+            Build<ShadowController>("Shadow", shadow => shadow.gameObject.AddComponent<SpriteRenderer>(), player.transform);
             var golfer = (ZuckoAnimationController)Get(player, "animationController");
             golfer.skeletonAnimation.skeletonDataAsset = Spine.Unity.SkeletonDataAsset.FromJson(LoadAsset<TextAsset>("Spine/Zucko").text);
             var ball = (TheBall)Get(scene, "ball");
@@ -293,6 +296,7 @@ namespace Example
             go.SetActive(false);
             if (parent != null)
                 go.transform.SetParent(parent, false);
+            go.AddComponent<RectTransform>();
             var component = go.AddComponent<T>();
             Wire(component, 0);
             setUp?.Invoke(component);

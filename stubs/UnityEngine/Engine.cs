@@ -112,7 +112,7 @@ namespace UnityEngine
         private static void RunStarts()
         {
             List<MonoBehaviour> pending;
-            while ((pending = ActiveBehaviours().Where(b => !b.started && b.awoken && b.isActiveAndEnabled && !b.isDestroyed).ToList()).Count > 0)
+            while ((pending = ActiveBehaviours().Where(b => !b.started && b.awoken && b.isActiveAndEnabled && !b.isDestroyed && !BeingDestroyed(b)).ToList()).Count > 0)
             {
                 foreach (var behaviour in pending)
                 {
@@ -126,9 +126,13 @@ namespace UnityEngine
         private static void Broadcast(string message)
         {
             foreach (var behaviour in ActiveBehaviours())
-                if (behaviour.started && behaviour.isActiveAndEnabled && !behaviour.isDestroyed)
+                if (behaviour.started && behaviour.isActiveAndEnabled && !behaviour.isDestroyed && !BeingDestroyed(behaviour))
                     Call(behaviour, message);
         }
+
+        // An object that Destroy has been called on gets no more Start or Update.
+        private static bool BeingDestroyed(Component component)
+            => destroyQueue.Any(d => d.time <= Time.time && (d.target == (Object)component || d.target == (Object)component.gameObject || component.transform.IsChildOf(d.target as GameObject)));
 
         internal static MethodInfo FindMethod(Type type, string name, int argCount)
         {

@@ -96,6 +96,8 @@ namespace UnityEngine
                     rect.Reset(this);
                     transform.CopyTo(rect);
                     rect.SetParent(transform.parent, false);
+                    foreach (Transform child in transform)
+                        child.SetParent(rect, false);
                     transform.SetParent(null, false);
                     components[components.IndexOf(transform)] = rect;
                     transform = rect;

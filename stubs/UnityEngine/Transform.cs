@@ -74,6 +74,14 @@ namespace UnityEngine
 
         public Transform GetChild(int index) => children[index];
 
+        internal bool IsChildOf(GameObject ancestor)
+        {
+            for (var t = this; t != null; t = t.parentTransform)
+                if (ancestor != null && t.gameObject == ancestor)
+                    return true;
+            return false;
+        }
+
         public Transform Find(string childName)
         {
             foreach (var child in children)

@@ -21,6 +21,36 @@ namespace Game.Tests
             body.Sleep();
         }
 
+        // Pulls back with the mouse from the middle of the screen by the given offset, then releases.
+        private static void ShootWithMouse(Vector2 pullBack)
+        {
+            var middle = new Vector2(960f, 540f);
+            Mouse.current.position.SetValue(middle);
+            Mouse.current.leftButton.SetValue(1f);
+            Engine.Run(0.5f);
+            Mouse.current.position.SetValue(middle + pullBack);
+            Engine.Run(0.5f);
+            Mouse.current.leftButton.SetValue(0f);
+            Assert.True(Engine.RunUntil(() => Ball.isMoving, 5f));
+        }
+
+        [Fact]
+        public void HolingOutSavesTheScoreAndLoadsTheNextLevel()
+        {
+            StartToMainMenu();
+            PlayLevelFromMenu();
+            ShootWithMouse(new Vector2(-240f, -160f));
+            Engine.Run(0.5f);
+
+            StopBall(15f);
+
+            Assert.True(Engine.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Hole02", 30f));
+            Assert.Equal(1, GamePrefManager.GetSceneScore("Hole01"));
+            Assert.Equal(1, GamePrefManager.GetBestSceneScore("Hole01"));
+            Assert.Equal(1, VeldeFen.GolfClubWasteland.GameManager.instance.GetCurrentLevelIndex());
+            Assert.Empty(Engine.Exceptions);
+        }
+
         [Fact]
         public void AMouseDragShootsTheBallAndTheStrokeCounts()
         {
