@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Belbelia;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace Example
+{
+    // The settings and profile panels' elements, as the first scene's file holds them.
+    public static unsafe partial class Scenes
+    {
+        static partial void AddSettings(SettingsPanel settings)
+        {
+            var elements = (List<ScrollListElement>)Get(settings, "settingsElements");
+            var language = elements[0].transform;
+            var languageParts = language.Cast<Transform>().ToList();
+            language.gameObject.AddComponent<RectTransform>();
+            languageParts.ForEach(part => part.SetParent(language.gameObject.transform, false));
+
+            var page = settings.transform;
+            var sound = Scale<ScaleButtonSound>("SoundVolume", page);
+            var radioVolume = Scale<ScaleButtonSound>("RadioVolume", page);
+            var sensitivity = Scale<ScaleButtonSensitivity>("Sensitivity", page);
+            var sensitivitySlider = (Slider)Get(sensitivity, "slider");
+            sensitivitySlider.minValue = 1f;
+            sensitivitySlider.maxValue = 10f;
+            var radio = Ui<RadioButton>("Radio", page);
+            radio.gameObject.AddComponent<Button>().onClick.AddListener(radio.SwitchState);
+            OptionsSettings options = null;
+            var inverted = Toggle<ToggleButton>("InvertedControls", page, _ => () => options.SwitchInvertedControls());
+            var windowsMode = Toggle<ToggleButton>("WindowsMode", page, _ => () => options.SwitchWindowsMode());
+            Set(settings, "windowsModeButton", windowsMode.GetComponent<Button>());
+            options = Ui<OptionsSettings>("Options", page, "firstToFocus", sound.gameObject, "soundScale", sound, "radioScale", radioVolume, "radioButton", radio,
+                "sensitivityScale", sensitivity, "invertedControlsButton", inverted, "windowsModeButton", windowsMode);
+            var grid = ((GridLayoutGroup)Get(settings, "optionsGridLayout")).transform;
+            grid.SetParent(options.transform, false);
+            foreach (Component part in new Component[] { sound, radioVolume, radio, sensitivity })
+                part.transform.SetParent(options.transform, false);
+            inverted.transform.SetParent(grid, false);
+            windowsMode.transform.SetParent(grid, false);
+            Toggle<ButtonForSubtitles>("Subtitles", grid, b => b.SwitchSubtitles);
+            var gui = settings.GetComponentInParent<InGameGui>();
+            var resetPanel = (ResetPanel)Get(gui, "resetPanel");
+            Set(resetPanel, "enableTutorialButton", Toggle<ToggleButton>("EnableTutorial", resetPanel.transform, _ => resetPanel.EnableTutorialButton));
+            Ui<Button>("Confirm", resetPanel.transform).onClick.AddListener(resetPanel.ResetProgress);
+            Ui<Button>("ResetProgress", grid).onClick.AddListener(resetPanel.ShowResetPanel);
+            elements.Add(options);
+
+            var graphics = Ui<SettingsHorizontalScrollElement>("Graphics", page);
+            var effects = new ToggleButton[]
+            {
+                Toggle<ButtonForGrainEffect>("Grain", graphics.transform, b => b.ToggleGrainEffect),
+                Toggle<ButtonForChromaticAberration>("ChromaticAberration", graphics.transform, b => b.ToggleChromaticAberration),
+                Toggle<ButtonForVignetteEffect>("Vignette", graphics.transform, b => b.ToggleVignetteEffect),
+                Toggle<ButtonForBloom>("Bloom", graphics.transform, b => b.ToggleBloom),
+                Toggle<ButtonForColorGrading>("ColorGrading", graphics.transform, b => b.ToggleColorGrading),
+                Toggle<ButtonForParticlesSystem>("ParticlesSystem", graphics.transform, b => b.ToggleParticlesSystem),
+            };
+            graphics.firstToFocus = effects[0].gameObject;
+            elements.Add(graphics);
+            if (sceneObjects.TryGetValue(typeof(GraphicSettingsManager), out var manager))
+            {
+                var names = new[] { "grainComponent", "chromaticAberrationComponent", "vignetteComponent", "bloomComponent", "colorGradingComponent", "particleSystemComponent" };
+                for (int i = 0; i < names.Length; i++)
+                    Set(manager, names[i], effects[i]);
+                Set(manager, "pcGraphicDefaultValues", new GraphicDefaultValues { chromaticAberration = true, vignette = true, bloom = true, colorGradient = true, grainEffect = true, particleSystem = true });
+                Set(manager, "pcGraphicOptions", new PlatformGraphicOptions { options = Enum.GetValues(typeof(GraphicEffect)).Cast<GraphicEffect>().Select(e => new GraphicOption { effect = e, enabled = true }).ToList() });
+            }
+
+            var indicator = (SettingsScrollIndicator)Get(settings, "indicator");
+            ((RectTransform)Get(indicator, "content")).gameObject.AddComponent<HorizontalLayoutGroup>();
+            foreach (var element in elements)
+            {
+                ((List<Text>)Get(indicator, "optionsList")).Add(Ui<Text>(element.name + "Tab", indicator.transform));
+                ((List<Image>)Get(indicator, "indicatorList")).Add(Ui<Image>(element.name + "Mark", indicator.transform));
+            }
+        }
+
+        static partial void AddProfile(ProfilePanel profile)
+        {
+            Set(profile, "horizontalScroll", Ui<SettingsHorizontalScroll>("HorizontalScroll", profile.transform));
+            Set(profile, "uiPanelNavigation", Ui<UIPanelNavigation>("Navigation", profile.transform));
+            var elements = (List<ScrollListElement>)Get(profile, "settingsElements");
+            elements.Add(Ui<SettingsHighScore>("HighScore", profile.transform, "verticalScroll", Ui<VerticalScroll>("Scores", profile.transform)));
+            var credits = Ui<Text>("CreditsText", profile.transform);
+            credits.gameObject.AddComponent<ScrollListElement>();
+            var buffer = new List<CreditsVecticalListelement> { Ui<CreditsVecticalListelement>("Buffer", profile.transform), Ui<CreditsVecticalListelement>("Buffer", profile.transform) };
+            elements.Add(Ui<SettingsCreditsMenu>("Credits", profile.transform, "scrollText", credits, "bufferElementList", buffer, "verticalScroll", Ui<VerticalScroll>("CreditsScroll", profile.transform)));
+        }
+
+        // A UI object: a RectTransform, the fields given, the rest wired as the scene file holds them.
+        private static T Ui<T>(string name, Transform parent, params object[] fields) where T : Component
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            go.AddComponent<RectTransform>();
+            go.transform.SetParent(parent, false);
+            var component = go.AddComponent<T>();
+            for (int i = 0; i < fields.Length; i += 2)
+                Set(component, (string)fields[i], fields[i + 1]);
+            Wire(component, 0);
+            go.SetActive(true);
+            return component;
+        }
+
+        // A slider setting whose slider calls SetPos, as its onValueChanged holds it.
+        private static T Scale<T>(string name, Transform parent) where T : Component
+        {
+            var scale = Ui<T>(name, parent);
+            if (scale is ScaleButtonSound sound)
+                ((Slider)Get(scale, "slider")).onValueChanged.AddListener(sound.SetPos);
+            return scale;
+        }
+
+        // A toggle with its button's onClick.
+        private static T Toggle<T>(string name, Transform parent, Func<T, UnityAction> onClick) where T : ToggleButton
+        {
+            var toggle = Ui<T>(name, parent);
+            toggle.gameObject.AddComponent<Button>().onClick.AddListener(onClick(toggle));
+            return toggle;
+        }
+    }
+}

@@ -1,0 +1,94 @@
+using System.Linq;
+using Example;
+using FMODUnity;
+using UnityEngine;
+using UnityEngine.AddressableAssets;
+using UnityEngine.UI;
+using VeldeFen.Subtitles;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+    public class SettingsTests : GameTest
+    {
+        private static T Named<T>(string name) where T : Component => Object.FindObjectsOfType<T>().Single(c => c.name == name);
+
+        private static void Click(string name) => Named<Button>(name).onClick.Invoke();
+
+        private static SettingsPanel OpenSettings()
+        {
+            StartToMainMenu();
+            InGameGui.instance.ShowSettinsPanel();
+            Engine.Run(1f);
+            return Field<SettingsPanel>(InGameGui.instance, "settingsPanel");
+        }
+
+        [Fact]
+        public void ChangedSettingsAreAppliedAndKeptForTheNextStart()
+        {
+            var settings = OpenSettings();
+            Field<Slider>(Named<ScaleButtonSound>("SoundVolume"), "slider").value = 0.4f;
+            Field<Slider>(Named<ScaleButtonSensitivity>("Sensitivity"), "slider").value = 10f;
+            Click("InvertedControls");
+            Click("Subtitles");
+            RuntimeManager.GetBus("bus:/Main Audio").getVolume(out var volume);
+            Assert.Equal(0.4f, volume);
+            Assert.False(GamePrefManager.AreControlsInverted());
+            settings.Close();
+            Engine.Run(1f);
+
+            StartToTitle();
+
+            Assert.Equal(0.4f, GamePrefManager.GetSoundVol());
+            Assert.Equal(1f, GamePrefManager.GetSensitivity());
+            Assert.False(GamePrefManager.AreControlsInverted());
+            Assert.False(GamePrefManager.AreSubtitlesOn());
+        }
+
+        [Fact]
+        public void TheProfileListsTheScoresOfEachLevelAndTheTotal()
+        {
+            StartToMainMenu();
+            GamePrefManager.SetSceneScore("Hole01", 5);
+            GamePrefManager.SetSceneScore("Hole02", 3);
+            InGameGui.instance.ShowProfilePanel();
+            Engine.Run(1f);
+
+            var rows = Object.FindObjectsOfType<HighScoreListElement>().Where(e => e.gameObject.activeInHierarchy).Select(e => Field<Text>(e, "levelName").text + " " + Field<Text>(e, "score").text).ToList();
+            Assert.Equal(35, rows.Count);
+            Assert.Equal(new[] { "1. Hole 1 +2", "2. Hole 2 -1", "3. Hole 3 -" }, rows.Take(3));
+            Assert.Equal("Total score   <size=38><b>+1</b></size>", Field<Text>(Named<SettingsHighScore>("HighScore"), "totalScore").text);
+        }
+
+        [Fact]
+        public void TheSensitivitySliderRunsFromOneToTenAndSavesAFraction()
+        {
+            OpenSettings();
+            var scale = Named<ScaleButtonSensitivity>("Sensitivity");
+            var slider = Field<Slider>(scale, "slider");
+            Assert.Equal(5f, slider.value, 4);
+            Assert.Equal("50%", Field<Text>(scale, "percentage").text);
+
+            slider.value = 1f;
+            Assert.Equal(0f, GamePrefManager.GetSensitivity());
+            Assert.Equal("10%", Field<Text>(scale, "percentage").text);
+            slider.value = 7f;
+            Assert.Equal(2f / 3f, GamePrefManager.GetSensitivity(), 4);
+            Assert.Equal("70%", Field<Text>(scale, "percentage").text);
+        }
+
+        [Fact]
+        public void SubtitlesGiveTheLineDueAtATime()
+        {
+            var subtitle = new Subtitle();
+            subtitle.SetSubtitlesSource(Scenes.LoadAsset<TextAsset>("Subtitles/EnglishEpisode1"));
+
+            var first = subtitle.GetNextLine(0f);
+            Assert.Equal((1, 1f, 4f, "Good evening, this is the radio."), (first.Index, first.From, first.To, first.Text));
+            Assert.Equal(2, subtitle.GetNextLine(4.5f).Index);
+            Assert.Equal(3, subtitle.GetNextLine(10f).Index);
+            Assert.Same(SubtitleLine.Blank, subtitle.GetNextLine(16f));
+        }
+    }
+}
