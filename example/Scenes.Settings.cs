@@ -49,22 +49,15 @@ namespace Example
             elements.Add(options);
 
             var graphics = Ui<SettingsHorizontalScrollElement>("Graphics", page);
-            var effects = new ToggleButton[]
-            {
-                Toggle<ButtonForGrainEffect>("Grain", graphics.transform, b => b.ToggleGrainEffect),
-                Toggle<ButtonForChromaticAberration>("ChromaticAberration", graphics.transform, b => b.ToggleChromaticAberration),
-                Toggle<ButtonForVignetteEffect>("Vignette", graphics.transform, b => b.ToggleVignetteEffect),
-                Toggle<ButtonForBloom>("Bloom", graphics.transform, b => b.ToggleBloom),
-                Toggle<ButtonForColorGrading>("ColorGrading", graphics.transform, b => b.ToggleColorGrading),
-                Toggle<ButtonForParticlesSystem>("ParticlesSystem", graphics.transform, b => b.ToggleParticlesSystem),
-            };
-            graphics.firstToFocus = effects[0].gameObject;
+            graphics.firstToFocus = Toggle<ButtonForGrainEffect>("Grain", graphics.transform, b => b.ToggleGrainEffect).gameObject;
+            Toggle<ButtonForChromaticAberration>("ChromaticAberration", graphics.transform, b => b.ToggleChromaticAberration);
+            Toggle<ButtonForVignetteEffect>("Vignette", graphics.transform, b => b.ToggleVignetteEffect);
+            Toggle<ButtonForBloom>("Bloom", graphics.transform, b => b.ToggleBloom);
+            Toggle<ButtonForColorGrading>("ColorGrading", graphics.transform, b => b.ToggleColorGrading);
+            Toggle<ButtonForParticlesSystem>("ParticlesSystem", graphics.transform, b => b.ToggleParticlesSystem);
             elements.Add(graphics);
             if (sceneObjects.TryGetValue(typeof(GraphicSettingsManager), out var manager))
             {
-                var names = new[] { "grainComponent", "chromaticAberrationComponent", "vignetteComponent", "bloomComponent", "colorGradingComponent", "particleSystemComponent" };
-                for (int i = 0; i < names.Length; i++)
-                    Set(manager, names[i], effects[i]);
                 Set(manager, "pcGraphicDefaultValues", new GraphicDefaultValues { chromaticAberration = true, vignette = true, bloom = true, colorGradient = true, grainEffect = true, particleSystem = true });
                 Set(manager, "pcGraphicOptions", new PlatformGraphicOptions { options = Enum.GetValues(typeof(GraphicEffect)).Cast<GraphicEffect>().Select(e => new GraphicOption { effect = e, enabled = true }).ToList() });
             }

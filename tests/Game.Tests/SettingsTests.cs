@@ -14,7 +14,7 @@ namespace Game.Tests
     {
         private static T Named<T>(string name) where T : Component => Object.FindObjectsOfType<T>().Single(c => c.name == name);
 
-        private static void Click(string name) => Named<Button>(name).onClick.Invoke();
+        private static void Toggle(string name) => Named<ToggleButton>(name).GetComponent<Button>().onClick.Invoke();
 
         private static SettingsPanel OpenSettings()
         {
@@ -30,8 +30,8 @@ namespace Game.Tests
             var settings = OpenSettings();
             Field<Slider>(Named<ScaleButtonSound>("SoundVolume"), "slider").value = 0.4f;
             Field<Slider>(Named<ScaleButtonSensitivity>("Sensitivity"), "slider").value = 10f;
-            Click("InvertedControls");
-            Click("Subtitles");
+            Toggle("InvertedControls");
+            Toggle("Subtitles");
             RuntimeManager.GetBus("bus:/Main Audio").getVolume(out var volume);
             Assert.Equal(0.4f, volume);
             Assert.False(GamePrefManager.AreControlsInverted());
