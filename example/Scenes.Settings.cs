@@ -4,6 +4,8 @@ using System.Linq;
 using Belbelia;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.Rendering.PostProcessing;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 namespace Example
@@ -19,6 +21,7 @@ namespace Example
             language.gameObject.AddComponent<RectTransform>();
             languageParts.ForEach(part => part.SetParent(language.gameObject.transform, false));
 
+            ((Button)Get(settings, "exitButt")).onClick.AddListener(settings.Close);
             var page = settings.transform;
             var sound = Scale<ScaleButtonSound>("SoundVolume", page);
             var radioVolume = Scale<ScaleButtonSound>("RadioVolume", page);
@@ -73,6 +76,7 @@ namespace Example
 
         static partial void AddProfile(ProfilePanel profile)
         {
+            ((Button)Get(profile, "exitButt")).onClick.AddListener(profile.Close);
             Set(profile, "horizontalScroll", Ui<SettingsHorizontalScroll>("HorizontalScroll", profile.transform));
             Set(profile, "uiPanelNavigation", Ui<UIPanelNavigation>("Navigation", profile.transform));
             var elements = (List<ScrollListElement>)Get(profile, "settingsElements");
@@ -81,6 +85,21 @@ namespace Example
             credits.gameObject.AddComponent<ScrollListElement>();
             var buffer = new List<CreditsVecticalListelement> { Ui<CreditsVecticalListelement>("Buffer", profile.transform), Ui<CreditsVecticalListelement>("Buffer", profile.transform) };
             elements.Add(Ui<SettingsCreditsMenu>("Credits", profile.transform, "scrollText", credits, "bufferElementList", buffer, "verticalScroll", Ui<VerticalScroll>("CreditsScroll", profile.transform)));
+        }
+
+        // The levels where the radio loses its signal.
+        private static readonly string[] LevelsWithoutSignal = { "Hole01" };
+
+        // A level's radio signal and its post-processing volume.
+        static partial void AddToLevel(Transform level)
+        {
+            Set(level.GetComponent<SceneController>(), "radioInterfirence", LevelsWithoutSignal.Contains(SceneManager.GetActiveScene().name));
+            var profile = ScriptableObject.CreateInstance<PostProcessProfile>();
+            profile.AddSettings<ChromaticAberration>();
+            profile.AddSettings<Vignette>();
+            profile.AddSettings<Bloom>();
+            profile.AddSettings<ColorGrading>();
+            Build<PostProcessVolume>("PostProcessVolume", v => v.sharedProfile = profile, level);
         }
 
         // A UI object: a RectTransform, the fields given, the rest wired as the scene file holds them.

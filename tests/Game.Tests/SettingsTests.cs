@@ -1,8 +1,9 @@
 using System.Linq;
+using Belbelia;
 using Example;
 using FMODUnity;
 using UnityEngine;
-using UnityEngine.AddressableAssets;
+using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.UI;
 using VeldeFen.Subtitles;
 using Xunit;
@@ -29,13 +30,18 @@ namespace Game.Tests
         {
             var settings = OpenSettings();
             Field<Slider>(Named<ScaleButtonSound>("SoundVolume"), "slider").value = 0.4f;
+            Field<Slider>(Named<ScaleButtonSound>("RadioVolume"), "slider").value = 0.2f;
             Field<Slider>(Named<ScaleButtonSensitivity>("Sensitivity"), "slider").value = 10f;
+            Named<RadioButton>("Radio").GetComponent<Button>().onClick.Invoke();
             Toggle("InvertedControls");
             Toggle("Subtitles");
             RuntimeManager.GetBus("bus:/Main Audio").getVolume(out var volume);
             Assert.Equal(0.4f, volume);
+            Assert.Equal(0.2f, Field<float>(Radio.instance, "radioVolume"));
+            Assert.False(Radio.instance.RadioEnabled);
             Assert.False(GamePrefManager.AreControlsInverted());
-            settings.Close();
+            Assert.False(Field<SubtitlePlayer>(Radio.instance, "subtitlePlayer").enabled);
+            Click(Field<Button>(settings, "exitButt"));
             Engine.Run(1f);
 
             StartToTitle();
@@ -44,7 +50,70 @@ namespace Game.Tests
             Assert.Equal(1f, GamePrefManager.GetSensitivity());
             Assert.False(GamePrefManager.AreControlsInverted());
             Assert.False(GamePrefManager.AreSubtitlesOn());
+            Assert.Equal(0.2f, GamePrefManager.GetRadioVol());
+            Assert.False(Radio.instance.RadioEnabled);
         }
+
+        [Fact]
+        public void ResettingTheProgressFromTheSettingsSetsTheTutorialAsChosen()
+        {
+            OpenSettings();
+            GamePrefManager.SetSceneScore("Hole01", 4);
+            Click("ResetProgress");
+            Engine.Run(1f);
+            Click("Confirm");
+            Engine.Run(3f);
+
+            StartToTitle();
+
+            Assert.False(GamePrefManager.ShowTutorial());
+            Assert.Equal(0, GamePrefManager.GetSceneScore("Hole01"));
+        }
+
+        [Fact]
+        public void AGraphicsEffectSwitchedOffInALevelStaysOffInTheNextRun()
+        {
+            StartToMainMenu();
+            PlayLevelFromMenu();
+            Assert.True(Effect("Bloom"));
+            InGameGui.instance.ShowSettinsPanel();
+            Engine.Run(1f);
+            Toggle("Bloom");
+            Assert.False(Effect("Bloom"));
+            Click(Field<Button>(Field<SettingsPanel>(InGameGui.instance, "settingsPanel"), "exitButt"));
+            Engine.Run(1f);
+
+            StartToMainMenu();
+            PlayLevelFromMenu();
+
+            Assert.False(GamePrefManager.GetBloomEnabled());
+            Assert.False(Effect("Bloom"));
+            Assert.True(Effect("Vignette"));
+        }
+
+        [Fact]
+        public void ThePlatformDefaultsApplyUntilAChoiceIsSavedAndUnavailableEffectsStayOff()
+        {
+            StartToMainMenu();
+            var manager = GraphicSettingsManager.instance;
+            Scenes.Set(manager, "pcGraphicDefaultValues", new GraphicDefaultValues { bloom = false, vignette = true, chromaticAberration = true, colorGradient = true, grainEffect = true, particleSystem = true });
+            var options = Field<PlatformGraphicOptions>(manager, "pcGraphicOptions").options;
+            options[options.FindIndex(o => o.effect == GraphicEffect.Vignette)] = new GraphicOption { effect = GraphicEffect.Vignette, enabled = false };
+            PlayLevelFromMenu();
+
+            Assert.True(GamePrefManager.HasAnyGraphicSettingSaved());
+            Assert.False(GamePrefManager.GetBloomEnabled());
+            Assert.False(Effect("Bloom"));
+            Assert.True(GamePrefManager.GetVignetteEffectEnabled());
+            Assert.False(Effect("Vignette"));
+            Assert.True(Effect("ColorGrading"));
+
+            GamePrefManager.ToggleBloom(true);
+            manager.SetUpLevelGraphics();
+            Assert.True(Effect("Bloom"));
+        }
+
+        private static bool Effect(string name) => Object.FindObjectOfType<PostProcessVolume>().profile.settings.Single(s => s.name == name + "(Clone)").active;
 
         [Fact]
         public void TheProfileListsTheScoresOfEachLevelAndTheTotal()
