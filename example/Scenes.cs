@@ -47,6 +47,7 @@ namespace Example
             SceneManager.AddBuilder("Menu", BuildMenu);
             foreach (var level in LoadAsset<LevelsData>("LevelsData").GetActiveScenes())
                 SceneManager.AddBuilder(level.FileName, BuildLevel);
+            AddSceneBuilders();
             var steamPlatform = new GameObject("SteamPlatform");
             steamPlatform.AddComponent<SteamPlatform>();
             MakeAsset(steamPlatform, true);
@@ -79,7 +80,6 @@ namespace Example
             Root<AchievementManager>();
             Root<GraphicSettingsManager>();
             Root<PlatformInputManager>();
-            Root<PlayerInput>();
             roots.Add(BuildCanvas());
             foreach (var toggle in UnityEngine.Object.FindObjectsOfType<ToggleButton>(true))
                 toggle.gameObject.AddComponent<Button>();
@@ -92,12 +92,15 @@ namespace Example
         {
             var canvas = Build<DontDestroyCanvas>("Canvas", null, null, false);
             Build<UnityEngine.EventSystems.EventSystem>("EventSystem", null, canvas.transform);
+            Build<PlayerInput>("PlayerInput", null, canvas.transform);
             var gui = Build<InGameGui>("InGameGui", g => Set(g, "menuColors", new[] { new Color(0.9f, 0.85f, 0.7f), new Color(0.3f, 0.3f, 0.35f), new Color(0.5f, 0.6f, 0.7f), new Color(0.8f, 0.8f, 0.8f) }), canvas.transform);
             var settings = (SettingsPanel)Get(gui, "settingsPanel");
             ((List<ScrollListElement>)Get(settings, "settingsElements")).Add(Build<LanguageSettings>("LanguageSettings", null, settings.transform));
             Localized("Title", "settingsLabel", settings.transform);
             AddSettings(settings);
             AddProfile((ProfilePanel)Get(gui, "profilePanel"));
+            Build<ShowHideWhenInputChange>("GamepadPrompt", p => Set(p, "showWhenControllerIsConnected", true), gui.transform);
+            Build<ShowHideWhenInputChange>("MousePrompt", null, gui.transform);
             var modes = (ChooseGameModePanel)Get(gui, "chooseGameModePanel");
             AddButton(modes.transform, "StoryMode", modes.SelectStoryMode);
             AddButton(modes.transform, "ChallengeMode", modes.SelectChallengeMode);
@@ -109,7 +112,7 @@ namespace Example
             ((Button)Get(menuButtons, "exitButton")).onClick.AddListener(menuButtons.BackToMainMenu);
             gui.QuickMenuButtons.OpenButton.onClick.AddListener(gui.ShowIngameMenuButtons);
             foreach (var hidden in new[] { "storySplashScreen", "chooseGameModePanel", "levelEndScreen", "guide", "wikiPanel", "exitPanel", "resetPanel",
-                         "confdConfirmationMenuSkipSwitch", "confirmationMenuSkipSwitch", "artbookPanel", "settingsPanel", "profilePanel", "endGameCredits", "buyFullGameButton" })
+                         "confdConfirmationMenuSkipSwitch", "confirmationMenuSkipSwitch", "artbookPanel", "settingsPanel", "profilePanel", "endGameCredits", "buyFullGameButton", "shootIndicator" })
                 ((Component)Get(gui, hidden)).gameObject.SetActive(false);
             return canvas.gameObject;
         }
@@ -147,16 +150,25 @@ namespace Example
             var cameraController = Add<CameraController>(camera.gameObject);
             Set(cameraController, "topBottomMenuPosition", null);
             roots.Add(camera.gameObject);
-            roots.Add(Build<InputManager>("InputManager", null, null, false).gameObject);
+            roots.Add(BuildInput());
             var scene = Build<SceneController>("SceneController", null, null, false);
             Place(scene, "lowerLeftCornerLimit", new Vector3(-30f, -10f));
             Place(scene, "upperRightCornerLimit", new Vector3(30f, 20f));
-            Place(scene, "initialBallPosition", new Vector3(-15f, 0f));
+            Place(scene, "initialBallPosition", new Vector3(-15f, -0.2f));
             Set(scene, "setInitialBallPosition", true);
             Set(cameraController, "lowerLeftCornerLimit", Get(scene, "lowerLeftCornerLimit"));
             Set(cameraController, "upperRightCornerLimit", Get(scene, "upperRightCornerLimit"));
+            var player = (ZuckoController)Get(scene, "player");
+            Add<FlyingController>(player.gameObject);
+            var golfer = (ZuckoAnimationController)Get(player, "animationController");
+            golfer.skeletonAnimation.skeletonDataAsset = Spine.Unity.SkeletonDataAsset.FromJson(LoadAsset<TextAsset>("Spine/Zucko").text);
             var ball = (TheBall)Get(scene, "ball");
-            Set(ball, "rb2d", ball.gameObject.AddComponent<Rigidbody2D>());
+            ball.FORCE_MULTIPLAYER = 500;
+            ball.gameObject.AddComponent<SpriteRenderer>();
+            ball.gameObject.AddComponent<TrailRenderer>();
+            var body = ball.gameObject.AddComponent<Rigidbody2D>();
+            body.Sleep();
+            Set(ball, "rb2d", body);
             Set(scene, "ballCollider", ball.gameObject.AddComponent<CircleCollider2D>());
             var hole = new GameObject("Hole");
             hole.transform.SetParent(scene.transform, false);
@@ -179,8 +191,30 @@ namespace Example
             roots.Add(scene.gameObject);
             AddToLevel(scene.transform);
             AddAchievementObjects(scene.transform);
+            AddHazards(scene.transform);
+            AddAmbience(scene.transform);
             roots.Add(BuildRadio());
             Engine.Activate(roots);
+        }
+
+        // The level's input: the InputManager and, beside it, the player's actions as its PlayerInput invokes them.
+        private static GameObject BuildInput()
+        {
+            var manager = Build<InputManager>("InputManager", null, null, false);
+            var input = manager.gameObject.AddComponent<PlayerInput>();
+            input.actions = ScriptableObject.CreateInstance<InputActionAsset>();
+            input.defaultActionMap = "Gameplay";
+            var gameplay = input.actions.AddActionMap("Gameplay");
+            void Bind(string name, InputActionType type, string binding, Action<InputAction.CallbackContext> handler)
+            {
+                var action = gameplay.AddAction(name, type, binding);
+                action.started += handler;
+                action.performed += handler;
+                action.canceled += handler;
+            }
+            Bind("Aim", InputActionType.Value, "<Gamepad>/leftStick", manager.Aim);
+            Bind("Shot", InputActionType.Button, "<Gamepad>/buttonSouth", manager.Shot);
+            return manager.gameObject;
         }
 
         // Adds a component with its serialized references filled to an object being built.
@@ -225,8 +259,17 @@ namespace Example
 
         static partial void AddToLevel(Transform level);
 
-        // The objects of a level that trigger achievements (Scenes.Achievements.cs).
+        // The objects of a level that trigger achievements (Scenes.Achievements.cs), its hazards and active elements
+        // (Scenes.Hazards.cs), its sounds and animated surroundings (Scenes.Ambience.cs); SceneManager.GetActiveScene().name
+        // tells which level is being built.
         static partial void AddAchievementObjects(Transform level);
+
+        static partial void AddHazards(Transform level);
+
+        static partial void AddAmbience(Transform level);
+
+        // Builders of scenes other than the plain level, such as the ending (Scenes.Story.cs).
+        static partial void AddSceneBuilders();
 
         // The other elements of the settings panel and the profile panel (Scenes.Settings.cs).
         static partial void AddSettings(SettingsPanel settings);
@@ -238,7 +281,7 @@ namespace Example
         {
             var holder = new GameObject(name + "Holder");
             holder.transform.SetParent(parent, false);
-            return Build<TextComponenetLocalization>(name, t => Set(t, "key", key), holder.transform).gameObject.AddComponent<Text>();
+            return Build<TextComponenetLocalization>(name, t => Set(t, "key", key), holder.transform).GetComponent<Text>();
         }
 
         public static T LoadAsset<T>(string address) => Addressables.LoadAssetAsync<T>(address).Result;
@@ -283,7 +326,7 @@ namespace Example
                     var value = field.GetValue(target);
                     var fieldType = field.FieldType;
                     if (fieldType == typeof(string))
-                        value ??= "";
+                        value = string.IsNullOrEmpty((string)value) && field.IsDefined(typeof(Spine.Unity.SpineAnimation)) ? field.Name : value ?? "";
                     else if (fieldType == typeof(AnimationCurve))
                         value ??= AnimationCurve.Linear(0f, 0f, 1f, 1f);
                     else if (fieldType.IsArray)
