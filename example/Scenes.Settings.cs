@@ -10,7 +10,7 @@ using UnityEngine.UI;
 
 namespace Example
 {
-    // The settings and profile panels' elements, as the first scene's file holds them.
+X
     public static unsafe partial class Scenes
     {
         static partial void AddSettings(SettingsPanel settings)
