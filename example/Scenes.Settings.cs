@@ -10,17 +10,11 @@ using UnityEngine.UI;
 
 namespace Example
 {
-X
     public static unsafe partial class Scenes
     {
         static partial void AddSettings(SettingsPanel settings)
         {
             var elements = (List<ScrollListElement>)Get(settings, "settingsElements");
-            var language = elements[0].transform;
-            var languageParts = language.Cast<Transform>().ToList();
-            language.gameObject.AddComponent<RectTransform>();
-            languageParts.ForEach(part => part.SetParent(language.gameObject.transform, false));
-
             ((Button)Get(settings, "exitButt")).onClick.AddListener(settings.Close);
             var page = settings.transform;
             var sound = Scale<ScaleButtonSound>("SoundVolume", page);
