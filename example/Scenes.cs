@@ -130,7 +130,9 @@ namespace Example
             intro.animator.AddClip("PlayIntro", 20f, "AnimFinished");
             intro.animator.AddClip("PressAnyKey", 1f, "AnimFinished");
             ((Component)Get(selectMode, "pressAnyKeyToContinueScreen")).gameObject.SetActive(false);
-            Engine.Activate(new[] { menu.gameObject, BuildCanvas(), Build<SoundManager>("SoundManager", null, null, false).gameObject, BuildRadio() });
+            var camera = Build<Camera>("Main Camera", c => c.tag = "MainCamera", null, false);
+            Engine.Activate(new[] { camera.gameObject, menu.gameObject, BuildCanvas(), Build<SoundManager>("SoundManager", null, null, false).gameObject, BuildRadio(),
+                Build<WindowsModeSetup>("WindowsModeSetup", null, null, false).gameObject });
         }
 
         // The radio of the menu and of each level.

@@ -35,6 +35,8 @@ namespace Game.Tests
             Named<RadioButton>("Radio").GetComponent<Button>().onClick.Invoke();
             Toggle("InvertedControls");
             Toggle("Subtitles");
+            Toggle("WindowsMode");
+            Assert.True(Screen.fullScreen == GamePrefManager.IsWindowsMode());
             RuntimeManager.GetBus("bus:/Main Audio").getVolume(out var volume);
             Assert.Equal(0.4f, volume);
             Assert.Equal(0.2f, Field<float>(Radio.instance, "radioVolume"));
