@@ -193,6 +193,18 @@ namespace Example
             zone.AddComponent<BoxCollider2D>().size = new Vector2(60f, 4f);
             Add<WalkingZone>(zone);
             Add<WalkingZones>(zones);
+            Build<AdvanceFlyingGrid>("FlyingGrid", grid =>
+            {
+                for (int i = 0; i < 11; i++)
+                {
+                    var node = new AdvanceNode(i, new Vector2(-25f + 5f * i, 4f));
+                    if (i > 0)
+                        node.neighbours.Add(i - 1);
+                    if (i < 10)
+                        node.neighbours.Add(i + 1);
+                    grid.nodes.Add(node);
+                }
+            }, scene.transform);
             roots.Add(scene.gameObject);
             AddToLevel(scene.transform);
             AddAchievementObjects(scene.transform);

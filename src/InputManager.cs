@@ -6,7 +6,7 @@ using UnityEngine.InputSystem;
 /// <summary>
 /// The level's input: creates the input class that the device calls for (touch, touch controls
 /// with the mouse, or mouse, keys and gamepad), runs it every frame and hands it the player's
-/// actions.
+/// actions. The tutorial guide takes part only in the levels it has instructions for.
 /// </summary>
 public class InputManager : MonoBehaviour, InputInterface
 {
@@ -19,7 +19,12 @@ public class InputManager : MonoBehaviour, InputInterface
     {
         var cameraController = FindObjectOfType<CameraController>();
         var player = FindObjectOfType<ZuckoController>();
-        var guide = FindObjectOfType<GuideController>(true);
+        IGuide guide = FindObjectOfType<GuideController>(true);
+        if (guide != null && !guide.ShouldLoadGuide())
+        {
+            guide = null;
+        }
+
         if (Input.touchSupported)
         {
             input = new TouchInput(cameraController, player, guide);

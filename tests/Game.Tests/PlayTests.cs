@@ -51,6 +51,75 @@ namespace Game.Tests
             Assert.Empty(Engine.Exceptions);
         }
 
+        [Theory]
+        [InlineData(-10f)]
+        [InlineData(8f)]
+        public void TheGolferWalksOrFliesToTheStoppedBall(float ballX)
+        {
+            StartToMainMenu();
+            PlayLevelFromMenu();
+            var golfer = Object.FindObjectOfType<ZuckoController>();
+            ShootWithMouse(new Vector2(-240f, -160f));
+            Engine.Run(0.3f);
+
+            StopBall(ballX);
+
+            Assert.True(Engine.RunUntil(() => Field<object>(golfer, "zuckoState").ToString() == "MOVING", 5f));
+            Assert.True(Engine.RunUntil(() => Field<object>(golfer, "zuckoState").ToString() == "IDLE", 30f));
+            Assert.InRange(golfer.transform.position.x, ballX - 2f, ballX + 2f);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void TheCameraPansFromTheHoleToTheBallThenFollowsTheShotWithinTheBounds()
+        {
+            StartToMainMenu();
+            var started = false;
+            SceneController.LevelIntro += intro => started |= !intro;
+            Splash.Confirm();
+            Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<SceneController>() != null, 10f));
+            Engine.Run(0.1f);
+            var camera = Camera.main.transform;
+            var atStart = camera.position;
+
+            Assert.True(Engine.RunUntil(() => started, 30f));
+            var afterPan = camera.position;
+            Assert.True(afterPan.y < atStart.y);
+            Assert.True(afterPan.x < atStart.x);
+            Assert.InRange(afterPan.x, -30f, 30f);
+
+            ShootWithMouse(new Vector2(-240f, -160f));
+            Engine.Run(1.5f);
+            Assert.True(camera.position.x > afterPan.x);
+            Assert.InRange(camera.position.x, -30f, 30f);
+        }
+
+        [Fact]
+        public void AShortPullCancelsTheAimAndALongerOneShootsHarder()
+        {
+            StartToMainMenu();
+            PlayLevelFromMenu();
+            var golfer = Object.FindObjectOfType<ZuckoController>();
+            var middle = new Vector2(960f, 540f);
+            Mouse.current.position.SetValue(middle);
+            Mouse.current.leftButton.SetValue(1f);
+            Engine.Run(0.5f);
+            Mouse.current.position.SetValue(middle + new Vector2(-10f, -5f));
+            Engine.Run(0.2f);
+            Mouse.current.leftButton.SetValue(0f);
+            Engine.Run(1f);
+            Assert.False(Ball.isMoving);
+            Assert.Equal("IDLE", Field<object>(golfer, "zuckoState").ToString());
+
+            ShootWithMouse(new Vector2(-120f, -60f));
+            var soft = Ball.GetComponent<Rigidbody2D>().velocity.magnitude;
+            StopBall(-15f);
+            Assert.True(Engine.RunUntil(() => Field<object>(golfer, "zuckoState").ToString() == "IDLE", 10f));
+            ShootWithMouse(new Vector2(-300f, -150f));
+
+            Assert.True(Ball.GetComponent<Rigidbody2D>().velocity.magnitude > soft);
+        }
+
         [Fact]
         public void AMouseDragShootsTheBallAndTheStrokeCounts()
         {
@@ -89,6 +158,29 @@ namespace Game.Tests
 
             Assert.True(Engine.RunUntil(() => Ball.GetComponent<Rigidbody2D>().velocity.x > 0f, 5f));
             Assert.True(VeldeFen.GolfClubWasteland.GameManager.IsControllerInUse);
+        }
+
+        [Fact]
+        public void AFingerHeldThenPulledBackShootsTheBall()
+        {
+            StartToMainMenu();
+            Input.touchSupported = true;
+            PlayLevelFromMenu();
+            var start = new Vector2(960f, 540f);
+            var pulled = start + new Vector2(-240f, -160f);
+
+            Input.SetTouches(new Touch { position = start, phase = TouchPhase.Began });
+            Engine.Step();
+            Input.SetTouches(new Touch { position = start, phase = TouchPhase.Stationary });
+            Engine.Run(0.5f);
+            Input.SetTouches(new Touch { position = pulled, phase = TouchPhase.Moved });
+            Engine.Run(0.3f);
+            Input.SetTouches(new Touch { position = pulled, phase = TouchPhase.Ended });
+            Engine.Step();
+            Input.SetTouches();
+
+            Assert.True(Engine.RunUntil(() => Ball.GetComponent<Rigidbody2D>().velocity.x > 0f, 5f));
+            Assert.Empty(Engine.Exceptions);
         }
 
         [Fact]
