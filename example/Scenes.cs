@@ -112,6 +112,9 @@ namespace Example
             Fill(gui.QuickMenuButtons, "buttons", 3);
             ((Button)Get(menuButtons, "exitButton")).onClick.AddListener(menuButtons.BackToMainMenu);
             gui.QuickMenuButtons.OpenButton.onClick.AddListener(gui.ShowIngameMenuButtons);
+            var levelEnd = (LevelEndScreen)Get(gui, "levelEndScreen");
+            Add<UIPanelNavigation>(levelEnd.gameObject);
+            ((Button)Get(levelEnd, "nextLevelButton")).onClick.AddListener(gui.LoadNextScene);
             foreach (var hidden in new[] { "storySplashScreen", "chooseGameModePanel", "levelEndScreen", "guide", "wikiPanel", "exitPanel", "resetPanel",
                          "confdConfirmationMenuSkipSwitch", "confirmationMenuSkipSwitch", "artbookPanel", "settingsPanel", "profilePanel", "endGameCredits", "buyFullGameButton", "shootIndicator" })
                 ((Component)Get(gui, hidden)).gameObject.SetActive(false);

@@ -429,7 +429,10 @@ namespace UnityEngine
             {
                 if (until < 0f)
                     until = Time.realtimeSinceStartup + seconds;
-                return Time.realtimeSinceStartup < until;
+                if (Time.realtimeSinceStartup < until)
+                    return true;
+                until = -1f;
+                return false;
             }
         }
     }

@@ -48,6 +48,7 @@ namespace Game.Tests
             Assert.Equal(1, GamePrefManager.GetSceneScore("Hole01"));
             Assert.Equal(1, GamePrefManager.GetBestSceneScore("Hole01"));
             Assert.Equal(1, VeldeFen.GolfClubWasteland.GameManager.instance.GetCurrentLevelIndex());
+            Assert.Equal("New wiki entry unlocked", Field<string>(Field<BallNotification>(InGameGui.instance, "ballNotification"), "message"));
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -118,6 +119,27 @@ namespace Game.Tests
             ShootWithMouse(new Vector2(-300f, -150f));
 
             Assert.True(Ball.GetComponent<Rigidbody2D>().velocity.magnitude > soft);
+        }
+
+        [Fact]
+        public void InChallengeModeTheLevelEndScreenLeadsToTheNextLevel()
+        {
+            StartToTitle();
+            PassTitle();
+            Click("ChallengeMode");
+            Assert.True(Engine.RunUntil(() => Splash.gameObject.activeInHierarchy, 5f));
+            PlayLevelFromMenu();
+            ShootWithMouse(new Vector2(-240f, -160f));
+            Engine.Run(0.5f);
+
+            StopBall(15f);
+
+            Assert.True(Engine.RunUntil(() => InGameGui.instance.IsEndScreenVisible, 10f));
+            var endScreen = Field<LevelEndScreen>(InGameGui.instance, "levelEndScreen");
+            Click(Field<Button>(endScreen, "nextLevelButton"));
+            Assert.True(Engine.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Hole02", 30f));
+            Assert.Equal(1, GamePrefManager.GetBestSceneScore("Hole01"));
+            Assert.Empty(Engine.Exceptions);
         }
 
         [Fact]
