@@ -1,10 +1,16 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
+using VeldeFen.GolfClubWasteland;
 
 namespace Example
 {
-    // Starts the game as the Unity player would: the first scene, then frames.
+    // Starts the game as the Unity player would, then plays as a player would: past the title, into
+    // the first hole, one shot with the mouse; where the ball lands in the hole, the host stops it as
+    // physics would.
     public static class Program
     {
         public static void Main(string[] args)
@@ -13,24 +19,52 @@ namespace Example
             Directory.CreateDirectory(Application.persistentDataPath);
             Scenes.StartGame();
             Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<PressAnyKeyToContinue>() != null, 60f);
-            Console.WriteLine("Scene: " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + ", press any key at " + Time.time);
+            Console.WriteLine($"{SceneManager.GetActiveScene().name}: press any key");
             Engine.Run(0.5f);
-            UnityEngine.InputSystem.Mouse.current.leftButton.SetValue(1f);
-            Engine.Run(5f);
-            var modes = UnityEngine.Object.FindObjectOfType<ChooseGameModePanel>();
-            Console.WriteLine("Choose a mode: " + (modes != null));
-            modes?.transform.Find("StoryMode").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Press(Mouse.current.leftButton);
             Engine.Run(2f);
-            var splash = (StorySplashScreen)Scenes.Get(InGameGui.instance, "storySplashScreen");
-            Console.WriteLine("Main menu: " + splash.gameObject.activeInHierarchy);
-            splash.Confirm();
-            Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<SceneController>() != null && !InGameGui.instance.IsInMenu, 40f);
+            var story = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().FirstOrDefault(b => b.name == "StoryMode");
+            if (story != null)
+            {
+                Console.WriteLine("Mode: story");
+                story.onClick.Invoke();
+                Engine.Run(2f);
+            }
+
+            var level = GameManager.Levels[GamePrefManager.GetLastPlayedLevel()].FileName;
+            Console.WriteLine("Main menu: play " + level);
+            ((StorySplashScreen)Scenes.Get(InGameGui.instance, "storySplashScreen")).Confirm();
+            Engine.RunUntil(() => SceneManager.GetActiveScene().name == level, 10f);
             Engine.Run(20f);
-            Console.WriteLine("Scene: " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + ", level " + VeldeFen.GolfClubWasteland.GameManager.instance.GetCurrentLevel().Title);
-            GamePrefManager.SaveGame();
-            Console.WriteLine("Exceptions: " + Engine.Exceptions.Count);
-            foreach (var e in Engine.Exceptions) Console.WriteLine(e);
+
+            var ball = UnityEngine.Object.FindObjectOfType<TheBall>();
+            Mouse.current.position.SetValue(new Vector2(960f, 540f));
+            Mouse.current.leftButton.SetValue(1f);
+            Engine.Run(0.5f);
+            Mouse.current.position.SetValue(new Vector2(720f, 380f));
+            Engine.Run(0.5f);
+            Mouse.current.leftButton.SetValue(0f);
+            Engine.RunUntil(() => ball.isMoving, 5f);
+            Engine.Run(1f);
+            Console.WriteLine($"Shot: the ball flies at {ball.GetComponent<Rigidbody2D>().velocity.magnitude:0.0} m/s");
+            var hole = GameObject.Find("Hole").transform.position;
+            ball.transform.position = new Vector3(hole.x, -0.2f);
+            ball.GetComponent<Rigidbody2D>().Sleep();
+            Engine.RunUntil(() => SceneManager.GetActiveScene().name != level, 30f);
+            Console.WriteLine($"In the hole: score {GamePrefManager.GetSceneScore(level)}, best {GamePrefManager.GetBestSceneScore(level)}; next: {SceneManager.GetActiveScene().name}");
+
+            Engine.Quit();
+            Console.WriteLine("Errors: " + Engine.Exceptions.Count);
+            foreach (var e in Engine.Exceptions)
+                Console.WriteLine(e);
             Console.WriteLine("Saved to " + Path.Combine(Application.persistentDataPath, "savegame.sv"));
+        }
+
+        private static void Press(UnityEngine.InputSystem.Controls.ButtonControl button)
+        {
+            button.SetValue(1f);
+            Engine.Step();
+            button.SetValue(0f);
         }
     }
 }
