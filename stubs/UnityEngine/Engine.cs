@@ -99,6 +99,7 @@ namespace UnityEngine
             fixedTimeLeft = 0f;
             Time.Reset();
             SceneManagement.SceneManager.Reset();
+            InputSystem.InputSystem.RemoveListeners();
             foreach (var device in InputSystem.InputSystem.devices)
                 InputSystem.InputSystem.RaiseDeviceChange(device, InputSystem.InputDeviceChange.Removed);
             Input.ResetInputAxes();

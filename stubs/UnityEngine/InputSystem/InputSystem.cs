@@ -21,6 +21,8 @@ namespace UnityEngine.InputSystem
 
         public static event Action<InputDevice, InputDeviceChange> onDeviceChange;
 
+        internal static void RemoveListeners() => onDeviceChange = null;
+
         public static ReadOnlyArray<InputDevice> devices => new ReadOnlyArray<InputDevice>(deviceList.ToArray());
 
         public static void EnableDevice(InputDevice device) => device.enabled = true;
