@@ -5,8 +5,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The artbook: its pages are the textures that the ArtbookDataPath asset lists, loaded once by
-/// Preload; it opens on the first page, Select turns the pages, and closing runs the action given
-/// when it was shown.
+/// Preload; it opens on the first page, Select turns the pages, and closing ends the pause that
+/// showing it began and runs the action given when it was shown.
 /// </summary>
 public class ArtbookPanel : FadePanel
 {
@@ -68,6 +68,7 @@ public class ArtbookPanel : FadePanel
         {
             gameObject.SetActive(false);
             Visible?.Invoke(false);
+            InGameGui.Pause(false);
             closeAction?.Invoke();
             callback?.Invoke();
         });

@@ -5,7 +5,7 @@ using VeldeFen.GolfClubWasteland;
 
 /// <summary>
 /// The splash of a level's story: its title and text, slid in from the side, with a button that
-/// plays the level.
+/// plays the level. At the end of the story, over the end scene, it starts that scene.
 /// </summary>
 public class StorySplashScreen : MonoBehaviour
 {
@@ -58,7 +58,12 @@ public class StorySplashScreen : MonoBehaviour
 
     public void Confirm()
     {
-        if (playButton.gameObject.activeInHierarchy)
+        var endScene = FindObjectOfType<EndSceneController>();
+        if (endScene != null && level == GameManager.Levels.Count - 1)
+        {
+            endScene.StartLevel(InGameGui.instance.OnCameraMenu, InGameGui.instance.OnCameraMenuFinis, InGameGui.instance.CameraPanFinished);
+        }
+        else if (playButton.gameObject.activeInHierarchy)
         {
             InGameGui.instance.OnLevelSelect(level);
         }
