@@ -56,7 +56,7 @@ namespace Example
             var cinematic = Build<CinematicPlayer>("Cinematic", null, scene.transform, false);
             ((Transform)Get(cinematic, "cinematicZucko")).position = new Vector3(13f, 0f);
             ((Transform)Get(cinematic, "cameraPosition")).position = new Vector3(14f, 2f, -20f);
-            ((PlayableDirector)Get(cinematic, "playableDirector")).duration = 8.0;
+            ((PlayableDirector)Get(cinematic, "playableDirector")).duration = 16.0;
             Set(scene, "cinematic", cinematic);
             Build<ShadowController>("Shadow", s => s.gameObject.AddComponent<SpriteRenderer>(), ((Component)Get(scene, "player")).transform);
             cinematic.gameObject.SetActive(true);

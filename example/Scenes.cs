@@ -80,10 +80,10 @@ namespace Example
             Root<AchievementManager>();
             Root<GraphicSettingsManager>();
             Root<PlatformInputManager>();
-            Root<PlayerInput>();
             roots.Add(BuildCanvas());
             foreach (var toggle in UnityEngine.Object.FindObjectsOfType<ToggleButton>(true))
-                toggle.gameObject.AddComponent<Button>();
+                if (toggle.GetComponent<Button>() == null)
+                    toggle.gameObject.AddComponent<Button>();
             Root<PreLoadScene>();
             Engine.Activate(roots);
         }
@@ -93,12 +93,15 @@ namespace Example
         {
             var canvas = Build<DontDestroyCanvas>("Canvas", null, null, false);
             Build<UnityEngine.EventSystems.EventSystem>("EventSystem", null, canvas.transform);
+            Build<PlayerInput>("PlayerInput", null, canvas.transform);
             var gui = Build<InGameGui>("InGameGui", g => Set(g, "menuColors", new[] { new Color(0.9f, 0.85f, 0.7f), new Color(0.3f, 0.3f, 0.35f), new Color(0.5f, 0.6f, 0.7f), new Color(0.8f, 0.8f, 0.8f) }), canvas.transform);
             var settings = (SettingsPanel)Get(gui, "settingsPanel");
             ((List<ScrollListElement>)Get(settings, "settingsElements")).Add(Build<LanguageSettings>("LanguageSettings", null, settings.transform));
             Localized("Title", "settingsLabel", settings.transform);
             AddSettings(settings);
             AddProfile((ProfilePanel)Get(gui, "profilePanel"));
+            Build<ShowHideWhenInputChange>("GamepadPrompt", p => Set(p, "showWhenControllerIsConnected", true), gui.transform);
+            Build<ShowHideWhenInputChange>("MousePrompt", null, gui.transform);
             var modes = (ChooseGameModePanel)Get(gui, "chooseGameModePanel");
             AddButton(modes.transform, "StoryMode", modes.SelectStoryMode);
             AddButton(modes.transform, "ChallengeMode", modes.SelectChallengeMode);
@@ -127,7 +130,9 @@ namespace Example
             intro.animator.AddClip("PlayIntro", 20f, "AnimFinished");
             intro.animator.AddClip("PressAnyKey", 1f, "AnimFinished");
             ((Component)Get(selectMode, "pressAnyKeyToContinueScreen")).gameObject.SetActive(false);
-            Engine.Activate(new[] { menu.gameObject, BuildCanvas(), Build<SoundManager>("SoundManager", null, null, false).gameObject, BuildRadio() });
+            var camera = Build<Camera>("Main Camera", c => c.tag = "MainCamera", null, false);
+            Engine.Activate(new[] { camera.gameObject, menu.gameObject, BuildCanvas(), Build<SoundManager>("SoundManager", null, null, false).gameObject, BuildRadio(),
+                Build<WindowsModeSetup>("WindowsModeSetup", null, null, false).gameObject });
         }
 
         // The radio of the menu and of each level.
@@ -148,7 +153,7 @@ namespace Example
             var cameraController = Add<CameraController>(camera.gameObject);
             Set(cameraController, "topBottomMenuPosition", null);
             roots.Add(camera.gameObject);
-            roots.Add(Build<InputManager>("InputManager", null, null, false).gameObject);
+            roots.Add(BuildInput());
             var scene = Build<SceneController>("SceneController", null, null, false);
             Place(scene, "lowerLeftCornerLimit", new Vector3(-30f, -10f));
             Place(scene, "upperRightCornerLimit", new Vector3(30f, 20f));
@@ -158,6 +163,8 @@ namespace Example
             Set(cameraController, "upperRightCornerLimit", Get(scene, "upperRightCornerLimit"));
             var player = (ZuckoController)Get(scene, "player");
             Add<FlyingController>(player.gameObject);
+            Set(player, "FlightDistance", 8f);
+            Build<ShadowController>("Shadow", shadow => shadow.gameObject.AddComponent<SpriteRenderer>(), player.transform);
             var golfer = (ZuckoAnimationController)Get(player, "animationController");
             golfer.skeletonAnimation.skeletonDataAsset = Spine.Unity.SkeletonDataAsset.FromJson(LoadAsset<TextAsset>("Spine/Zucko").text);
             var ball = (TheBall)Get(scene, "ball");
@@ -193,6 +200,26 @@ namespace Example
             AddAmbience(scene.transform);
             roots.Add(BuildRadio());
             Engine.Activate(roots);
+        }
+
+        // The level's input: the InputManager and, beside it, the player's actions as its PlayerInput invokes them.
+        private static GameObject BuildInput()
+        {
+            var manager = Build<InputManager>("InputManager", null, null, false);
+            var input = manager.gameObject.AddComponent<PlayerInput>();
+            input.actions = ScriptableObject.CreateInstance<InputActionAsset>();
+            input.defaultActionMap = "Gameplay";
+            var gameplay = input.actions.AddActionMap("Gameplay");
+            void Bind(string name, InputActionType type, string binding, Action<InputAction.CallbackContext> handler)
+            {
+                var action = gameplay.AddAction(name, type, binding);
+                action.started += handler;
+                action.performed += handler;
+                action.canceled += handler;
+            }
+            Bind("Aim", InputActionType.Value, "<Gamepad>/leftStick", manager.Aim);
+            Bind("Shot", InputActionType.Button, "<Gamepad>/buttonSouth", manager.Shot);
+            return manager.gameObject;
         }
 
         // Adds a component with its serialized references filled to an object being built.
@@ -271,6 +298,7 @@ namespace Example
             go.SetActive(false);
             if (parent != null)
                 go.transform.SetParent(parent, false);
+            go.AddComponent<RectTransform>();
             var component = go.AddComponent<T>();
             Wire(component, 0);
             setUp?.Invoke(component);

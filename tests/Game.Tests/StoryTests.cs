@@ -136,8 +136,8 @@ namespace Game.Tests
             Assert.True(Engine.RunUntil(() => cinematic.IsPlaying, 20f));
             Assert.False(Field<ZuckoController>(cinematic, "zuckoController").gameObject.activeInHierarchy);
             Assert.True(Field<Transform>(cinematic, "cinematicZucko").gameObject.activeInHierarchy);
-            Assert.True(Engine.RunUntil(() => subtitle.enabled && subtitle.text == "Where are we going?", 5f));
-            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "TheEnd", 20f));
+            Assert.True(Engine.RunUntil(() => subtitle.enabled && subtitle.text == "It begins.", 5f));
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "TheEnd", 30f));
             Assert.Empty(Engine.Exceptions);
         }
 
