@@ -162,10 +162,10 @@ namespace Game.Tests
             Mouse.current.leftButton.SetValue(0f);
 
             var credits = Field<Text>(Field<EngGameCreditsText>(InGameGui.instance, "endGameCredits"), "scrollCredits");
-            Assert.True(Engine.RunUntil(() => credits.text == "Thanks for playing", 200f, 0.05f));
+            Assert.True(Engine.RunUntil(() => credits.text == "Thanks for playing", 200f, 0.1f));
             Assert.True(GamePrefManager.HasFinishedWholeGame());
             var artbook = Field<ArtbookPanel>(InGameGui.instance, "artbookPanel");
-            Assert.True(Engine.RunUntil(() => artbook.gameObject.activeInHierarchy, 60f, 0.05f));
+            Assert.True(Engine.RunUntil(() => artbook.gameObject.activeInHierarchy, 60f, 0.1f));
             Engine.Run(1f);
             InGameGui.instance.Cancel();
 
