@@ -133,6 +133,7 @@ namespace Example
             intro.animator.AddClip("PlayIntro", 20f, "AnimFinished");
             intro.animator.AddClip("PressAnyKey", 1f, "AnimFinished");
             ((Component)Get(selectMode, "pressAnyKeyToContinueScreen")).gameObject.SetActive(false);
+            ((Component)Get(selectMode, "introAnimSoundCntroller")).gameObject.SetActive(false);
             var camera = Build<Camera>("Main Camera", c => c.tag = "MainCamera", null, false);
             Engine.Activate(new[] { camera.gameObject, menu.gameObject, BuildCanvas(), Build<SoundManager>("SoundManager", null, null, false).gameObject, BuildRadio(),
                 Build<WindowsModeSetup>("WindowsModeSetup", null, null, false).gameObject });
@@ -162,6 +163,8 @@ namespace Example
             Place(scene, "upperRightCornerLimit", new Vector3(30f, 20f));
             Place(scene, "initialBallPosition", new Vector3(-15f, -0.2f));
             Set(scene, "setInitialBallPosition", true);
+            foreach (var part in new[] { "cinematic", "walkOutOfCourse", "objectToHide", "zuckoExitPoint", "zuckoExitPointIronReset" })
+                Set(scene, part, null);
             Set(cameraController, "lowerLeftCornerLimit", Get(scene, "lowerLeftCornerLimit"));
             Set(cameraController, "upperRightCornerLimit", Get(scene, "upperRightCornerLimit"));
             var player = (ZuckoController)Get(scene, "player");
