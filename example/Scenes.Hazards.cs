@@ -7,7 +7,7 @@ namespace Example
     public static unsafe partial class Scenes
     {
         // A level's hazards and active elements, on the fairway right of the tee: a pond and a thunder cloud in Hole01,
-        // a switch with the door it drives and a pipe in Hole02.
+        // a switch with the door it drives, a pipe and a pair of platforms in Hole02.
         static partial void AddHazards(Transform level)
         {
             var scene = level.GetComponent<SceneController>();
@@ -34,6 +34,11 @@ namespace Example
                     Set(pipe, "triggerCollider", pipe.GetComponent<BoxCollider2D>());
                     ((Transform)Get(pipe, "exitPoint")).localPosition = new Vector3(6f, 3f);
                     Set(pipe, "exitVeclocity", new Vector2(2f, 3f));
+                    var platforms = HazardPart<ThreePlatforms>("Platforms", level, new Vector3(-6f, -0.6f), new Vector2(2f, 1f));
+                    Set(platforms, "triggerCollider", platforms.GetComponent<BoxCollider2D>());
+                    ((Transform)Get(platforms, "FirstPlatformBotPos")).localPosition = new Vector3(0f, -3f);
+                    ((GameObject)Get(platforms, "SecondPlatform")).transform.localPosition = new Vector3(4f, -3f);
+                    ((Transform)Get(platforms, "SecondPlatformTopPos")).localPosition = new Vector3(4f, 0f);
                     break;
             }
         }

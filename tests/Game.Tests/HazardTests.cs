@@ -8,7 +8,7 @@ using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
-    // Hazards and active elements of Hole01 (a pond, a thunder cloud) and Hole02 (a switch with its door, a pipe), level and progress resets.
+    // Hazards and active elements of Hole01 (a pond, a thunder cloud) and Hole02 (a switch with its door, a pipe, platforms), level and progress resets.
     public class HazardTests : GameTest
     {
         private static TheBall Ball => Object.FindObjectOfType<TheBall>();
@@ -108,16 +108,20 @@ namespace Game.Tests
             PlayLevel(1);
             var start = Ball.transform.position;
             var closed = Door.position;
+            var platform = Field<GameObject>(Object.FindObjectOfType<ThreePlatforms>(), "FirstPlatform").transform;
+            var top = platform.position;
             Shoot();
             Hit<SwitchDoorController>();
             StopAt(-6f);
-            Assert.True(Engine.RunUntil(() => Strokes(1) && Door.position != closed, 5f));
+            Assert.True(Engine.RunUntil(() => Strokes(1), 20f));
+            Assert.True(Door.position != closed && platform.position != top && Ball.transform.position.y < -3f);
 
             GameManager.instance.ReloadLevel(false);
 
             Assert.True(Engine.RunUntil(() => Strokes(0), 10f));
             Assert.Equal(start, Ball.transform.position);
             Assert.Equal(closed, Door.position);
+            Assert.Equal(top, platform.position);
             Assert.Equal(2, Object.FindObjectOfType<AdvanceFlyingGrid>().nodes.Count);
             Assert.Empty(Engine.Exceptions);
         }
