@@ -112,6 +112,9 @@ namespace Example
             Fill(gui.QuickMenuButtons, "buttons", 3);
             ((Button)Get(menuButtons, "exitButton")).onClick.AddListener(menuButtons.BackToMainMenu);
             gui.QuickMenuButtons.OpenButton.onClick.AddListener(gui.ShowIngameMenuButtons);
+            var levelEnd = (LevelEndScreen)Get(gui, "levelEndScreen");
+            Add<UIPanelNavigation>(levelEnd.gameObject);
+            ((Button)Get(levelEnd, "nextLevelButton")).onClick.AddListener(gui.LoadNextScene);
             foreach (var hidden in new[] { "storySplashScreen", "chooseGameModePanel", "levelEndScreen", "guide", "wikiPanel", "exitPanel", "resetPanel",
                          "confdConfirmationMenuSkipSwitch", "confirmationMenuSkipSwitch", "artbookPanel", "settingsPanel", "profilePanel", "endGameCredits", "buyFullGameButton", "shootIndicator" })
                 ((Component)Get(gui, hidden)).gameObject.SetActive(false);
@@ -193,6 +196,18 @@ namespace Example
             zone.AddComponent<BoxCollider2D>().size = new Vector2(60f, 4f);
             Add<WalkingZone>(zone);
             Add<WalkingZones>(zones);
+            Build<AdvanceFlyingGrid>("FlyingGrid", grid =>
+            {
+                for (int i = 0; i < 11; i++)
+                {
+                    var node = new AdvanceNode(i, new Vector2(-25f + 5f * i, 4f));
+                    if (i > 0)
+                        node.neighbours.Add(i - 1);
+                    if (i < 10)
+                        node.neighbours.Add(i + 1);
+                    grid.nodes.Add(node);
+                }
+            }, scene.transform);
             roots.Add(scene.gameObject);
             AddToLevel(scene.transform);
             AddAchievementObjects(scene.transform);
