@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -25,11 +24,7 @@ namespace Example
                     var doorSwitch = HazardPart<SwitchDoorController>("DoorSwitch", level, new Vector3(-10f, 0f), Vector2.one);
                     ((Transform)Get(doorSwitch, "closedPosition")).localPosition = new Vector3(6f, 0f);
                     ((Transform)Get(doorSwitch, "openedPosition")).localPosition = new Vector3(6f, 4f);
-                    var grid = (AdvanceFlyingGrid)Get(doorSwitch, "flyingGrid");
-                    for (int i = 0; i < 3; i++)
-                        grid.nodes.Add(new AdvanceNode(i, new Vector2(-15f + 12f * i, 3f)) { neighbours = new List<int> { i == 0 ? 1 : i - 1 } });
-                    grid.nodes[1].neighbours.Add(2);
-                    Set(doorSwitch, "nodeID", 1);
+                    Set(doorSwitch, "nodeID", 4);
                     var pipe = HazardPart<PipeControlPair>("Pipe", level, new Vector3(4f, -0.6f), new Vector2(2f, 1f));
                     Set(pipe, "triggerCollider", pipe.GetComponent<BoxCollider2D>());
                     ((Transform)Get(pipe, "exitPoint")).localPosition = new Vector3(6f, 3f);

@@ -98,7 +98,7 @@ namespace Game.Tests
             Hit<SwitchDoorController>();
 
             Assert.True(Engine.RunUntil(() => Door.position == opened, 5f));
-            Assert.Equal(3, Object.FindObjectOfType<AdvanceFlyingGrid>().nodes.Count);
+            Assert.Equal(11, Object.FindObjectOfType<AdvanceFlyingGrid>().nodes.Count);
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -122,7 +122,7 @@ namespace Game.Tests
             Assert.Equal(start, Ball.transform.position);
             Assert.Equal(closed, Door.position);
             Assert.Equal(top, platform.position);
-            Assert.Equal(2, Object.FindObjectOfType<AdvanceFlyingGrid>().nodes.Count);
+            Assert.Equal(10, Object.FindObjectOfType<AdvanceFlyingGrid>().nodes.Count);
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -219,7 +219,7 @@ namespace Game.Tests
             body.velocity = new Vector2(5f, 0f);
             Hit<SwitchDoorController>();
             Assert.True(Engine.RunUntil(() => Door.position == closed, 5f));
-            Assert.Equal(2, Object.FindObjectOfType<AdvanceFlyingGrid>().nodes.Count);
+            Assert.Equal(10, Object.FindObjectOfType<AdvanceFlyingGrid>().nodes.Count);
             Assert.Empty(Engine.Exceptions);
         }
 
