@@ -1,4 +1,5 @@
 using System.Linq;
+using Gameplay.ActiveSceneElements.Implementations;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
@@ -8,10 +9,12 @@ using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
-    // Hazards and active elements of Hole01 (a pond, a thunder cloud) and Hole02 (a switch with its door, a pipe, platforms), level and progress resets.
+    // Hazards and active elements of Hole01 (a pond, a thunder cloud), Hole02 (a switch with its door, a pipe, platforms) and Hole03 to Hole06, level and progress resets.
     public class HazardTests : GameTest
     {
         private static TheBall Ball => Object.FindObjectOfType<TheBall>();
+
+        private static ZuckoController Golfer => Object.FindObjectOfType<ZuckoController>();
 
         private static string ScoreText => Field<Text>(Field<IngameScoreText>(InGameGui.instance, "ingameScoreText"), "scoreText").text;
 
@@ -85,6 +88,141 @@ namespace Game.Tests
             Engine.Run(0.5f);
             StopAt(12f);
             Assert.True(Engine.RunUntil(() => Strokes(1), 5f));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void EachHazardKindOfHole03SendsTheBallBackAndCountsTheStrokeThenTheGolferWalksOutOfTheCourse()
+        {
+            PlayLevel(2);
+            var start = Ball.transform.position;
+            var strokes = 0;
+            // The fire, the cow, the toxic pond, Ursula and the squirrels in turn.
+            foreach (var (hit, stop) in new (System.Action, float?)[] { (null, -4f), (null, 0f), (Hit<ToxicWaterController>, 4f), (Hit<UrsulaController>, null), (Hit<SquirrelHazard>, 8f) })
+            {
+                Shoot();
+                hit?.Invoke();
+                if (stop != null)
+                    StopAt(stop.Value);
+                Assert.True(Engine.RunUntil(() => !Ball.isMoving, 0.5f));
+                var count = ++strokes;
+                Assert.True(Engine.RunUntil(() => Strokes(count) && Ball.transform.position == start, 20f));
+            }
+
+            // The stone makes the shot unlucky; once the ball is holed, the golfer walks out of the course.
+            Shoot();
+            Hit<UnluckyShotTrigger>();
+            StopAt(-12f);
+            Assert.True(Engine.RunUntil(() => Strokes(6) && Ball.isUnLuckyShot, 5f));
+            Assert.True(Engine.RunUntil(() => Field<object>(Golfer, "zuckoState").ToString() == "IDLE", 20f));
+            Shoot();
+            StopAt(15f);
+            Assert.True(Engine.RunUntil(() => Mathf.Abs(Golfer.transform.position.x + 18f) < 0.1f, 20f));
+            Assert.True(Engine.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Hole04", 30f));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void EachElementOfHole04CarriesTheBallAndHandsItBack()
+        {
+            PlayLevel(3);
+            var ball = Ball.GetComponent<Collider2D>();
+            var belt = Object.FindObjectOfType<ConveyerBelt>();
+            void Land(float x, System.Action landing = null)
+            {
+                StopAt(x);
+                landing?.Invoke();
+                Assert.True(Engine.RunUntil(() => !Ball.isMoving, 1f));
+            }
+            Shoot();
+
+            // The cow's tail, the tennis machine, the gull and the belt send the ball on; the skylight, the planet, the escalator and the squirrel set it down.
+            foreach (var (x, carrying) in new (float, System.Action)[] { (9.5f, null), (12f, null), (-12f, null),
+                (7f, () => { belt.SendMessage("OnCollisionStay2D", new Collision2D(ball)); Engine.Run(1f); belt.SendMessage("OnCollisionExit2D", new Collision2D(ball)); }) })
+            {
+                Land(x);
+                carrying?.Invoke();
+                Assert.True(Engine.RunUntil(() => Ball.isMoving, 20f) && Strokes(0));
+            }
+            for (int stroke = 1; stroke <= 4; stroke++)
+            {
+                var x = new[] { -5f, -9f, -2f, 3f }[stroke - 1];
+                if (stroke > 1)
+                {
+                    Assert.True(Engine.RunUntil(() => Field<object>(Golfer, "zuckoState").ToString() == "IDLE", 20f));
+                    Shoot();
+                }
+                Land(x, stroke == 1 ? Hit<HorizontalGlassController> : null);
+                Assert.True(Engine.RunUntil(() => Strokes(stroke), 20f));
+                Assert.True(Vector3.Distance(Golfer.transform.position, Ball.transform.position) < 1f || Mathf.Abs(Ball.transform.position.x - x) > 1f);
+            }
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void EachElementOfHole05TakesTheGolferAlongAndEndsTheStroke()
+        {
+            PlayLevel(4);
+            var strokes = 0;
+            foreach (var (x, landing) in new (float, System.Action)[] { (-5f, null), (5f, null), (-7f, null), (-12f, Hit<MetroSwitch>), (1f, null), (13f, null) })
+            {
+                Shoot();
+                landing?.Invoke();
+                StopAt(x);
+                var count = ++strokes;
+                Assert.True(Engine.RunUntil(() => Strokes(count), 30f), "at " + x);
+                Assert.InRange(Golfer.transform.position.x, x - 1f, x + 1f);
+            }
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void ASwitchDrivesTheBarrelLineAndLiftsAndAPlatformCarryTheBallUpUntilALevelReset()
+        {
+            PlayLevel(5);
+            var hand = Object.FindObjectOfType<CarryingBarrelHand>().transform;
+            var barrel = Object.FindObjectOfType<PlatformKepper>();
+            var window = Object.FindObjectOfType<GlassController>();
+            var lift = Field<Transform>(Object.FindObjectOfType<LiftController>(), "cabine");
+            var liftBottom = lift.position;
+            var cabin = Field<Transform>(Object.FindObjectOfType<ActiveElevator>(), "cabin");
+            var bag = Field<GameObject>(Object.FindObjectOfType<CarryingGarbageController>(), "garbageBag").transform;
+            var bagStart = bag.position;
+
+            Shoot();
+            var speed = Ball.GetVelocity().x;
+            Hit<RampaScript>();
+            Hit<GlassController>();
+            Hit<SwitchController>();
+            Assert.Equal(2.3f * speed, Ball.GetVelocity().x, 3);
+            Assert.True(window.broken);
+            StopAt(-8f);
+            Assert.True(Engine.RunUntil(() => Strokes(1), 20f));
+            Assert.True(Ball.transform.position.y > 1.5f);
+            var x = hand.position.x;
+            Engine.Step();
+            Assert.True(hand.position.x > x);
+
+            Shoot();
+            Hit<SwitchController>();
+            Assert.False(barrel.enabled);
+            StopAt(-2f);
+            Assert.True(Engine.RunUntil(() => Strokes(2), 20f));
+            Assert.True(Ball.transform.position.y > 1.5f && lift.position.y > liftBottom.y + 1.5f);
+
+            Assert.True(Engine.RunUntil(() => cabin.position.y < -0.55f, 10f));
+            Shoot();
+            Hit<SwitchController>();
+            Assert.True(barrel.enabled && Ball.IsExtraUnlucky);
+            Ball.transform.position = cabin.position;
+            Ball.GetComponent<Rigidbody2D>().Sleep();
+            Assert.True(Engine.RunUntil(() => Strokes(3), 20f));
+            Assert.True(Ball.transform.position.y > 1.5f && bag.position != bagStart);
+
+            GameManager.instance.ReloadLevel(true);
+            Assert.True(Engine.RunUntil(() => Strokes(0), 10f));
+            Assert.False(window.broken);
+            Assert.Equal(liftBottom, lift.position);
             Assert.Empty(Engine.Exceptions);
         }
 
