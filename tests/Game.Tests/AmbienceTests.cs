@@ -1,0 +1,180 @@
+using System.Collections.Generic;
+using System.Linq;
+using FMOD.Studio;
+using FMODUnity;
+using Gameplay.ActiveSceneElements.Implementations;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using VeldeFen.GolfClubWasteland;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+    public class AmbienceTests : GameTest
+    {
+        private const string ATMOSPHERE = "event:/Atmosphere/Atmos";
+
+        private static TheBall Ball => Object.FindObjectOfType<TheBall>();
+
+        private static Collider2D BallCollider => Ball.GetComponent<Collider2D>();
+
+        private static float Reverb
+        {
+            get
+            {
+                RuntimeManager.StudioSystem.getParameterByName("Global Reverb", out var value);
+                return value;
+            }
+        }
+
+        private static string PathOf(EventInstance instance)
+        {
+            instance.getDescription(out var description);
+            description.getPath(out var path);
+            return path;
+        }
+
+        private static EventInstance Last(string path) => RuntimeManager.Instances.Last(i => PathOf(i) == path);
+
+        private static List<string> SoundsSince(int count) => RuntimeManager.Instances.Skip(count).Select(PathOf).ToList();
+
+        private static bool IsPlaying(EventInstance instance)
+        {
+            instance.getPlaybackState(out var state);
+            return state == PLAYBACK_STATE.PLAYING;
+        }
+
+        private static float Param(EventInstance instance, string name)
+        {
+            instance.getParameterByName(name, out var value);
+            return value;
+        }
+
+        private static float Volume(EventInstance instance)
+        {
+            instance.getVolume(out var volume);
+            return volume;
+        }
+
+        private static string Playing(Spine.Unity.SkeletonAnimation skeleton) => skeleton.AnimationState.GetCurrent(0).Animation.Name;
+
+        private static T Named<T>(string name) where T : Component => Object.FindObjectsOfType<T>(true).First(c => c.name == name);
+
+        // Plays the level of that name from the main menu, as the story splash shows the last level played.
+        private static void PlayLevel(string name)
+        {
+            Example.Scenes.StartGame();
+            Engine.Step();
+            GamePrefManager.SetLastPlayedLevel(GameManager.Levels.FindIndex(l => l.FileName == name));
+            StartToMainMenu();
+            PlayLevelFromMenu();
+        }
+
+        // A mouse drag that shoots the ball up and to the right.
+        private static void Shoot()
+        {
+            Mouse.current.position.SetValue(new Vector2(960f, 540f));
+            Mouse.current.leftButton.SetValue(1f);
+            Engine.Run(0.5f);
+            Mouse.current.position.SetValue(new Vector2(720f, 380f));
+            Engine.Run(0.5f);
+            Mouse.current.leftButton.SetValue(0f);
+            Assert.True(Engine.RunUntil(() => Ball.GetVelocity().x > 0f, 5f));
+        }
+
+        [Fact]
+        public void ALevelStartsItsAtmosphereAndTheMetroTurnsTheReverbOn()
+        {
+            PlayLevel("Hole08");
+
+            var atmosphere = Last(ATMOSPHERE);
+            Assert.True(IsPlaying(atmosphere));
+            Assert.Equal(2.5f, Param(atmosphere, "Atmos 1-6"));
+            Assert.Equal(0f, Reverb);
+
+            Object.FindObjectOfType<MetroSwitch>().SendMessage("OnTriggerEnter2D", BallCollider);
+            Engine.Run(0.6f);
+
+            Assert.Equal(1f, Reverb);
+            Assert.True(Radio.instance.ConnectionLost);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void TheBallsHitSoundsFollowTheSurface()
+        {
+            PlayLevel("Hole03");
+            Shoot();
+
+            var from = RuntimeManager.Instances.Count;
+            Ball.SendMessage("OnCollisionEnter2D", new Collision2D(Named<BoxCollider2D>("ConcreteWall")));
+            Assert.Equal(new[] { "event:/Zucko/Golfer_Ball_GPS", "event:/Golfer/Ball_Hits_Concrete" }, SoundsSince(from));
+
+            from = RuntimeManager.Instances.Count;
+            Ball.SendMessage("OnCollisionEnter2D", new Collision2D(Named<BoxCollider2D>("Ground")));
+            Assert.Equal(new[] { "event:/Zucko/Golfer_Ball_GPS" }, SoundsSince(from));
+
+            from = RuntimeManager.Instances.Count;
+            var sand = Object.FindObjectOfType<SandAnimController>();
+            sand.SendMessage("OnTriggerEnter2D", BallCollider);
+            Assert.Equal(new[] { "event:/AdditionalSounds/Golfer_Ball_Hits_Sand" }, SoundsSince(from));
+            Assert.Equal("sandAnimationName", Playing(sand.skeletonAnimation));
+            Assert.True(RuntimeManager.Instances.Skip(from - 3).All(IsPlaying));
+        }
+
+        [Fact]
+        public void TheSeagullsFlyOffAndTheSquirrelStealsTheBall()
+        {
+            PlayLevel("Hole07");
+            Shoot();
+            var gull = Object.FindObjectsOfType<SeagullController>().OrderBy(g => g.transform.position.x).First();
+            var start = gull.transform.position;
+
+            gull.SendMessage("OnTriggerEnter2D", BallCollider);
+            Assert.Equal("startFlightAnimationName", Playing(gull.skeletonAnimation));
+            Assert.True(IsPlaying(Last("event:/Animals/Gulls_Fly_Away")));
+            Engine.Run(1.5f);
+            Assert.Equal("flightLoopAnimationName", Playing(gull.skeletonAnimation));
+            Assert.True(gull.transform.position.y > start.y);
+
+            var body = Ball.GetComponent<Rigidbody2D>();
+            Ball.transform.position = new Vector3(10f, -0.2f);
+            body.Sleep();
+            Object.FindObjectOfType<SquirrelHazard>().SendMessage("OnTriggerEnter2D", BallCollider);
+            Assert.Equal(2f, Param(Last("event:/Animals/Squirrels_Dynamic"), "Squirrel Dynamic"));
+            var squirrel = Object.FindObjectOfType<VeldeFen.GolfClubWasteland.Gameplay.Squirrel>();
+            Assert.True(squirrel.IsRunning);
+
+            Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<SquirrelBallAnimController>() != null, 5f));
+            Assert.True(IsPlaying(Last("event:/Animals/Squirrel_Eats_Ball")));
+            Assert.Equal("animationName", Playing(Object.FindObjectOfType<SquirrelBallAnimController>().skeletonAnimation));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void TheMenuPlaysTheLoadingAtmosphereAndMutesTheClubUntilItCloses()
+        {
+            PlayLevel("Hole10");
+            var atmosphere = Last(ATMOSPHERE);
+            var music = Last("event:/Club/Repetition");
+            var sign = Last("event:/Club/Neon_Buzz");
+            Assert.Equal(4.5f, Param(atmosphere, "Atmos 1-6"));
+            Assert.Equal(1f, Volume(music));
+            Assert.Equal(1f, Volume(sign));
+
+            Click(InGameGui.instance.QuickMenuButtons.OpenButton);
+            Assert.True(Engine.RunUntil(() => !Field<bool>(InGameGui.instance, "isInTransition"), 5f));
+            Engine.Run(1f);
+            Assert.Equal(5.5f, Param(atmosphere, "Atmos 1-6"));
+            Assert.Equal(0f, Volume(music));
+            Assert.Equal(0f, Volume(sign));
+
+            InGameGui.instance.Cancel();
+            Assert.True(Engine.RunUntil(() => !InGameGui.instance.IsInMenu && !Field<bool>(InGameGui.instance, "isInTransition"), 5f));
+            Assert.Equal(4.5f, Param(atmosphere, "Atmos 1-6"));
+            Assert.Equal(1f, Volume(music));
+            Assert.Equal(1f, Volume(sign));
+        }
+    }
+}
