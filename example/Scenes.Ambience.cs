@@ -10,8 +10,8 @@ namespace Example
 {
     public static unsafe partial class Scenes
     {
-        // A level's sounds and animated surroundings. Every level plays its atmosphere and its ball sounds; Hole03 has a sand trap and a concrete wall,
-        // Hole04 a giraffe and a pond, Hole05 winds and grain, Hole06 a tunnel, Hole07 seagulls and a squirrel, Hole08 a metro and a kid,
+        // A level's sounds and animated surroundings. Every level plays its atmosphere and its ball sounds; Hole03 has a puddle, a sand trap and a concrete wall,
+        // Hole04 a giraffe, Hole05 winds and grain, Hole06 a tunnel, Hole07 seagulls and a squirrel, Hole08 a metro and a kid,
         // Hole09 boys in the foreground, Hole10 a club with its music.
         static partial void AddAmbience(Transform level)
         {
@@ -29,14 +29,14 @@ namespace Example
                     var sand = Surrounding<SandAnimController>("SandTrap", level, new Vector3(2f, -0.6f), new Vector2(4f, 1f));
                     Origin(sand.skeletonAnimation, sand.transform);
                     Set(scene, "sandSurfaces", new Collider2D[] { sand.GetComponent<Collider2D>() });
+                    var puddle = Surrounding<HazardAnimController>("Puddle", level, new Vector3(-4f, -0.6f), new Vector2(3f, 1f));
+                    Origin(puddle.skeletonAnimation, puddle.transform);
+                    Set(puddle, "playSound", true);
+                    Set(puddle, "soundEvent", new EventReference { Path = "event:/AdditionalSounds/Golfer_Ball_Hits_Water" });
                     Surrounding<BoxCollider2D>("ConcreteWall", level, new Vector3(10f, 1f), new Vector2(1f, 3f)).tag = "Concrete";
                     break;
                 case "Hole04":
                     Surrounding<ZirafaController>("Giraffe", level, new Vector3(6f, 2f), new Vector2(2f, 5f)).tag = "Giraffe";
-                    var pond = Surrounding<HazardAnimController>("Pond", level, new Vector3(0f, -0.6f), new Vector2(4f, 1f));
-                    Origin(pond.skeletonAnimation, pond.transform);
-                    Set(pond, "playSound", true);
-                    Set(pond, "soundEvent", new EventReference { Path = "event:/AdditionalSounds/Golfer_Ball_Hits_Water" });
                     break;
                 case "Hole05":
                     var timer = Build<WindsTimerController>("Winds", null, level);
@@ -60,8 +60,8 @@ namespace Example
                         Set(gull, "lowerLeftCornerLimit", Get(scene, "lowerLeftCornerLimit"));
                         Set(gull, "upperRightCornerLimit", Get(scene, "upperRightCornerLimit"));
                         Set(gull, "walkEnabled", walking);
-                        Place(gull, "leftWalkLimit", new Vector3(x - 2f, 0f));
-                        Place(gull, "rightWalkLimit", new Vector3(x + 2f, 0f));
+                        Mark(gull, "leftWalkLimit", new Vector3(x - 2f, 0f));
+                        Mark(gull, "rightWalkLimit", new Vector3(x + 2f, 0f));
                     }
                     var squirrelHazard = Surrounding<SquirrelHazard>("SquirrelHazard", level, new Vector3(10f, -0.6f), new Vector2(4f, 1f));
                     Place(squirrelHazard, "leftPosition", new Vector3(7f, -0.3f));
@@ -79,20 +79,23 @@ namespace Example
                         Set(metro, field, Surrounding<BoxCollider2D>(field, metro.transform, new Vector3(4f, 2f), new Vector2(4f, 0.5f)));
                     var kid = Build<MetroKid>("MetroKid", null, level);
                     kid.transform.position = new Vector3(-4f, -0.3f);
-                    Place(kid, "disapearTransform", new Vector3(14f, 0f));
+                    Mark(kid, "disapearTransform", new Vector3(14f, 0f));
                     break;
                 case "Hole09":
                     Build<BoyInForeground>("Boy", null, level).transform.position = new Vector3(-8f, -2f);
                     var runningBoy = Build<RunningBoyInForeground>("RunningBoy", b => Set(b, "followObjectTranform", ball.transform), level);
                     runningBoy.transform.position = new Vector3(-4f, -2f);
-                    Place(runningBoy, "chnagePositionTranfsorm", new Vector3(0f, 0f));
-                    Place(runningBoy, "finalTranform", new Vector3(20f, 0f));
+                    Mark(runningBoy, "chnagePositionTranfsorm", new Vector3(0f, 0f));
+                    Mark(runningBoy, "finalTranform", new Vector3(20f, 0f));
                     break;
                 case "Hole10":
                     var door = Surrounding<SwitchDoorController>("ClubDoorSwitch", level, new Vector3(-6f, 0f), Vector2.one);
                     ((Transform)Get(door, "closedPosition")).localPosition = new Vector3(8f, 0f);
                     ((Transform)Get(door, "openedPosition")).localPosition = new Vector3(8f, 4f);
-                    ((AdvanceFlyingGrid)Get(door, "flyingGrid")).nodes.Add(new AdvanceNode(0, new Vector2(2f, 1f)) { neighbours = new List<int>() });
+                    var grid = (AdvanceFlyingGrid)Get(door, "flyingGrid");
+                    for (int i = 0; i < 3; i++)
+                        grid.nodes.Add(new AdvanceNode(i, new Vector2(-9f + 10f * i, 3f)) { neighbours = i == 1 ? new List<int> { 0, 2 } : new List<int> { 1 } });
+                    Set(door, "nodeID", 1);
                     var glass = Surrounding<GlassController>("ClubWindow", level, new Vector3(6f, 1f), new Vector2(0.5f, 3f));
                     Set(glass, "glassCollider", Surrounding<BoxCollider2D>("Pane", glass.transform, new Vector3(6f, 1f), new Vector2(0.5f, 3f)));
                     Set(glass, "breakZone", Surrounding<BoxCollider2D>("BreakZone", glass.transform, new Vector3(6f, 1f), new Vector2(1f, 3f)));
@@ -121,6 +124,14 @@ namespace Example
             var origin = new GameObject("Origin").transform;
             origin.SetParent(owner, false);
             skeleton.transform.SetParent(origin, false);
+        }
+
+        // A place that a moving part of the surroundings looks at, beside it in the level.
+        private static void Mark(Component owner, string field, Vector3 position)
+        {
+            var mark = (Transform)Get(owner, field);
+            mark.SetParent(owner.transform.parent, false);
+            mark.position = position;
         }
 
         private static WindDirectional Wind(Transform level, Vector3 position, float angle)

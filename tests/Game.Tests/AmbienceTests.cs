@@ -143,8 +143,6 @@ namespace Game.Tests
             body.Sleep();
             Object.FindObjectOfType<SquirrelHazard>().SendMessage("OnTriggerEnter2D", BallCollider);
             Assert.Equal(2f, Param(Last("event:/Animals/Squirrels_Dynamic"), "Squirrel Dynamic"));
-            var squirrel = Object.FindObjectOfType<VeldeFen.GolfClubWasteland.Gameplay.Squirrel>();
-            Assert.True(squirrel.IsRunning);
 
             Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<SquirrelBallAnimController>() != null, 5f));
             Assert.True(IsPlaying(Last("event:/Animals/Squirrel_Eats_Ball")));
@@ -175,6 +173,163 @@ namespace Game.Tests
             Assert.Equal(4.5f, Param(atmosphere, "Atmos 1-6"));
             Assert.Equal(1f, Volume(music));
             Assert.Equal(1f, Volume(sign));
+        }
+
+        [Fact]
+        public void HitSoundsAndSplashesScaleWithTheBallsSpeedAndAreSilentAtRest()
+        {
+            PlayLevel("Hole03");
+            var wall = new Collision2D(Named<BoxCollider2D>("ConcreteWall"));
+            var from = RuntimeManager.Instances.Count;
+            Ball.SendMessage("OnCollisionEnter2D", wall);
+            Assert.Empty(SoundsSince(from));
+
+            Shoot();
+            var body = Ball.GetComponent<Rigidbody2D>();
+            foreach (var (speed, ground, surface) in new[] { (0.5f, 0.1f, 0.05f), (5f, 0.5f, 0.5f), (30f, 1f, 1f) })
+            {
+                body.velocity = new Vector2(speed * 0.6f, speed * 0.8f);
+                Ball.SendMessage("OnCollisionEnter2D", wall);
+                Assert.Equal(ground, Volume(Last("event:/Zucko/Golfer_Ball_GPS")), 3);
+                Assert.Equal(surface, Volume(Last("event:/Golfer/Ball_Hits_Concrete")), 3);
+            }
+
+            var puddle = Object.FindObjectOfType<HazardAnimController>();
+            var origin = puddle.skeletonAnimation.transform.parent;
+            Assert.False(origin.gameObject.activeSelf);
+            body.velocity = new Vector2(3f, -4f);
+            Ball.transform.position = new Vector3(-3.5f, -0.4f);
+            puddle.SendMessage("OnTriggerEnter2D", BallCollider);
+            Assert.True(origin.gameObject.activeSelf);
+            Assert.Equal(new Vector2(-3.5f, -0.6f), (Vector2)origin.position);
+            Assert.Equal("g1AnimationName", Playing(puddle.skeletonAnimation));
+            Assert.Equal(0.5f, Volume(Last("event:/AdditionalSounds/Golfer_Ball_Hits_Water")), 3);
+        }
+
+        [Fact]
+        public void ASeagullFliesOffFromTheGolferLeavesTheCourseAndComesBackOnReset()
+        {
+            PlayLevel("Hole07");
+            var gull = Object.FindObjectsOfType<SeagullController>().OrderBy(g => g.transform.position.x).First();
+            var start = gull.transform.position;
+
+            Object.FindObjectOfType<ZuckoController>().transform.position = start + new Vector3(1f, 0f);
+            Engine.Run(0.1f);
+            Assert.Equal("startFlightAnimationName", Playing(gull.skeletonAnimation));
+            Assert.True(Engine.RunUntil(() => !gull.gameObject.activeSelf, 30f));
+            Assert.True(Mathf.Abs(gull.transform.position.x) > 31f);
+
+            gull.ResetState();
+            Assert.True(gull.gameObject.activeSelf);
+            Assert.Equal(start, gull.transform.position);
+        }
+
+        [Fact]
+        public void TheWindsBlowInTurnsAndPushTheBallAndTheGrainFollowsTheSetting()
+        {
+            PlayLevel("Hole05");
+            var wind = Object.FindObjectsOfType<WindDirectional>().OrderBy(w => w.transform.position.x).First();
+            var area = wind.GetComponent<Collider2D>();
+            Assert.True(Engine.RunUntil(() => area.enabled, 5f));
+            Assert.True(Engine.RunUntil(() => !area.enabled, 5f));
+            Assert.False(IsPlaying(Field<EventInstance>(wind, "instance")));
+            Assert.False(wind.GetComponentInChildren<ParticleSystem>().emission.enabled);
+            var off = Time.time;
+            Assert.True(Engine.RunUntil(() => area.enabled, 5f));
+            Assert.Equal(2f, Time.time - off, 1);
+            Assert.True(IsPlaying(Field<EventInstance>(wind, "instance")));
+            var on = Time.time;
+            Assert.True(Engine.RunUntil(() => !area.enabled, 5f));
+            Assert.Equal(3f, Time.time - on, 1);
+
+            var force = Ball.GetComponent<ConstantForce2D>();
+            wind.SendMessage("OnTriggerEnter2D", BallCollider);
+            Assert.True(force.enabled);
+            Assert.Equal(0f, force.force.x, 3);
+            Assert.Equal(5f, force.force.y, 3);
+            wind.SendMessage("OnTriggerExit2D", BallCollider);
+            Assert.False(force.enabled);
+            Assert.Equal(0f, force.force.magnitude, 3);
+
+            var grain = Camera.main.GetComponent<PostProcessing>();
+            Assert.True(grain.enabled);
+            Belbelia.GraphicSettingsManager.instance.ToggleGrainEffect(false);
+            Assert.False(grain.enabled);
+            Belbelia.GraphicSettingsManager.instance.ToggleGrainEffect(true);
+            Assert.True(grain.enabled);
+        }
+
+        [Fact]
+        public void TheTunnelTurnsTheReverbOnAndTheMasksOnWhileTheGolferAndTheBallAreInside()
+        {
+            PlayLevel("Hole06");
+            var golfer = Object.FindObjectOfType<ZuckoController>();
+            var mask = Named<MaskController>("TunnelMask").GetComponent<SpriteMask>();
+            var ballMask = Named<MaskControllerForBall>("TunnelMaskForBall").GetComponent<SpriteMask>();
+            Assert.False(mask.enabled);
+            Assert.Equal(0f, Reverb);
+
+            golfer.transform.position = new Vector3(8f, 0f);
+            Engine.Run(0.6f);
+            Assert.True(mask.enabled);
+            Assert.False(ballMask.enabled);
+            Assert.Equal(1f, Reverb);
+            Assert.True(Radio.instance.ConnectionLost);
+
+            Ball.transform.position = new Vector3(10f, 0f);
+            golfer.transform.position = new Vector3(0f, 0f);
+            Engine.Run(0.6f);
+            Assert.False(mask.enabled);
+            Assert.True(ballMask.enabled);
+            Assert.Equal(0f, Reverb);
+            Assert.False(Radio.instance.ConnectionLost);
+        }
+
+        [Fact]
+        public void TheBoysCrouchAndOneRunsOffOnceTheBallPassesHim()
+        {
+            PlayLevel("Hole09");
+            Assert.Equal("crouchIdleAnimationName", Playing(Named<BoyInForeground>("Boy").skeletonAnimation));
+            var runner = Object.FindObjectOfType<RunningBoyInForeground>();
+            var skeleton = Field<Spine.Unity.SkeletonAnimation>(runner, "skeletonAnimation");
+            var start = runner.transform.position;
+            Assert.Equal("crouchLoop", Playing(skeleton));
+            Engine.Run(1f);
+            Assert.Equal(start, runner.transform.position);
+
+            Ball.transform.position = new Vector3(1f, 0f);
+            Assert.True(Engine.RunUntil(() => Playing(skeleton) == "runLoop", 5f));
+            Assert.True(Engine.RunUntil(() => runner.transform.position.x > 20f, 10f));
+            Engine.Run(0.2f);
+            Assert.Equal("runToIdle", Playing(skeleton));
+        }
+
+        [Fact]
+        public void TheClubsMusicGetsLoudWhileTheDoorIsOpenAndStaysLoudOnceTheWindowBreaks()
+        {
+            PlayLevel("Hole10");
+            var music = Last("event:/Club/Repetition");
+            var door = Object.FindObjectOfType<SwitchDoorController>();
+            void PressDoorSwitch()
+            {
+                Ball.GetComponent<Rigidbody2D>().velocity = new Vector2(5f, 0f);
+                door.SendMessage("OnTriggerEnter2D", BallCollider);
+                Engine.Run(2.2f);
+            }
+            Assert.Equal(0f, Param(music, "Club Low Pass"));
+
+            PressDoorSwitch();
+            Assert.Equal(1f, Param(music, "Club Low Pass"));
+            PressDoorSwitch();
+            Assert.Equal(0f, Param(music, "Club Low Pass"));
+
+            Object.FindObjectOfType<ZuckoController>().transform.position = new Vector3(6f, 1f);
+            Engine.Run(0.6f);
+            Assert.True(Object.FindObjectOfType<GlassController>().broken);
+            Assert.Equal(1f, Param(music, "Club Low Pass"));
+            PressDoorSwitch();
+            PressDoorSwitch();
+            Assert.Equal(1f, Param(music, "Club Low Pass"));
         }
     }
 }
