@@ -116,7 +116,7 @@ namespace Example
             Add<UIPanelNavigation>(levelEnd.gameObject);
             ((Button)Get(levelEnd, "nextLevelButton")).onClick.AddListener(gui.LoadNextScene);
             foreach (var hidden in new[] { "storySplashScreen", "chooseGameModePanel", "levelEndScreen", "guide", "wikiPanel", "exitPanel", "resetPanel",
-                         "confdConfirmationMenuSkipSwitch", "confirmationMenuSkipSwitch", "artbookPanel", "settingsPanel", "profilePanel", "endGameCredits", "buyFullGameButton", "shootIndicator" })
+                         "confdConfirmationMenuSkipSwitch", "confirmationMenuSkipSwitch", "artbookPanel", "settingsPanel", "profilePanel", "endGameCredits", "buyFullGameButton", "shootIndicator", "selectLevelScroll" })
                 ((Component)Get(gui, hidden)).gameObject.SetActive(false);
             return canvas.gameObject;
         }

@@ -51,6 +51,29 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheZoomedOutScrollListsTheLevelsReachedAndPicksOne()
+        {
+            StartToTitle();
+            for (int i = 0; i < 3; i++)
+                GamePrefManager.SetSceneScore(GameManager.Levels[i].FileName, 4);
+            PassTitle();
+            Click("StoryMode");
+            var scroll = Field<FullScreenLevelScroll>(InGameGui.instance, "fullScreenScroll");
+            var zoomed = Field<SelectLevelScroll>(InGameGui.instance, "selectLevelScroll");
+            Assert.True(Engine.RunUntil(() => scroll.gameObject.activeInHierarchy, 5f));
+
+            InGameGui.instance.SwitchScrolls();
+            Assert.True(Engine.RunUntil(() => zoomed.gameObject.activeInHierarchy && !Field<bool>(InGameGui.instance, "switchingScrolls"), 5f));
+            var levels = zoomed.GetComponentsInChildren<FullScreenLevelScrollElement>();
+            Assert.Equal(4, levels.Length);
+
+            levels[2].Clicked();
+
+            Assert.True(Engine.RunUntil(() => scroll.gameObject.activeInHierarchy && !zoomed.gameObject.activeInHierarchy, 5f));
+            Assert.Equal(2, scroll.CalculateNearestToMiddle());
+        }
+
+        [Fact]
         public void TheQuickMenuPausesResumesAndLeadsBackToTheTitle()
         {
             StartToMainMenu();
