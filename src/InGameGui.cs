@@ -293,7 +293,10 @@ public class InGameGui : FadePanel, IMenuInput {
 
     private IEnumerator StartLevelWhenLoaded(SceneController sceneController) {
         yield return null;
-        sceneController.StartLevel(OnCameraMenu, OnCameraMenuFinis, CameraPanFinished);
+        sceneController.StartLevel(OnCameraMenu, OnCameraMenuFinis, () => {
+            CameraPanFinished();
+            CheckGuide();
+        });
     }
 
     public void ShowLevelEndScreen(Action onNextLevelSelected) {

@@ -38,7 +38,6 @@ namespace Game.Tests
             PlayLevelFromMenu();
             var guide = Field<GuideController>(InGameGui.instance, "guide");
 
-            InGameGui.instance.CheckGuide();
             Engine.Run(1f);
             var steps = Field<List<InstructionStep>>(Field<List<InstructionsPanel>>(guide, "instructions")[0], "ingameSteps");
             Assert.True(guide.gameObject.activeInHierarchy);
