@@ -1,0 +1,57 @@
+using System.IO;
+using System.Linq;
+using Steamworks;
+using UnityEngine;
+using UnityEngine.Analytics;
+using UnityEngine.UI;
+using VeldeFen.GolfClubWasteland;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class ReportAndShareTests : GameTest
+    {
+        public ReportAndShareTests()
+        {
+            Analytics.SentEvents.Clear();
+            NativeShare.Shared.Clear();
+            SteamFriends.PagesOpened.Clear();
+            Application.temporaryCachePath = SaveFolder;
+        }
+
+        [Fact]
+        public void AStartedLevelIsReportedByItsTitle()
+        {
+            StartToMainMenu();
+            PlayLevelFromMenu();
+
+            var levelStart = Assert.Single(Analytics.SentEvents, e => e.name == "level_start");
+            Assert.Equal(GameManager.instance.GetCurrentLevel().Title, levelStart.parameters["level_name"]);
+        }
+
+        [Fact]
+        public void AScreenshotOfTheLevelIsHandedToTheShareSheet()
+        {
+            StartToMainMenu();
+            PlayLevelFromMenu();
+
+            InGameGui.instance.TakeScreenshot();
+
+            Assert.True(Engine.RunUntil(() => NativeShare.Shared.Count > 0, 5f));
+            var file = Assert.Single(NativeShare.Shared);
+            Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(file).Take(4));
+            Assert.Contains(Analytics.SentEvents, e => e.name == "social_share" + GameManager.instance.GetCurrentLevel().Title);
+            Assert.True(Field<Button>(InGameGui.instance, "cameraButton").interactable);
+        }
+
+        [Fact]
+        public void TheWishlistButtonOpensTheStorePageInTheSteamOverlay()
+        {
+            StartToMainMenu();
+
+            Field<SocialUtil>(Field<IngameButtons>(InGameGui.instance, "menuButtons"), "wishlistButton").OpenSteamPage();
+
+            Assert.StartsWith("https://store.steampowered.com/app/", Assert.Single(SteamFriends.PagesOpened));
+        }
+    }
+}
