@@ -1,5 +1,7 @@
 using Steamworks;
 using UnityEngine;
+using VeldeFen.GolfClubWasteland;
+using VeldeFen.GolfClubWasteland.Gameplay.AchievementImplementation;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -93,6 +95,43 @@ namespace Game.Tests
             Assert.True(Field<TheBall>(Level, "ball").IsExtraUnlucky);
             Engine.Run(3f);
             Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void ParsAndHolesInOneOverTheLevelsUnlockTheirSteps()
+        {
+            StartToTitle();
+            var levels = GameManager.Levels;
+            GameManager.instance.TryToWriteScore(levels[0].Pair + 2, true);
+            Assert.Empty(SteamUserStats.Stored);
+            for (int i = 1; i < 4; i++)
+                GamePrefManager.SetSceneScore(levels[i].FileName, levels[i].Pair);
+            GamePrefManager.SetSceneScore(levels[4].FileName, levels[4].Pair + 1);
+            GamePrefManager.SetSceneScore(levels[5].FileName, -100);
+
+            GameManager.instance.TryToWriteScore(1, false);
+            Assert.Equal(new[] { "FirstHole", "FirstPar" }, SteamUserStats.Stored);
+
+            GamePrefManager.SetSceneScore(levels[6].FileName, 1);
+            GamePrefManager.SetSceneScore(levels[7].FileName, 1);
+            GameManager.instance.TryToWriteScore(1, false);
+
+            Assert.Equal(new[] { "FirstHole", "FirstPar", "HoleInOneX", "Par5" }, SteamUserStats.Stored);
+        }
+
+        [Fact]
+        public void FeedingEachAnimalOnceOverRunsUnlocksAnimalLover()
+        {
+            StartToTitle();
+            AnimalLover.Feed(AnimalLover.Animal.COW);
+            AnimalLover.Feed(AnimalLover.Animal.SQUIRREL);
+            StartToTitle();
+            AnimalLover.Feed(AnimalLover.Animal.COW);
+            Assert.Empty(SteamUserStats.Stored);
+
+            AnimalLover.Feed(AnimalLover.Animal.URSULA);
+
+            Assert.Equal(new[] { "AnimalLover" }, SteamUserStats.Stored);
         }
     }
 }
