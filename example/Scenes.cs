@@ -47,6 +47,7 @@ namespace Example
             SceneManager.AddBuilder("Menu", BuildMenu);
             foreach (var level in LoadAsset<LevelsData>("LevelsData").GetActiveScenes())
                 SceneManager.AddBuilder(level.FileName, BuildLevel);
+            AddSceneBuilders();
             var steamPlatform = new GameObject("SteamPlatform");
             steamPlatform.AddComponent<SteamPlatform>();
             MakeAsset(steamPlatform, true);
@@ -79,7 +80,6 @@ namespace Example
             Root<AchievementManager>();
             Root<GraphicSettingsManager>();
             Root<PlatformInputManager>();
-            Root<PlayerInput>();
             roots.Add(BuildCanvas());
             foreach (var toggle in UnityEngine.Object.FindObjectsOfType<ToggleButton>(true))
                 toggle.gameObject.AddComponent<Button>();
@@ -92,12 +92,15 @@ namespace Example
         {
             var canvas = Build<DontDestroyCanvas>("Canvas", null, null, false);
             Build<UnityEngine.EventSystems.EventSystem>("EventSystem", null, canvas.transform);
+            Build<PlayerInput>("PlayerInput", null, canvas.transform);
             var gui = Build<InGameGui>("InGameGui", g => Set(g, "menuColors", new[] { new Color(0.9f, 0.85f, 0.7f), new Color(0.3f, 0.3f, 0.35f), new Color(0.5f, 0.6f, 0.7f), new Color(0.8f, 0.8f, 0.8f) }), canvas.transform);
             var settings = (SettingsPanel)Get(gui, "settingsPanel");
             ((List<ScrollListElement>)Get(settings, "settingsElements")).Add(Build<LanguageSettings>("LanguageSettings", null, settings.transform));
             Localized("Title", "settingsLabel", settings.transform);
             AddSettings(settings);
             AddProfile((ProfilePanel)Get(gui, "profilePanel"));
+            Build<ShowHideWhenInputChange>("GamepadPrompt", p => Set(p, "showWhenControllerIsConnected", true), gui.transform);
+            Build<ShowHideWhenInputChange>("MousePrompt", null, gui.transform);
             var modes = (ChooseGameModePanel)Get(gui, "chooseGameModePanel");
             AddButton(modes.transform, "StoryMode", modes.SelectStoryMode);
             AddButton(modes.transform, "ChallengeMode", modes.SelectChallengeMode);
@@ -147,7 +150,7 @@ namespace Example
             var cameraController = Add<CameraController>(camera.gameObject);
             Set(cameraController, "topBottomMenuPosition", null);
             roots.Add(camera.gameObject);
-            roots.Add(Build<InputManager>("InputManager", null, null, false).gameObject);
+            roots.Add(BuildInput());
             var scene = Build<SceneController>("SceneController", null, null, false);
             Place(scene, "lowerLeftCornerLimit", new Vector3(-30f, -10f));
             Place(scene, "upperRightCornerLimit", new Vector3(30f, 20f));
@@ -188,8 +191,30 @@ namespace Example
             roots.Add(scene.gameObject);
             AddToLevel(scene.transform);
             AddAchievementObjects(scene.transform);
+            AddHazards(scene.transform);
+            AddAmbience(scene.transform);
             roots.Add(BuildRadio());
             Engine.Activate(roots);
+        }
+
+        // The level's input: the InputManager and, beside it, the player's actions as its PlayerInput invokes them.
+        private static GameObject BuildInput()
+        {
+            var manager = Build<InputManager>("InputManager", null, null, false);
+            var input = manager.gameObject.AddComponent<PlayerInput>();
+            input.actions = ScriptableObject.CreateInstance<InputActionAsset>();
+            input.defaultActionMap = "Gameplay";
+            var gameplay = input.actions.AddActionMap("Gameplay");
+            void Bind(string name, InputActionType type, string binding, Action<InputAction.CallbackContext> handler)
+            {
+                var action = gameplay.AddAction(name, type, binding);
+                action.started += handler;
+                action.performed += handler;
+                action.canceled += handler;
+            }
+            Bind("Aim", InputActionType.Value, "<Gamepad>/leftStick", manager.Aim);
+            Bind("Shot", InputActionType.Button, "<Gamepad>/buttonSouth", manager.Shot);
+            return manager.gameObject;
         }
 
         // Adds a component with its serialized references filled to an object being built.
@@ -234,8 +259,17 @@ namespace Example
 
         static partial void AddToLevel(Transform level);
 
-        // The objects of a level that trigger achievements (Scenes.Achievements.cs).
+        // The objects of a level that trigger achievements (Scenes.Achievements.cs), its hazards and active elements
+        // (Scenes.Hazards.cs), its sounds and animated surroundings (Scenes.Ambience.cs); SceneManager.GetActiveScene().name
+        // tells which level is being built.
         static partial void AddAchievementObjects(Transform level);
+
+        static partial void AddHazards(Transform level);
+
+        static partial void AddAmbience(Transform level);
+
+        // Builders of scenes other than the plain level, such as the ending (Scenes.Story.cs).
+        static partial void AddSceneBuilders();
 
         // The other elements of the settings panel and the profile panel (Scenes.Settings.cs).
         static partial void AddSettings(SettingsPanel settings);
