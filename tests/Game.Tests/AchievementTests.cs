@@ -1,5 +1,7 @@
 using Steamworks;
 using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
 using VeldeFen.GolfClubWasteland;
 using VeldeFen.GolfClubWasteland.Gameplay.AchievementImplementation;
 using Xunit;
@@ -31,6 +33,41 @@ namespace Game.Tests
             GameObject.Find(prop).SendMessage(message, message.StartsWith("OnCollision") ? new Collision2D(ball) : (object)ball);
         }
 
+        // Shoots into the hole.
+        internal static void HoleOut() => Shoot(15f);
+
+        // Shoots with the mouse, then stops the ball on the ground at x, as the contacts would.
+        private static void Shoot(float x)
+        {
+            var ball = Object.FindObjectOfType<TheBall>();
+            Mouse.current.position.SetValue(new Vector2(960f, 540f));
+            Mouse.current.leftButton.SetValue(1f);
+            Engine.Run(0.5f);
+            Mouse.current.position.SetValue(new Vector2(720f, 380f));
+            Engine.Run(0.5f);
+            Mouse.current.leftButton.SetValue(0f);
+            Assert.True(Engine.RunUntil(() => ball.isMoving, 5f));
+            ball.transform.position = new Vector3(x, -0.2f);
+            ball.GetComponent<Rigidbody2D>().Sleep();
+        }
+
+        [Fact]
+        public void HolingOutUnlocksTheInHoleAchievementsOnSteamOnce()
+        {
+            StartLevel();
+            var started = false;
+            SceneController.LevelIntro += intro => started |= !intro && SceneManager.GetActiveScene().name == "Hole02";
+
+            HoleOut();
+
+            Assert.True(Engine.RunUntil(() => started, 60f));
+            Assert.Equal(new[] { "FirstHole", "FirstPar" }, SteamUserStats.Stored);
+            SteamUserStats.Achievements.Clear();
+            HoleOut();
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Hole03", 60f));
+            Assert.Empty(SteamUserStats.Achievements);
+        }
+
         [Fact]
         public void HittingTheBarUnlocksItsAchievementOnSteam()
         {
@@ -43,13 +80,11 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AnUnlockIsKeptAndSentOnlyOnce()
+        public void AnUnlockIsKeptForTheNextRunAndNotSentAgain()
         {
             StartLevel();
             BallMeets("CrossBar", new Vector2(8f, 2f));
             SteamUserStats.Achievements.Clear();
-            BallMeets("CrossBar", new Vector2(8f, 2f));
-            Assert.Empty(SteamUserStats.Achievements);
 
             StartLevel();
             BallMeets("CrossBar", new Vector2(8f, 2f));
@@ -117,6 +152,21 @@ namespace Game.Tests
             GameManager.instance.TryToWriteScore(1, false);
 
             Assert.Equal(new[] { "FirstHole", "FirstPar", "HoleInOneX", "Par5" }, SteamUserStats.Stored);
+        }
+
+        [Fact]
+        public void TheGolferIdlingInTheZoneForFiveSecondsUnlocksStandingAround()
+        {
+            StartLevel();
+            Shoot(-5f);
+            var golfer = Field<ZuckoController>(Level, "player");
+            Assert.True(Engine.RunUntil(() => Mathf.Abs(golfer.GetPosition().x + 5f) < 0.01f, 10f));
+
+            Engine.Run(4f);
+            Assert.Empty(SteamUserStats.Stored);
+            Engine.Run(3f);
+
+            Assert.Equal(new[] { "StandingAround" }, SteamUserStats.Stored);
         }
 
         [Fact]

@@ -20,13 +20,17 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AStartedLevelIsReportedByItsTitle()
+        public void ALevelsStartAndEndAreReportedByItsTitle()
         {
             StartToMainMenu();
             PlayLevelFromMenu();
 
             var levelStart = Assert.Single(Analytics.SentEvents, e => e.name == "level_start");
-            Assert.Equal(GameManager.instance.GetCurrentLevel().Title, levelStart.parameters["level_name"]);
+            Assert.Equal("Hole 1", levelStart.parameters["level_name"]);
+
+            AchievementTests.HoleOut();
+            Assert.True(Engine.RunUntil(() => Analytics.SentEvents.Any(e => e.name == "level_endHole 1"), 10f));
+            Assert.Equal(1, Analytics.SentEvents.Single(e => e.name == "level_endHole 1").parameters["number_of_strikes"]);
         }
 
         [Fact]
