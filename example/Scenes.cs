@@ -112,6 +112,9 @@ namespace Example
             Fill(gui.QuickMenuButtons, "buttons", 3);
             ((Button)Get(menuButtons, "exitButton")).onClick.AddListener(menuButtons.BackToMainMenu);
             gui.QuickMenuButtons.OpenButton.onClick.AddListener(gui.ShowIngameMenuButtons);
+            var levelEnd = (LevelEndScreen)Get(gui, "levelEndScreen");
+            Add<UIPanelNavigation>(levelEnd.gameObject);
+            ((Button)Get(levelEnd, "nextLevelButton")).onClick.AddListener(gui.LoadNextScene);
             foreach (var hidden in new[] { "storySplashScreen", "chooseGameModePanel", "levelEndScreen", "guide", "wikiPanel", "exitPanel", "resetPanel",
                          "confdConfirmationMenuSkipSwitch", "confirmationMenuSkipSwitch", "artbookPanel", "settingsPanel", "profilePanel", "endGameCredits", "buyFullGameButton", "shootIndicator" })
                 ((Component)Get(gui, hidden)).gameObject.SetActive(false);
@@ -130,6 +133,7 @@ namespace Example
             intro.animator.AddClip("PlayIntro", 20f, "AnimFinished");
             intro.animator.AddClip("PressAnyKey", 1f, "AnimFinished");
             ((Component)Get(selectMode, "pressAnyKeyToContinueScreen")).gameObject.SetActive(false);
+            ((Component)Get(selectMode, "introAnimSoundCntroller")).gameObject.SetActive(false);
             var camera = Build<Camera>("Main Camera", c => c.tag = "MainCamera", null, false);
             Engine.Activate(new[] { camera.gameObject, menu.gameObject, BuildCanvas(), Build<SoundManager>("SoundManager", null, null, false).gameObject, BuildRadio(),
                 Build<WindowsModeSetup>("WindowsModeSetup", null, null, false).gameObject });
@@ -159,6 +163,8 @@ namespace Example
             Place(scene, "upperRightCornerLimit", new Vector3(30f, 20f));
             Place(scene, "initialBallPosition", new Vector3(-15f, -0.2f));
             Set(scene, "setInitialBallPosition", true);
+            foreach (var part in new[] { "cinematic", "walkOutOfCourse", "objectToHide", "zuckoExitPoint", "zuckoExitPointIronReset" })
+                Set(scene, part, null);
             Set(cameraController, "lowerLeftCornerLimit", Get(scene, "lowerLeftCornerLimit"));
             Set(cameraController, "upperRightCornerLimit", Get(scene, "upperRightCornerLimit"));
             var player = (ZuckoController)Get(scene, "player");
@@ -193,6 +199,18 @@ namespace Example
             zone.AddComponent<BoxCollider2D>().size = new Vector2(60f, 4f);
             Add<WalkingZone>(zone);
             Add<WalkingZones>(zones);
+            Build<AdvanceFlyingGrid>("FlyingGrid", grid =>
+            {
+                for (int i = 0; i < 11; i++)
+                {
+                    var node = new AdvanceNode(i, new Vector2(-25f + 5f * i, 4f));
+                    if (i > 0)
+                        node.neighbours.Add(i - 1);
+                    if (i < 10)
+                        node.neighbours.Add(i + 1);
+                    grid.nodes.Add(node);
+                }
+            }, scene.transform);
             roots.Add(scene.gameObject);
             AddToLevel(scene.transform);
             AddAchievementObjects(scene.transform);

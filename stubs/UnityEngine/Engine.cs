@@ -99,6 +99,7 @@ namespace UnityEngine
             fixedTimeLeft = 0f;
             Time.Reset();
             SceneManagement.SceneManager.Reset();
+            InputSystem.InputSystem.RemoveListeners();
             foreach (var device in InputSystem.InputSystem.devices)
                 InputSystem.InputSystem.RaiseDeviceChange(device, InputSystem.InputDeviceChange.Removed);
             Input.ResetInputAxes();
@@ -429,7 +430,10 @@ namespace UnityEngine
             {
                 if (until < 0f)
                     until = Time.realtimeSinceStartup + seconds;
-                return Time.realtimeSinceStartup < until;
+                if (Time.realtimeSinceStartup < until)
+                    return true;
+                until = -1f;
+                return false;
             }
         }
     }
