@@ -9,7 +9,6 @@ namespace Example
         static partial void AddAchievementObjects(Transform level)
         {
             var scene = level.GetComponent<SceneController>();
-            ((Component)Get(scene, "ball")).tag = "Ball";
             Prop<HitBarAchievement>("CrossBar", level, new Vector3(-20f, 12f), false);
             Prop<BasketaballAchievement>("Hoop", level, new Vector3(-16f, 12f), true);
             var signs = Prop<HitSignsAchievement>("SaleSigns", level, new Vector3(-12f, 12f), false);
