@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using FMODUnity;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -17,7 +16,6 @@ namespace Example
         {
             var scene = level.GetComponent<SceneController>();
             var ball = (TheBall)Get(scene, "ball");
-            ball.tag = "Ball";
             Object.DestroyImmediate(((Component)Get(ball, "soundController")).gameObject);
             Set(ball, "soundController", ball.gameObject.AddComponent<BallSoundController>());
             var atmosphere = Build<AtmosphereSoundController>("Atmosphere", a => a.MyEvent1 = new EventReference { Path = "event:/Atmosphere/Atmos" }, level);
@@ -26,17 +24,17 @@ namespace Example
             switch (SceneManager.GetActiveScene().name)
             {
                 case "Hole03":
-                    var sand = Surrounding<SandAnimController>("SandTrap", level, new Vector3(2f, -0.6f), new Vector2(4f, 1f));
+                    var sand = HazardPart<SandAnimController>("SandTrap", level, new Vector3(2f, -0.6f), new Vector2(4f, 1f));
                     Origin(sand.skeletonAnimation, sand.transform);
                     Set(scene, "sandSurfaces", new Collider2D[] { sand.GetComponent<Collider2D>() });
-                    var puddle = Surrounding<HazardAnimController>("Puddle", level, new Vector3(-4f, -0.6f), new Vector2(3f, 1f));
+                    var puddle = HazardPart<HazardAnimController>("Puddle", level, new Vector3(-4f, -0.6f), new Vector2(3f, 1f));
                     Origin(puddle.skeletonAnimation, puddle.transform);
                     Set(puddle, "playSound", true);
                     Set(puddle, "soundEvent", new EventReference { Path = "event:/AdditionalSounds/Golfer_Ball_Hits_Water" });
-                    Surrounding<BoxCollider2D>("ConcreteWall", level, new Vector3(10f, 1f), new Vector2(1f, 3f)).tag = "Concrete";
+                    Solid("ConcreteWall", level, new Vector3(10f, 1f), new Vector2(1f, 3f)).tag = "Concrete";
                     break;
                 case "Hole04":
-                    Surrounding<ZirafaController>("Giraffe", level, new Vector3(6f, 2f), new Vector2(2f, 5f)).tag = "Giraffe";
+                    HazardPart<ZirafaController>("Giraffe", level, new Vector3(6f, 2f), new Vector2(2f, 5f)).tag = "Giraffe";
                     break;
                 case "Hole05":
                     var timer = Build<WindsTimerController>("Winds", null, level);
@@ -50,20 +48,20 @@ namespace Example
                 case "Hole06":
                     var underground = Build<EnteringUndergroundController>("Tunnel", null, level);
                     Place(underground, "undergroundLimit", new Vector3(5f, 0f));
-                    Mask(Surrounding<MaskController>("TunnelMask", level, new Vector3(12f, 1f), new Vector2(14f, 4f)));
-                    Set(Mask(Surrounding<MaskControllerForBall>("TunnelMaskForBall", level, new Vector3(12f, 1f), new Vector2(14f, 4f))), "ball", ball.gameObject);
+                    Mask(HazardPart<MaskController>("TunnelMask", level, new Vector3(12f, 1f), new Vector2(14f, 4f)));
+                    Set(Mask(HazardPart<MaskControllerForBall>("TunnelMaskForBall", level, new Vector3(12f, 1f), new Vector2(14f, 4f))), "ball", ball.gameObject);
                     break;
                 case "Hole07":
                     foreach (var (x, walking) in new[] { (2f, false), (6f, true) })
                     {
-                        var gull = Surrounding<SeagullController>("Seagull", level, new Vector3(x, -0.3f), new Vector2(0.6f, 0.6f));
+                        var gull = HazardPart<SeagullController>("Seagull", level, new Vector3(x, -0.3f), new Vector2(0.6f, 0.6f));
                         Set(gull, "lowerLeftCornerLimit", Get(scene, "lowerLeftCornerLimit"));
                         Set(gull, "upperRightCornerLimit", Get(scene, "upperRightCornerLimit"));
                         Set(gull, "walkEnabled", walking);
                         Mark(gull, "leftWalkLimit", new Vector3(x - 2f, 0f));
                         Mark(gull, "rightWalkLimit", new Vector3(x + 2f, 0f));
                     }
-                    var squirrelHazard = Surrounding<SquirrelHazard>("SquirrelHazard", level, new Vector3(10f, -0.6f), new Vector2(4f, 1f));
+                    var squirrelHazard = HazardPart<SquirrelHazard>("SquirrelHazard", level, new Vector3(10f, -0.6f), new Vector2(4f, 1f));
                     Place(squirrelHazard, "leftPosition", new Vector3(7f, -0.3f));
                     Place(squirrelHazard, "rightPosition", new Vector3(13f, -0.3f));
                     var squirrel = (Squirrel)Get(squirrelHazard, "squirrel");
@@ -71,12 +69,12 @@ namespace Example
                     Set(squirrel, "speed", 4f);
                     break;
                 case "Hole08":
-                    var metro = Surrounding<MetroSwitch>("Metro", level, new Vector3(2f, 1f), new Vector2(6f, 4f));
+                    var metro = HazardPart<MetroSwitch>("Metro", level, new Vector3(2f, 1f), new Vector2(6f, 4f));
                     foreach (var (field, position) in new[] { ("bottomLeft", new Vector3(-1f, -1f)), ("topRight", new Vector3(5f, 3f)), ("secondBottomLeft", new Vector3(1f, -1f)),
                                  ("secondTopRight", new Vector3(12f, 3f)), ("secondFlagPosition", new Vector3(12f, 0f)), ("bestCameraTransform", new Vector3(4f, 2f)), ("exitPosition", new Vector3(10f, 0f)) })
                         Place(metro, field, position);
                     foreach (var field in new[] { "safeCollider1", "safeCollider2", "trainRoof" })
-                        Set(metro, field, Surrounding<BoxCollider2D>(field, metro.transform, new Vector3(4f, 2f), new Vector2(4f, 0.5f)));
+                        Set(metro, field, Solid(field, metro.transform, new Vector3(4f, 2f), new Vector2(4f, 0.5f)));
                     var kid = Build<MetroKid>("MetroKid", null, level);
                     kid.transform.position = new Vector3(-4f, -0.3f);
                     Mark(kid, "disapearTransform", new Vector3(14f, 0f));
@@ -89,17 +87,14 @@ namespace Example
                     Mark(runningBoy, "finalTranform", new Vector3(20f, 0f));
                     break;
                 case "Hole10":
-                    var door = Surrounding<SwitchDoorController>("ClubDoorSwitch", level, new Vector3(-6f, 0f), Vector2.one);
+                    var door = HazardPart<SwitchDoorController>("ClubDoorSwitch", level, new Vector3(-6f, 0f), Vector2.one);
                     ((Transform)Get(door, "closedPosition")).localPosition = new Vector3(8f, 0f);
                     ((Transform)Get(door, "openedPosition")).localPosition = new Vector3(8f, 4f);
-                    var grid = (AdvanceFlyingGrid)Get(door, "flyingGrid");
-                    for (int i = 0; i < 3; i++)
-                        grid.nodes.Add(new AdvanceNode(i, new Vector2(-9f + 10f * i, 3f)) { neighbours = i == 1 ? new List<int> { 0, 2 } : new List<int> { 1 } });
-                    Set(door, "nodeID", 1);
-                    var glass = Surrounding<GlassController>("ClubWindow", level, new Vector3(6f, 1f), new Vector2(0.5f, 3f));
-                    Set(glass, "glassCollider", Surrounding<BoxCollider2D>("Pane", glass.transform, new Vector3(6f, 1f), new Vector2(0.5f, 3f)));
-                    Set(glass, "breakZone", Surrounding<BoxCollider2D>("BreakZone", glass.transform, new Vector3(6f, 1f), new Vector2(1f, 3f)));
-                    Build<SomaMusicController>("ClubMusic", null, level).transform.position = new Vector3(10f, 1f);
+                    Set(door, "nodeID", 5);
+                    var glass = HazardPart<GlassController>("ClubWindow", level, new Vector3(6f, 1f), new Vector2(0.5f, 3f));
+                    Set(glass, "glassCollider", Solid("Pane", glass.transform, new Vector3(6f, 1f), new Vector2(0.5f, 3f)));
+                    Set(glass, "breakZone", Solid("BreakZone", glass.transform, new Vector3(6f, 1f), new Vector2(1f, 3f)));
+                    Build<SomaMusicController>("ClubMusic", m => { Set(m, "switchDoorController", door); Set(m, "glassController", glass); }, level).transform.position = new Vector3(10f, 1f);
                     var sign = Build<StudioEventEmitter>("NeonSign", e => e.EventReference = new EventReference { Path = "event:/Club/Neon_Buzz" }, level);
                     sign.Play();
                     sign.gameObject.AddComponent<EventEmitterVolumeController>();
@@ -107,15 +102,13 @@ namespace Example
             }
         }
 
-        // A part of the surroundings with its trigger area.
-        private static T Surrounding<T>(string name, Transform parent, Vector3 position, Vector2 size) where T : Component
+        // A solid part of a level.
+        private static BoxCollider2D Solid(string name, Transform parent, Vector3 position, Vector2 size)
         {
-            var part = Build<T>(name, null, parent);
-            part.transform.position = position;
-            var area = part.GetComponent<BoxCollider2D>() ?? part.gameObject.AddComponent<BoxCollider2D>();
-            area.size = size;
-            area.isTrigger = typeof(T) != typeof(BoxCollider2D);
-            return part;
+            var solid = Build<BoxCollider2D>(name, null, parent);
+            solid.transform.position = position;
+            solid.size = size;
+            return solid;
         }
 
         // The object that places an animation where it plays.
@@ -136,7 +129,7 @@ namespace Example
 
         private static WindDirectional Wind(Transform level, Vector3 position, float angle)
         {
-            var wind = Surrounding<WindDirectional>("Wind", level, position, new Vector2(2f, 6f));
+            var wind = HazardPart<WindDirectional>("Wind", level, position, new Vector2(2f, 6f));
             wind.transform.eulerAngles = new Vector3(0f, 0f, angle);
             wind.windForce = 5f;
             Build<ParticleSystem>("Steam", null, wind.transform);

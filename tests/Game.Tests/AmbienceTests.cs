@@ -325,7 +325,7 @@ namespace Game.Tests
 
             Object.FindObjectOfType<ZuckoController>().transform.position = new Vector3(6f, 1f);
             Engine.Run(0.6f);
-            Assert.True(Object.FindObjectOfType<GlassController>().broken);
+            Assert.True(Named<GlassController>("ClubWindow").broken);
             Assert.Equal(1f, Param(music, "Club Low Pass"));
             PressDoorSwitch();
             PressDoorSwitch();
