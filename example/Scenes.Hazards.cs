@@ -67,8 +67,8 @@ namespace Example
             toxicSplash.SetParent(toxic.transform, false);
             Add<ToxicWaterController>(toxic.gameObject).skeletonAnimation.transform.SetParent(toxicSplash, false);
             var squirrels = HazardPart<SquirrelHazard>("Squirrels", level, new Vector3(8f, -0.2f), new Vector2(4f, 2f));
-            Mark(squirrels, "leftPosition", new Vector3(-2f, 0f));
-            Mark(squirrels, "rightPosition", new Vector3(2f, 0f));
+            Spot(squirrels, "leftPosition", new Vector3(-2f, 0f));
+            Spot(squirrels, "rightPosition", new Vector3(2f, 0f));
             Set(Get(squirrels, "squirrel"), "speed", 4f);
             HazardPart<UnluckyShotTrigger>("UnluckyStone", level, new Vector3(11f, 0f), Vector2.one);
             Set(scene, "walkOutOfCourse", HazardPart<WalkOutOfCourse>("WalkOut", level, new Vector3(-18f, -0.2f), Vector2.one));
@@ -79,17 +79,17 @@ namespace Example
         {
             HazardPart<Planet>("Planet", level, new Vector3(-9f, -0.2f), new Vector2(2f, 1f), "zoneToActivate");
             var tail = HazardPart<CowTail>("CowTail", level, new Vector3(9.5f, -0.2f), new Vector2(2f, 1f), "tailHitArea");
-            Mark(tail, "startBallHitPosition", new Vector3(0.5f, 1f));
+            Spot(tail, "startBallHitPosition", new Vector3(0.5f, 1f));
             Skeleton(tail.skeletonAnimation, "CowTail");
             var tennis = HazardPart<TennisMachine>("TennisMachine", level, new Vector3(12f, -0.2f), new Vector2(2f, 1f), "colliderToActivate");
-            Mark(tennis, "shootPosition", new Vector3(0.5f, 1f));
+            Spot(tennis, "shootPosition", new Vector3(0.5f, 1f));
             Set(tennis, "shootVector", new Vector2(4f, 6f));
             Skeleton((SkeletonAnimation)Get(tennis, "skeletonAnimation"), "TennisMachine");
             var gull = HazardPart<BirdBallPickup>("Gull", level, new Vector3(-12f, -0.2f), new Vector2(2f, 1f), "colliderToActivate");
-            Mark(gull, "bird", new Vector3(0f, 5f));
-            Mark(gull, "dropDownPosition", new Vector3(-0.2f, 0f));
-            Mark(gull, "animationStartPosition", new Vector3(0.2f, 0f));
-            Mark(gull, "rightLimit", new Vector3(40f, 0f));
+            Spot(gull, "bird", new Vector3(0f, 5f));
+            Spot(gull, "dropDownPosition", new Vector3(-0.2f, 0f));
+            Spot(gull, "animationStartPosition", new Vector3(0.2f, 0f));
+            Spot(gull, "rightLimit", new Vector3(40f, 0f));
             Set(gull, "cameraPositionZ", -30f);
             Set(gull, "cameraMoveDuration", 1f);
             Set(gull, "dropVelocity", new Vector2(2f, 2f));
@@ -98,8 +98,8 @@ namespace Example
             Set(gull, "animator", flyOff);
             var belt = HazardPart<ConveyerBelt>("ConveyerBelt", level, new Vector3(7f, -0.2f), new Vector2(2f, 1f), "colliderOfBelt");
             Set(belt, "speed", new Vector3(2f, 0f));
-            Mark(belt, "leftBorder", new Vector3(-1f, 0f));
-            Mark(belt, "rightBorder", new Vector3(1f, 0f));
+            Spot(belt, "leftBorder", new Vector3(-1f, 0f));
+            Spot(belt, "rightBorder", new Vector3(1f, 0f));
             var escalator = HazardPart<SimpleMoovinSteps>("Escalator", level, new Vector3(-2f, -0.6f), Vector2.one, "triggerCollider");
             Set(escalator, "zuckoShouldRideCollider", Area(escalator.transform, "RideZone", new Vector3(-1.5f, 0.4f), Vector2.one));
             foreach (var mask in new[] { "maskStart", "maskEnd" })
@@ -119,15 +119,15 @@ namespace Example
             var skylight = HazardPart<HorizontalGlassController>("Skylight", level, new Vector3(-5f, -0.6f), new Vector2(2f, 1f));
             Set(skylight, "glassCollider", Area(skylight.transform, "Pane", Vector3.zero, new Vector2(2f, 0.2f), false));
             Set(skylight, "topZuckoBreakZone", Area(skylight.transform, "BreakZone", new Vector3(0f, -3f), new Vector2(2f, 1f)));
-            Mark(skylight, "leftLimitPosition", new Vector3(-1f, 0.4f));
-            Mark(skylight, "rightLimitPosition", new Vector3(1f, 0.4f));
+            Spot(skylight, "leftLimitPosition", new Vector3(-1f, 0.4f));
+            Spot(skylight, "rightLimitPosition", new Vector3(1f, 0.4f));
             var nest = HazardPart<SquirrelBallInHole>("SquirrelNest", level, new Vector3(3f, -0.2f), Vector2.one, "zoneForPickup");
-            Mark(nest, "squirrel", new Vector3(-1.5f, 0f));
+            Spot(nest, "squirrel", new Vector3(-1.5f, 0f));
             Set(Get(nest, "squirrel"), "speed", 4f);
-            Mark(nest, "leftPosition", new Vector3(-1.5f, 0f));
-            Mark(nest, "rightPosition", new Vector3(1.5f, 0f));
-            Mark(nest, "holePosition", new Vector3(2f, 0.5f));
-            Mark(nest, "inNestPosition", new Vector3(2f, 0.5f));
+            Spot(nest, "leftPosition", new Vector3(-1.5f, 0f));
+            Spot(nest, "rightPosition", new Vector3(1.5f, 0f));
+            Spot(nest, "holePosition", new Vector3(2f, 0.5f));
+            Spot(nest, "inNestPosition", new Vector3(2f, 0.5f));
             ((Animation)Get(nest, "goUpAnimation")).AddClip(new AnimationClip { length = 1f }, "SquirrelGoUp");
         }
 
@@ -141,18 +141,18 @@ namespace Example
             var metro = HazardPart<MetroSwitch>("Metro", level, new Vector3(-12f, -0.2f), new Vector2(2f, 1f), "trainRoof");
             Set(metro, "safeCollider1", Area(metro.transform, "Safe1", new Vector3(-1f, 2f), Vector2.one, false));
             Set(metro, "safeCollider2", Area(metro.transform, "Safe2", new Vector3(1f, 2f), Vector2.one, false));
-            Mark(metro, "exitPosition", new Vector3(10f, 0f));
+            Spot(metro, "exitPosition", new Vector3(10f, 0f));
             Build<MetroKid>("Kid", null, metro.transform).transform.localPosition = new Vector3(2f, 0f);
             var slide = HazardPart<ZuckoSlide>("Slide", level, new Vector3(1f, -0.2f), new Vector2(2f, 1f), "ballZoneToActivate");
             Set(slide, "zuckoZoneToActivate", Area(slide.transform, "Top", new Vector3(-13f, 0f), new Vector2(3f, 2f)));
-            Mark(slide, "walkStart", new Vector3(-12f, 0f));
-            Mark(slide, "slideStart", new Vector3(-11f, 0f));
-            Mark(slide, "slideExitStart", new Vector3(-2f, 0f));
-            Mark(slide, "slideExitEnd", new Vector3(-1f, 0f));
+            Spot(slide, "walkStart", new Vector3(-12f, 0f));
+            Spot(slide, "slideStart", new Vector3(-11f, 0f));
+            Spot(slide, "slideExitStart", new Vector3(-2f, 0f));
+            Spot(slide, "slideExitEnd", new Vector3(-1f, 0f));
             Ursula(level, new Vector3(28f, 0f));
             var ruin = Build<RuinController>("Ruin", null, level);
             ruin.transform.position = new Vector3(12f, -0.2f);
-            Mark(ruin, "reverbZoneDividerLine", new Vector3(0f, -5f));
+            Spot(ruin, "reverbZoneDividerLine", new Vector3(0f, -5f));
         }
 
         // Hole06: a switch with the barrel line it drives, a garbage line, a ramp, a window, a platform, a lift and an elevator.
@@ -160,20 +160,20 @@ namespace Example
         {
             var line = Build<CarryingMechanismController>("BarrelLine", null, level);
             line.transform.position = new Vector3(20f, 3f);
-            Mark(line, "leftLimit", new Vector3(-3f, 0f));
-            Mark(line, "rightLimit", new Vector3(3f, 0f));
+            Spot(line, "leftLimit", new Vector3(-3f, 0f));
+            Spot(line, "rightLimit", new Vector3(3f, 0f));
             Set(line, "speed", 1f);
             Set(line, "numberOfHands", 2);
             var arm = (GameObject)Get(line, "armWithBarrel");
             var barrelHand = Add<CarryingBarrelHand>(arm);
-            Mark(barrelHand, "topPosition", new Vector3(0f, -1f));
-            Mark(barrelHand, "bottomPosition", new Vector3(0f, -4f));
+            Spot(barrelHand, "topPosition", new Vector3(0f, -1f));
+            Spot(barrelHand, "bottomPosition", new Vector3(0f, -4f));
             Set(barrelHand, "zuckoTransform", ((Component)Get(scene, "player")).transform);
             Add<PlatformKepper>(Area(arm.transform, "Barrel", new Vector3(0f, -4f), Vector2.one).gameObject);
             var garbage = Build<CarryingGarbageController>("GarbageLine", null, level);
             garbage.transform.position = new Vector3(20f, 8f);
-            Mark(garbage, "leftLimit", new Vector3(-3f, 0f));
-            Mark(garbage, "rightLimit", new Vector3(3f, 0f));
+            Spot(garbage, "leftLimit", new Vector3(-3f, 0f));
+            Spot(garbage, "rightLimit", new Vector3(3f, 0f));
             Set(garbage, "speed", 1f);
             Set(garbage, "numberOfBags", 3);
             HazardPart<SwitchController>("BarrelSwitch", level, new Vector3(-11f, 0f), Vector2.one);
@@ -181,14 +181,14 @@ namespace Example
             var window = HazardPart<GlassController>("Window", level, new Vector3(12f, 0f), new Vector2(1f, 2f), "breakZone");
             Set(window, "glassCollider", Area(window.transform, "Pane", Vector3.zero, new Vector2(0.2f, 2f), false));
             var platform = HazardPart<SinglePlatform>("Platform", level, new Vector3(-8f, -0.6f), new Vector2(2f, 1f), "triggerCollider");
-            Mark(platform, "secondPlatformPos", new Vector3(0f, 2f));
+            Spot(platform, "secondPlatformPos", new Vector3(0f, 2f));
             var lift = Build<LiftController>("Lift", null, level);
             lift.transform.position = new Vector3(-2f, -0.6f);
-            Mark(lift, "secondPosition", new Vector3(0f, 2f));
+            Spot(lift, "secondPosition", new Vector3(0f, 2f));
             var cabine = (Transform)Get(lift, "cabine");
             Set(lift, "floorCollider", Area(cabine, "Floor", Vector3.zero, new Vector2(2f, 1f), false));
             ((Transform)Get(lift, "drivePosition")).SetParent(cabine, false);
-            Mark(lift, "drivePosition", new Vector3(-0.5f, 0.4f));
+            Spot(lift, "drivePosition", new Vector3(-0.5f, 0.4f));
             var elevator = Build<ActiveElevator>("Elevator", null, level);
             elevator.transform.position = new Vector3(4f, -0.6f);
             Set(elevator, "secondPosition", new Vector3(0f, 2f));
@@ -197,7 +197,7 @@ namespace Example
             var cabin = (Transform)Get(elevator, "cabin");
             Set(elevator, "floorCollider", Area(cabin, "Floor", Vector3.zero, new Vector2(2f, 1f), false));
             ((Transform)Get(elevator, "surfaceLimit")).SetParent(cabin, false);
-            Mark(elevator, "surfaceLimit", new Vector3(0f, 0.4f));
+            Spot(elevator, "surfaceLimit", new Vector3(0f, 0.4f));
         }
 
         // A child area of a part.
@@ -216,12 +216,12 @@ namespace Example
         {
             var ursula = HazardPart<UrsulaController>("Ursula", level, position, new Vector2(2f, 2f), "eatenTriggerCollider");
             Set(ursula, "endSize", new Vector2(2f, 3f));
-            Mark(ursula, "eatPosition", new Vector3(0.5f, 0.5f));
+            Spot(ursula, "eatPosition", new Vector3(0.5f, 0.5f));
             Skeleton(ursula.skeletonAnimation, "Ursula");
         }
 
         // Places a point that a part's field names, relative to the part.
-        private static void Mark(Component part, string field, Vector3 localPosition) => ((Component)Get(part, field)).transform.localPosition = localPosition;
+        private static void Spot(Component part, string field, Vector3 localPosition) => ((Component)Get(part, field)).transform.localPosition = localPosition;
 
         // Gives a skeleton its placeholder data from assets/Spine.
         private static void Skeleton(SkeletonAnimation skeleton, string name) => skeleton.skeletonDataAsset = SkeletonDataAsset.FromJson(LoadAsset<TextAsset>("Spine/" + name).text);
