@@ -21,7 +21,7 @@ namespace Example
             Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<PressAnyKeyToContinue>() != null, 60f);
             Console.WriteLine($"{SceneManager.GetActiveScene().name}: press any key");
             Engine.Run(0.5f);
-            Press(Mouse.current.leftButton);
+            Player.Press(Mouse.current.leftButton);
             Engine.Run(2f);
             var story = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().FirstOrDefault(b => b.name == "StoryMode");
             if (story != null)
@@ -38,12 +38,7 @@ namespace Example
             Engine.Run(20f);
 
             var ball = UnityEngine.Object.FindObjectOfType<TheBall>();
-            Mouse.current.position.SetValue(new Vector2(960f, 540f));
-            Mouse.current.leftButton.SetValue(1f);
-            Engine.Run(0.5f);
-            Mouse.current.position.SetValue(new Vector2(720f, 380f));
-            Engine.Run(0.5f);
-            Mouse.current.leftButton.SetValue(0f);
+            Player.PullBack(new Vector2(-240f, -160f));
             Engine.RunUntil(() => ball.isMoving, 5f);
             Engine.Run(1f);
             Console.WriteLine($"Shot: the ball flies at {ball.GetComponent<Rigidbody2D>().velocity.magnitude:0.0} m/s");
@@ -58,13 +53,6 @@ namespace Example
             foreach (var e in Engine.Exceptions)
                 Console.WriteLine(e);
             Console.WriteLine("Saved to " + Path.Combine(Application.persistentDataPath, "savegame.sv"));
-        }
-
-        private static void Press(UnityEngine.InputSystem.Controls.ButtonControl button)
-        {
-            button.SetValue(1f);
-            Engine.Step();
-            button.SetValue(0f);
         }
     }
 }

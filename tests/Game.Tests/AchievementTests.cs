@@ -39,16 +39,8 @@ namespace Game.Tests
         // Shoots with the mouse, then stops the ball on the ground at x, as the contacts would.
         private static void Shoot(float x)
         {
-            var ball = Object.FindObjectOfType<TheBall>();
-            Mouse.current.position.SetValue(new Vector2(960f, 540f));
-            Mouse.current.leftButton.SetValue(1f);
-            Engine.Run(0.5f);
-            Mouse.current.position.SetValue(new Vector2(720f, 380f));
-            Engine.Run(0.5f);
-            Mouse.current.leftButton.SetValue(0f);
-            Assert.True(Engine.RunUntil(() => ball.isMoving, 5f));
-            ball.transform.position = new Vector3(x, -0.2f);
-            ball.GetComponent<Rigidbody2D>().Sleep();
+            ShootWithMouse();
+            StopBall(x);
         }
 
         [Fact]

@@ -15,8 +15,6 @@ namespace Game.Tests
     {
         private const string ATMOSPHERE = "event:/Atmosphere/Atmos";
 
-        private static TheBall Ball => Object.FindObjectOfType<TheBall>();
-
         private static Collider2D BallCollider => Ball.GetComponent<Collider2D>();
 
         private static float Reverb
@@ -71,18 +69,6 @@ namespace Game.Tests
             PlayLevelFromMenu();
         }
 
-        // A mouse drag that shoots the ball up and to the right.
-        private static void Shoot()
-        {
-            Mouse.current.position.SetValue(new Vector2(960f, 540f));
-            Mouse.current.leftButton.SetValue(1f);
-            Engine.Run(0.5f);
-            Mouse.current.position.SetValue(new Vector2(720f, 380f));
-            Engine.Run(0.5f);
-            Mouse.current.leftButton.SetValue(0f);
-            Assert.True(Engine.RunUntil(() => Ball.GetVelocity().x > 0f, 5f));
-        }
-
         [Fact]
         public void ALevelStartsItsAtmosphereAndTheMetroTurnsTheReverbOn()
         {
@@ -105,7 +91,7 @@ namespace Game.Tests
         public void TheBallsHitSoundsFollowTheSurface()
         {
             PlayLevel("Hole03");
-            Shoot();
+            ShootWithMouse();
 
             var from = RuntimeManager.Instances.Count;
             Ball.SendMessage("OnCollisionEnter2D", new Collision2D(Named<BoxCollider2D>("ConcreteWall")));
@@ -127,7 +113,7 @@ namespace Game.Tests
         public void TheSeagullsFlyOffAndTheSquirrelStealsTheBall()
         {
             PlayLevel("Hole07");
-            Shoot();
+            ShootWithMouse();
             var gull = Object.FindObjectsOfType<SeagullController>().OrderBy(g => g.transform.position.x).First();
             var start = gull.transform.position;
 
@@ -184,7 +170,7 @@ namespace Game.Tests
             Ball.SendMessage("OnCollisionEnter2D", wall);
             Assert.Empty(SoundsSince(from));
 
-            Shoot();
+            ShootWithMouse();
             var body = Ball.GetComponent<Rigidbody2D>();
             foreach (var (speed, ground, surface) in new[] { (0.5f, 0.1f, 0.05f), (5f, 0.5f, 0.5f), (30f, 1f, 1f) })
             {

@@ -45,12 +45,26 @@ namespace Game.Tests
 
         protected static void Click(string name) => Click(Object.FindObjectsOfType<Button>().Single(b => b.name == name));
 
+        protected static TheBall Ball => Object.FindObjectOfType<TheBall>();
+
+        // Halts the ball on the ground at x, as a contact would.
+        protected static void StopBall(float x)
+        {
+            Ball.transform.position = new Vector3(x, -0.2f);
+            Ball.GetComponent<Rigidbody2D>().Sleep();
+        }
+
+        // Pulls back with the mouse (to the lower left by default, a shot up and to the right) until the ball flies.
+        protected static void ShootWithMouse(Vector2? pullBack = null)
+        {
+            Player.PullBack(pullBack ?? new Vector2(-240f, -160f));
+            Assert.True(Engine.RunUntil(() => Ball.isMoving, 5f));
+        }
+
         // Passes the title: any key, then the mode panel or the main menu.
         protected static void PassTitle()
         {
-            Mouse.current.leftButton.SetValue(1f);
-            Engine.Step();
-            Mouse.current.leftButton.SetValue(0f);
+            Player.Press(Mouse.current.leftButton);
             Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<ChooseGameModePanel>() != null || Splash.gameObject.activeInHierarchy, 5f));
         }
 

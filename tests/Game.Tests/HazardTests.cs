@@ -12,8 +12,6 @@ namespace Game.Tests
     // Hazards and active elements of Hole01 (a pond, a thunder cloud), Hole02 (a switch with its door, a pipe, platforms) and Hole03 to Hole06, level and progress resets.
     public class HazardTests : GameTest
     {
-        private static TheBall Ball => Object.FindObjectOfType<TheBall>();
-
         private static ZuckoController Golfer => Object.FindObjectOfType<ZuckoController>();
 
         private static string ScoreText => Field<Text>(Field<IngameScoreText>(InGameGui.instance, "ingameScoreText"), "scoreText").text;
@@ -34,21 +32,8 @@ namespace Game.Tests
         // A mouse drag to the lower left shoots the ball up and right, and it flies a moment.
         private static void Shoot()
         {
-            Mouse.current.position.SetValue(new Vector2(960f, 540f));
-            Mouse.current.leftButton.SetValue(1f);
-            Engine.Run(0.5f);
-            Mouse.current.position.SetValue(new Vector2(720f, 380f));
-            Engine.Run(0.5f);
-            Mouse.current.leftButton.SetValue(0f);
-            Assert.True(Engine.RunUntil(() => Ball.isMoving, 5f));
+            ShootWithMouse();
             Engine.Run(0.3f);
-        }
-
-        // Halts the ball on the ground at x, as a contact would.
-        private static void StopAt(float x)
-        {
-            Ball.transform.position = new Vector3(x, -0.2f);
-            Ball.GetComponent<Rigidbody2D>().Sleep();
         }
 
         // The ball enters the trigger of the level's T, as the physics would tell it.
@@ -64,7 +49,7 @@ namespace Game.Tests
             Shoot();
 
             Hit<WaterController>();
-            StopAt(4f);
+            StopBall(4f);
 
             Assert.NotNull(GameObject.Find("Splash"));
             Assert.True(Engine.RunUntil(() => Strokes(1), 5f));
@@ -79,14 +64,14 @@ namespace Game.Tests
             var exit = Field<Transform>(Object.FindObjectOfType<PipeControlPair>(), "exitPoint").position;
             Shoot();
 
-            StopAt(4f);
+            StopBall(4f);
 
             Assert.True(Engine.RunUntil(() => !Ball.enabled, 2f));
             Assert.True(Engine.RunUntil(() => Ball.enabled, 10f));
             Assert.True(Vector3.Distance(exit, Ball.transform.position) < 0.2f);
             Assert.True(Ball.isMoving && Strokes(0));
             Engine.Run(0.5f);
-            StopAt(12f);
+            StopBall(12f);
             Assert.True(Engine.RunUntil(() => Strokes(1), 5f));
             Assert.Empty(Engine.Exceptions);
         }
@@ -103,7 +88,7 @@ namespace Game.Tests
                 Shoot();
                 hit?.Invoke();
                 if (stop != null)
-                    StopAt(stop.Value);
+                    StopBall(stop.Value);
                 Assert.True(Engine.RunUntil(() => !Ball.isMoving, 0.5f));
                 var count = ++strokes;
                 Assert.True(Engine.RunUntil(() => Strokes(count) && Ball.transform.position == start, 20f));
@@ -112,11 +97,11 @@ namespace Game.Tests
             // The stone makes the shot unlucky; once the ball is holed, the golfer walks out of the course.
             Shoot();
             Hit<UnluckyShotTrigger>();
-            StopAt(-12f);
+            StopBall(-12f);
             Assert.True(Engine.RunUntil(() => Strokes(6) && Ball.isUnLuckyShot, 5f));
             Assert.True(Engine.RunUntil(() => Field<object>(Golfer, "zuckoState").ToString() == "IDLE", 20f));
             Shoot();
-            StopAt(15f);
+            StopBall(15f);
             Assert.True(Engine.RunUntil(() => Mathf.Abs(Golfer.transform.position.x + 18f) < 0.1f, 20f));
             Assert.True(Engine.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Hole04", 30f));
             Assert.Empty(Engine.Exceptions);
@@ -130,7 +115,7 @@ namespace Game.Tests
             var belt = Object.FindObjectOfType<ConveyerBelt>();
             void Land(float x, System.Action landing = null)
             {
-                StopAt(x);
+                StopBall(x);
                 landing?.Invoke();
                 Assert.True(Engine.RunUntil(() => !Ball.isMoving, 1f));
             }
@@ -168,7 +153,7 @@ namespace Game.Tests
             {
                 Shoot();
                 landing?.Invoke();
-                StopAt(x);
+                StopBall(x);
                 var count = ++strokes;
                 Assert.True(Engine.RunUntil(() => Strokes(count), 30f), "at " + x);
                 Assert.InRange(Golfer.transform.position.x, x - 1f, x + 1f);
@@ -196,7 +181,7 @@ namespace Game.Tests
             Hit<SwitchController>();
             Assert.Equal(2.3f * speed, Ball.GetVelocity().x, 3);
             Assert.True(window.broken);
-            StopAt(-8f);
+            StopBall(-8f);
             Assert.True(Engine.RunUntil(() => Strokes(1), 20f));
             Assert.True(Ball.transform.position.y > 1.5f);
             var x = hand.position.x;
@@ -206,7 +191,7 @@ namespace Game.Tests
             Shoot();
             Hit<SwitchController>();
             Assert.False(barrel.enabled);
-            StopAt(-2f);
+            StopBall(-2f);
             Assert.True(Engine.RunUntil(() => Strokes(2), 20f));
             Assert.True(Ball.transform.position.y > 1.5f && lift.position.y > liftBottom.y + 1.5f);
 
@@ -250,7 +235,7 @@ namespace Game.Tests
             var top = platform.position;
             Shoot();
             Hit<SwitchDoorController>();
-            StopAt(-6f);
+            StopBall(-6f);
             Assert.True(Engine.RunUntil(() => Strokes(1), 20f));
             Assert.True(Door.position != closed && platform.position != top && Ball.transform.position.y < -3f);
 
@@ -301,7 +286,7 @@ namespace Game.Tests
             PlayLevelFromMenu();
             Shoot();
 
-            StopAt(4f);
+            StopBall(4f);
 
             Assert.True(Engine.RunUntil(() => Strokes(1), 5f));
             Assert.All(GameManager.Levels.Take(3), level => Assert.Equal(0, GamePrefManager.GetSceneScore(level.FileName)));
@@ -328,7 +313,7 @@ namespace Game.Tests
             Assert.Equal(start, Ball.transform.position);
 
             Shoot();
-            StopAt(40f);
+            StopBall(40f);
             Assert.True(Engine.RunUntil(() => Strokes(2), 5f));
             Assert.Equal(start, Ball.transform.position);
             Assert.Empty(Engine.Exceptions);
@@ -375,7 +360,7 @@ namespace Game.Tests
             for (int stroke = 1; stroke <= 3; stroke++)
             {
                 Shoot();
-                StopAt(4f);
+                StopBall(4f);
                 Assert.True(Engine.RunUntil(() => Strokes(stroke), 5f));
             }
 
@@ -392,7 +377,7 @@ namespace Game.Tests
         {
             PlayLevel(0);
             Shoot();
-            StopAt(-8f);
+            StopBall(-8f);
             Assert.True(Engine.RunUntil(() => Strokes(1), 5f));
 
             GameManager.instance.ReloadLevel(true);
@@ -401,7 +386,7 @@ namespace Game.Tests
             Engine.Run(2f);
             GamePrefManager.SetIronMode();
             Shoot();
-            StopAt(-8f);
+            StopBall(-8f);
             Assert.True(Engine.RunUntil(() => Strokes(1), 5f));
             GameManager.instance.ReloadLevel(true);
             Engine.Run(3f);

@@ -26,8 +26,8 @@ namespace Game.Tests
             Assert.True(Splash.gameObject.activeInHierarchy);
         }
 
-        [Fact]
-        public void ALevelChosenOnTheScrollLoadsAndStarts()
+        // Starts with the first three holes played, in story mode, until the level scroll shows.
+        private static FullScreenLevelScroll StartWithThreeHolesPlayed()
         {
             StartToTitle();
             for (int i = 0; i < 3; i++)
@@ -36,6 +36,13 @@ namespace Game.Tests
             Click("StoryMode");
             var scroll = Field<FullScreenLevelScroll>(InGameGui.instance, "fullScreenScroll");
             Assert.True(Engine.RunUntil(() => scroll.gameObject.activeInHierarchy, 5f));
+            return scroll;
+        }
+
+        [Fact]
+        public void ALevelChosenOnTheScrollLoadsAndStarts()
+        {
+            var scroll = StartWithThreeHolesPlayed();
             var started = false;
             SceneController.LevelIntro += intro => started |= !intro;
 
@@ -53,14 +60,8 @@ namespace Game.Tests
         [Fact]
         public void TheZoomedOutScrollListsTheLevelsReachedAndPicksOne()
         {
-            StartToTitle();
-            for (int i = 0; i < 3; i++)
-                GamePrefManager.SetSceneScore(GameManager.Levels[i].FileName, 4);
-            PassTitle();
-            Click("StoryMode");
-            var scroll = Field<FullScreenLevelScroll>(InGameGui.instance, "fullScreenScroll");
+            var scroll = StartWithThreeHolesPlayed();
             var zoomed = Field<SelectLevelScroll>(InGameGui.instance, "selectLevelScroll");
-            Assert.True(Engine.RunUntil(() => scroll.gameObject.activeInHierarchy, 5f));
 
             InGameGui.instance.SwitchScrolls();
             Assert.True(Engine.RunUntil(() => zoomed.gameObject.activeInHierarchy && !Field<bool>(InGameGui.instance, "switchingScrolls"), 5f));

@@ -9,30 +9,7 @@ namespace Game.Tests
 {
     public class PlayTests : GameTest
     {
-        private static TheBall Ball => Object.FindObjectOfType<TheBall>();
-
         private static string ScoreText => Field<Text>(Field<IngameScoreText>(InGameGui.instance, "ingameScoreText"), "scoreText").text;
-
-        // Halts the ball on the ground where it is, as a contact would.
-        private static void StopBall(float x)
-        {
-            var body = Ball.GetComponent<Rigidbody2D>();
-            Ball.transform.position = new Vector3(x, -0.2f);
-            body.Sleep();
-        }
-
-        // Pulls back with the mouse from the middle of the screen by the given offset, then releases.
-        private static void ShootWithMouse(Vector2 pullBack)
-        {
-            var middle = new Vector2(960f, 540f);
-            Mouse.current.position.SetValue(middle);
-            Mouse.current.leftButton.SetValue(1f);
-            Engine.Run(0.5f);
-            Mouse.current.position.SetValue(middle + pullBack);
-            Engine.Run(0.5f);
-            Mouse.current.leftButton.SetValue(0f);
-            Assert.True(Engine.RunUntil(() => Ball.isMoving, 5f));
-        }
 
         [Fact]
         public void HolingOutSavesTheScoreAndLoadsTheNextLevel()

@@ -14,21 +14,12 @@ namespace Game.Tests
 {
     public class StoryTests : GameTest
     {
-        private static TheBall Ball => Object.FindObjectOfType<TheBall>();
-
         // Shoots the ball with a mouse drag and stops it at x, as PlayTests does.
         private static void ShootAndStopAt(float x)
         {
-            Mouse.current.position.SetValue(new Vector2(960f, 540f));
-            Mouse.current.leftButton.SetValue(1f);
-            Engine.Run(0.5f);
-            Mouse.current.position.SetValue(new Vector2(720f, 380f));
-            Engine.Run(0.5f);
-            Mouse.current.leftButton.SetValue(0f);
-            Assert.True(Engine.RunUntil(() => Ball.GetComponent<Rigidbody2D>().velocity.x > 0f, 5f));
+            ShootWithMouse();
             Engine.Run(0.3f);
-            Ball.transform.position = new Vector3(x, -0.2f);
-            Ball.GetComponent<Rigidbody2D>().Sleep();
+            StopBall(x);
         }
 
         [Fact]
