@@ -1,10 +1,11 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using UnityEngine.InputSystem.Controls;
 
 namespace Example
 {
-    // Plays as a person would, through the input the host sets: a press, and a pull back with the mouse.
+    // Plays as a person would, through the input the host sets: a press, a click on a control, and a pull back with the mouse.
     public static class Player
     {
         public static void Press(ButtonControl button)
@@ -12,6 +13,21 @@ namespace Example
             button.SetValue(1f);
             Engine.Step();
             button.SetValue(0f);
+        }
+
+        // Clicks a control with the pointer as the EventSystem passes it on: pointer down, held for a while, pointer up, then
+        // the Button's onClick where the button is live.
+        public static void Click(GameObject control, float hold = 0.1f)
+        {
+            var data = new PointerEventData(EventSystem.current);
+            foreach (var handler in control.GetComponents<IPointerDownHandler>())
+                handler.OnPointerDown(data);
+            Engine.Run(hold);
+            foreach (var handler in control.GetComponents<IPointerUpHandler>())
+                handler.OnPointerUp(data);
+            var button = control.GetComponent<UnityEngine.UI.Button>();
+            if (button != null && button.interactable && control.activeInHierarchy)
+                button.onClick.Invoke();
         }
 
         // Presses in the middle of the screen, pulls back by the given offset, then releases.

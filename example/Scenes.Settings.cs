@@ -42,6 +42,7 @@ namespace Example
             var resetPanel = (ResetPanel)Get(gui, "resetPanel");
             Set(resetPanel, "enableTutorialButton", Toggle<ToggleButton>("EnableTutorial", resetPanel.transform, _ => resetPanel.EnableTutorialButton));
             Ui<Button>("Confirm", resetPanel.transform).onClick.AddListener(resetPanel.ResetProgress);
+            Ui<Button>("Back", resetPanel.transform).onClick.AddListener(resetPanel.Close);
             Ui<Button>("ResetProgress", grid).onClick.AddListener(resetPanel.ShowResetPanel);
             elements.Add(options);
 

@@ -107,15 +107,39 @@ namespace Example
             AddButton(modes.transform, "ChallengeMode", modes.SelectChallengeMode);
             ((Button)Get(modes, "ironModeButton")).onClick.AddListener(modes.SetIronMode);
             ((Button)Get(Get(gui, "fullScreenScroll"), "skipLevelButton")).onClick.AddListener(gui.SkipLevelClicked);
+            // The pause menu's buttons in IngameButtons' order: continue, switch to story, settings, profile, wiki, artbook,
+            // reset level, one that ShowButtons never shows, the wishlist (its SocialUtil beside it) and exit.
             var menuButtons = (IngameButtons)Get(gui, "menuButtons");
-            Fill(menuButtons, "buttons", 10);
-            Fill(gui.QuickMenuButtons, "buttons", 3);
-            ((Button)Get(menuButtons, "exitButton")).onClick.AddListener(menuButtons.BackToMainMenu);
-            gui.QuickMenuButtons.OpenButton.onClick.AddListener(gui.ShowIngameMenuButtons);
+            var exitPanel = (ExitPanel)Get(gui, "exitPanel");
+            SocialUtil wishlist = null;
+            var pause = Fill(menuButtons, "buttons", gui.CloseMenu, gui.SwitchToStory, gui.ShowSettinsPanel, gui.ShowProfilePanel, gui.ShowWiki,
+                gui.ShowArtbookPanel, gui.Resetlevel, null, () => wishlist.OpenSteamPage(), exitPanel.Show);
+            Set(menuButtons, "wishlistButton", wishlist = pause[8].gameObject.AddComponent<SocialUtil>());
+            Set(menuButtons, "exitButton", pause[9].GetButton());
+            AddButton(exitPanel.transform, "ToTitle", menuButtons.BackToMainMenu);
+            AddButton(exitPanel.transform, "Quit", exitPanel.Quit);
+            AddButton(exitPanel.transform, "Cancel", exitPanel.Close);
+            // The quick menu of a level: its open and close buttons, then the pause menu, a reset in place and the camera.
+            var quick = gui.QuickMenuButtons;
+            foreach (var part in new[] { "openButton", "closeButton" })
+                Set(quick, part, Make(typeof(OpenCloseMenuButton), part, quick.transform, 1, false));
+            var quickButtons = Fill(quick, "buttons", gui.ShowIngameMenuButtons, () => GameManager.instance.ReloadLevel(false), gui.TakeScreenshot);
+            Set(gui, "resetLevelbutton", quickButtons[1].GetButton());
+            Set(gui, "cameraButton", quickButtons[2].GetButton());
+            quick.OpenButton.onClick.AddListener(quick.ShowButtons);
+            ((OpenCloseMenuButton)Get(quick, "closeButton")).GetButton().onClick.AddListener(gui.HideIngameMenuButtons);
+            ((LevelSelectZoomButton)Get(gui, "zoomButton")).GetButton().onClick.AddListener(gui.SwitchScrolls);
+            foreach (var arrow in new[] { "leftScrollButton", "rightScrollButton" })
+            {
+                var scrollButton = (ScrollButton)Get(Get(gui, "fullScreenScroll"), arrow);
+                Set(scrollButton, "button", scrollButton.gameObject.AddComponent<Button>());
+            }
             var levelEnd = (LevelEndScreen)Get(gui, "levelEndScreen");
             Add<UIPanelNavigation>(levelEnd.gameObject);
             ((Button)Get(levelEnd, "nextLevelButton")).onClick.AddListener(gui.LoadNextScene);
-            foreach (var hidden in new[] { "storySplashScreen", "chooseGameModePanel", "levelEndScreen", "guide", "wikiPanel", "exitPanel", "resetPanel",
+            ((Button)Get(levelEnd, "resetLevelButton")).onClick.AddListener(gui.Resetlevel);
+            ((Button)Get(levelEnd, "wikiButton")).onClick.AddListener(gui.ShowWiki);
+            foreach (var hidden in new[] { "quickMenuButtons", "storySplashScreen", "chooseGameModePanel", "levelEndScreen", "guide", "wikiPanel", "exitPanel", "resetPanel",
                          "confdConfirmationMenuSkipSwitch", "confirmationMenuSkipSwitch", "artbookPanel", "settingsPanel", "profilePanel", "endGameCredits", "buyFullGameButton", "shootIndicator", "selectLevelScroll" })
                 ((Component)Get(gui, hidden)).gameObject.SetActive(false);
             return canvas.gameObject;
@@ -256,19 +280,21 @@ namespace Example
             return button;
         }
 
-        // An array of serialized references with that many objects, as a scene file lists them.
-        private static void Fill(Component owner, string field, int count)
+        // A list of menu buttons, each its own object, built hidden, whose button runs its action, as a scene file lists them.
+        private static TweenFadeButtons[] Fill(Component owner, string field, params UnityEngine.Events.UnityAction[] onClicks)
         {
-            var type = FindField(owner, field).FieldType.GetElementType();
-            var array = Array.CreateInstance(type, count);
-            for (int i = 0; i < count; i++)
+            var buttons = new TweenFadeButtons[onClicks.Length];
+            for (int i = 0; i < buttons.Length; i++)
             {
-                var element = (Component)Make(type, field + i, owner.transform, 1);
-                if (element is TweenFadeButtons)
-                    Set(element, "button", element.gameObject.AddComponent<Button>());
-                array.SetValue(element, i);
+                buttons[i] = (TweenFadeButtons)Make(typeof(TweenFadeButtons), field + i, owner.transform, 1, false);
+                Set(buttons[i], "button", buttons[i].gameObject.AddComponent<Button>());
+                buttons[i].tween = Add<TweenPos>(buttons[i].gameObject);
+                if (onClicks[i] != null)
+                    buttons[i].GetButton().onClick.AddListener(onClicks[i]);
+                buttons[i].gameObject.SetActive(false);
             }
-            Set(owner, field, array);
+            Set(owner, field, buttons);
+            return buttons;
         }
 
         private static void Place(Component owner, string field, Vector3 position)
@@ -336,11 +362,13 @@ namespace Example
             go.SetActive(active);
         }
 
-        // Gives every empty serialized reference of a component an object of its own (or the scene's one of a game class), as a scene file does.
+        // Gives every empty serialized reference of a component an object of its own (or the scene's one of a game class, unless
+        // another field of the component holds that class already), as a scene file does.
         private static void Wire(object target, int depth)
         {
             if (target is Component component && target.GetType().Assembly == GameAssembly)
                 sceneObjects.TryAdd(target.GetType(), component);
+            var given = new HashSet<Type>();
             for (var type = target.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
             {
                 foreach (var field in type.GetFields(Fields))
@@ -359,7 +387,7 @@ namespace Example
                         value ??= Activator.CreateInstance(fieldType);
                     else if (value == null && depth < 8 && target is Component owner)
                     {
-                        value = Make(fieldType, field.Name, owner.transform, depth);
+                        value = Make(fieldType, field.Name, owner.transform, depth, given.Add(fieldType));
                         if (field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
                             MakeAsset((value as Component)?.gameObject ?? value as GameObject, false);
                     }
@@ -372,7 +400,7 @@ namespace Example
             }
         }
 
-        private static object Make(Type type, string name, Transform parent, int depth)
+        private static object Make(Type type, string name, Transform parent, int depth, bool shared = true)
         {
             if (type == typeof(GameObject))
             {
@@ -390,7 +418,7 @@ namespace Example
                 type = GameAssembly.GetTypes().FirstOrDefault(t => t.IsSubclassOf(type) && !t.IsAbstract) ?? type;
             if (type.IsSubclassOf(typeof(Component)) && !type.IsAbstract)
             {
-                if (type.Assembly == GameAssembly && sceneObjects.TryGetValue(type, out var existing))
+                if (shared && type.Assembly == GameAssembly && sceneObjects.TryGetValue(type, out var existing))
                     return existing;
                 var go = new GameObject(name);
                 go.transform.SetParent(parent, false);

@@ -293,6 +293,7 @@ public class InGameGui : FadePanel, IMenuInput {
 
     private IEnumerator StartLevelWhenLoaded(SceneController sceneController) {
         yield return null;
+        MenuSwitch?.Invoke(false);
         sceneController.StartLevel(OnCameraMenu, OnCameraMenuFinis, () => {
             CameraPanFinished();
             CheckGuide();

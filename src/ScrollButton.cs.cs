@@ -16,10 +16,17 @@ public class ScrollButton : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
 
     public void OnPointerDown(PointerEventData eventData)
     {
+        lastTimePressed = Time.unscaledTime;
+        snapToNext?.Invoke();
+        accelerate = StartCoroutine(ScrollToNext());
     }
 
     public void OnPointerUp(PointerEventData eventData)
     {
+        StopCoroutine(accelerate);
+        accelerating = false;
+        if (Time.unscaledTime - lastTimePressed >= PRESS_TIME)
+            stopScrollToNext?.Invoke();
     }
     public UnityEngine.UI.Button GetButton() {
         return button;

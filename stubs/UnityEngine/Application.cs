@@ -21,6 +21,9 @@ namespace UnityEngine
         public static string streamingAssetsPath { get; set; } = "StreamingAssets";
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.BelowNormal;
+
+        // The player quits, as Engine.Quit ends a run.
+        public static void Quit() => Engine.Quit();
     }
 
     public static class Debug

@@ -147,8 +147,7 @@ namespace Game.Tests
             Assert.Equal(1f, Volume(music));
             Assert.Equal(1f, Volume(sign));
 
-            Click(InGameGui.instance.QuickMenuButtons.OpenButton);
-            Assert.True(Engine.RunUntil(() => !Field<bool>(InGameGui.instance, "isInTransition"), 5f));
+            OpenPauseMenu();
             Engine.Run(1f);
             Assert.Equal(5.5f, Param(atmosphere, "Atmos 1-6"));
             Assert.Equal(0f, Volume(music));

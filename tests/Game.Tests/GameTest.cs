@@ -40,8 +40,12 @@ namespace Game.Tests
 
         protected static StorySplashScreen Splash => Field<StorySplashScreen>(InGameGui.instance, "storySplashScreen");
 
-        // Presses a button as a click does.
-        protected static void Click(Button button) => button.onClick.Invoke();
+        // Clicks a button that shows and takes clicks.
+        protected static void Click(Button button)
+        {
+            Assert.True(button.gameObject.activeInHierarchy && button.interactable, button.name + " is not live");
+            Player.Click(button.gameObject);
+        }
 
         protected static void Click(string name) => Click(Object.FindObjectsOfType<Button>().Single(b => b.name == name));
 
@@ -69,12 +73,17 @@ namespace Game.Tests
         }
 
         // Starts the game and passes the title into the main menu, in story mode if no mode was chosen.
-        protected static void StartToMainMenu()
+        protected static void StartToMainMenu(string mode = "StoryMode")
         {
             StartToTitle();
+            PassTitleToMainMenu(mode);
+        }
+
+        protected static void PassTitleToMainMenu(string mode = "StoryMode")
+        {
             PassTitle();
             if (Object.FindObjectOfType<ChooseGameModePanel>() != null)
-                Click("StoryMode");
+                Click(mode);
             Assert.True(Engine.RunUntil(() => Splash.gameObject.activeInHierarchy, 5f));
         }
 
@@ -86,6 +95,22 @@ namespace Game.Tests
             Splash.Confirm();
             Assert.True(Engine.RunUntil(() => started, 30f));
         }
+
+        // Opens the level's quick menu and clicks one of its buttons: the pause menu, a reset in place, the camera.
+        protected static void ClickQuickMenu(int button)
+        {
+            Click(InGameGui.instance.QuickMenuButtons.OpenButton);
+            Click(Field<TweenFadeButtons[]>(InGameGui.instance.QuickMenuButtons, "buttons")[button].GetButton());
+        }
+
+        protected static void OpenPauseMenu()
+        {
+            ClickQuickMenu(0);
+            Assert.True(Engine.RunUntil(() => InGameGui.instance.IsInMenu && !Field<bool>(InGameGui.instance, "isInTransition"), 10f));
+        }
+
+        // A button of the pause menu, in IngameButtons' order.
+        protected static Button PauseButton(int index) => Field<TweenFadeButtons[]>(Field<IngameButtons>(InGameGui.instance, "menuButtons"), "buttons")[index].GetButton();
 
         public void Dispose()
         {

@@ -239,7 +239,7 @@ namespace Game.Tests
             Assert.True(Engine.RunUntil(() => Strokes(1), 20f));
             Assert.True(Door.position != closed && platform.position != top && Ball.transform.position.y < -3f);
 
-            GameManager.instance.ReloadLevel(false);
+            ClickQuickMenu(1);
 
             Assert.True(Engine.RunUntil(() => Strokes(0), 10f));
             Assert.Equal(start, Ball.transform.position);
@@ -270,6 +270,7 @@ namespace Game.Tests
             Assert.Equal(0, GamePrefManager.GetLastPlayedLevel());
             Assert.False(GamePrefManager.IsBallsTypeSelected());
             Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<PressAnyKeyToContinue>() != null, 60f));
+            Assert.False(Splash.gameObject.activeInHierarchy);
             Assert.Empty(Engine.Exceptions);
         }
 

@@ -1,3 +1,7 @@
+using System;
+using System.IO;
+using System.Linq;
+using Example;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -26,86 +30,201 @@ namespace Game.Tests
             Assert.True(Splash.gameObject.activeInHierarchy);
         }
 
-        // Starts with the first three holes played, in story mode, until the level scroll shows.
-        private static FullScreenLevelScroll StartWithThreeHolesPlayed()
+        private static FullScreenLevelScroll Scroll => Field<FullScreenLevelScroll>(InGameGui.instance, "fullScreenScroll");
+
+        // Starts with the first three holes played, in story mode, and plays the first from the main menu.
+        private static void PlayTheFirstOfThreeHolesPlayed()
         {
             StartToTitle();
             for (int i = 0; i < 3; i++)
                 GamePrefManager.SetSceneScore(GameManager.Levels[i].FileName, 4);
             PassTitle();
             Click("StoryMode");
-            var scroll = Field<FullScreenLevelScroll>(InGameGui.instance, "fullScreenScroll");
-            Assert.True(Engine.RunUntil(() => scroll.gameObject.activeInHierarchy, 5f));
-            return scroll;
+            Assert.True(Engine.RunUntil(() => Splash.gameObject.activeInHierarchy, 5f));
+            PlayLevelFromMenu();
+        }
+
+        // Does what loads a level, waits until the level has started, then shoots: the ball flies.
+        private static void LoadsAndTheShotFlies(Action load, string level)
+        {
+            var started = false;
+            SceneController.LevelIntro += intro => started |= !intro;
+            load();
+            Assert.True(Engine.RunUntil(() => started, 30f));
+            Assert.Equal(level, SceneManager.GetActiveScene().name);
+            ShootWithMouse();
+            Assert.Equal(1f, Time.timeScale);
         }
 
         [Fact]
-        public void ALevelChosenOnTheScrollLoadsAndStarts()
+        public void ALevelPickedWithTheArrowsLoadsAndItsFirstShotFlies()
         {
-            var scroll = StartWithThreeHolesPlayed();
-            var started = false;
-            SceneController.LevelIntro += intro => started |= !intro;
+            PlayTheFirstOfThreeHolesPlayed();
+            OpenPauseMenu();
+            var right = Field<ScrollButton>(Scroll, "rightScrollButton");
+            Player.Click(right.gameObject);
+            Engine.Run(0.5f);
+            Player.Click(right.gameObject);
+            Engine.Run(0.5f);
+            Assert.Equal(2, Scroll.CalculateNearestToMiddle());
 
-            scroll.SnapToElementInstant(2);
-            scroll.StartLevel();
-
-            Assert.True(Engine.RunUntil(() => started, 30f));
-            Assert.Equal("Hole03", SceneManager.GetActiveScene().name);
+            LoadsAndTheShotFlies(() => Click(Field<Button>(Scroll, "startResetLevelButton")), "Hole03");
             Assert.Equal(2, GameManager.instance.GetCurrentLevelIndex());
-            Assert.Contains("strokes", Field<Text>(Field<IngameScoreText>(InGameGui.instance, "ingameScoreText"), "scoreText").text);
-            Assert.Contains("5</color>", Field<Text>(Field<IngameScoreText>(InGameGui.instance, "ingameScoreText"), "scoreText").text);
+            var score = Field<Text>(Field<IngameScoreText>(InGameGui.instance, "ingameScoreText"), "scoreText").text;
+            Assert.Contains("strokes", score);
+            Assert.Contains("5</color>", score);
             Assert.Empty(Engine.Exceptions);
         }
 
         [Fact]
-        public void TheZoomedOutScrollListsTheLevelsReachedAndPicksOne()
+        public void AnArrowHeldDownScrollsOnAndStopsOnALevel()
         {
-            var scroll = StartWithThreeHolesPlayed();
+            PlayTheFirstOfThreeHolesPlayed();
+            OpenPauseMenu();
+
+            Player.Click(Field<ScrollButton>(Scroll, "rightScrollButton").gameObject, 1.5f);
+            Engine.Run(1f);
+
+            Assert.True(Scroll.CalculateNearestToMiddle() > 0);
+            Assert.True(Field<Button>(Scroll, "startResetLevelButton").gameObject.activeInHierarchy);
+        }
+
+        [Fact]
+        public void ALevelPickedOnTheZoomedOutScrollLoadsAndItsFirstShotFlies()
+        {
+            PlayTheFirstOfThreeHolesPlayed();
+            OpenPauseMenu();
             var zoomed = Field<SelectLevelScroll>(InGameGui.instance, "selectLevelScroll");
 
-            InGameGui.instance.SwitchScrolls();
+            Click(Field<LevelSelectZoomButton>(InGameGui.instance, "zoomButton").GetButton());
             Assert.True(Engine.RunUntil(() => zoomed.gameObject.activeInHierarchy && !Field<bool>(InGameGui.instance, "switchingScrolls"), 5f));
             var levels = zoomed.GetComponentsInChildren<FullScreenLevelScrollElement>();
             Assert.Equal(4, levels.Length);
-
             levels[2].Clicked();
+            Assert.True(Engine.RunUntil(() => Scroll.gameObject.activeInHierarchy && !zoomed.gameObject.activeInHierarchy, 5f));
+            Assert.Equal(2, Scroll.CalculateNearestToMiddle());
 
-            Assert.True(Engine.RunUntil(() => scroll.gameObject.activeInHierarchy && !zoomed.gameObject.activeInHierarchy, 5f));
-            Assert.Equal(2, scroll.CalculateNearestToMiddle());
+            LoadsAndTheShotFlies(() => Click(Field<Button>(Scroll, "startResetLevelButton")), "Hole03");
         }
 
         [Fact]
-        public void TheQuickMenuPausesResumesAndLeadsBackToTheTitle()
+        public void ThePauseMenuContinuesThenExitLeadsToTheTitleFromWhichALevelRuns()
         {
             StartToMainMenu();
             PlayLevelFromMenu();
+            Assert.False(PauseButton(1).gameObject.activeInHierarchy);
+            OpenPauseMenu();
+            Assert.Equal(0f, Time.timeScale);
+            Assert.False(PauseButton(1).gameObject.activeInHierarchy);
+            Assert.False(PauseButton(5).gameObject.activeInHierarchy);
 
-            Click(InGameGui.instance.QuickMenuButtons.OpenButton);
-            Assert.True(Engine.RunUntil(() => InGameGui.instance.IsInMenu && Time.timeScale == 0f && !Field<bool>(InGameGui.instance, "isInTransition"), 10f));
-
-            InGameGui.instance.Cancel();
+            Click(PauseButton(0));
             Assert.True(Engine.RunUntil(() => !InGameGui.instance.IsInMenu && Time.timeScale == 1f, 10f));
+            Assert.True(InGameGui.instance.QuickMenuButtons.OpenButton.gameObject.activeInHierarchy);
 
-            Click(InGameGui.instance.QuickMenuButtons.OpenButton);
-            Engine.Run(2f);
-            Click(Field<Button>(Field<IngameButtons>(InGameGui.instance, "menuButtons"), "exitButton"));
-
+            OpenPauseMenu();
+            Click(PauseButton(9));
+            Engine.Run(1f);
+            Click("ToTitle");
             Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<PressAnyKeyToContinue>() != null, 60f));
+            Assert.False(InGameGui.instance.QuickMenuButtons.gameObject.activeInHierarchy);
+            PassTitleToMainMenu();
+            LoadsAndTheShotFlies(() => Splash.Confirm(), "Hole01");
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Theory]
+        [InlineData(2, "settingsPanel")]
+        [InlineData(3, "profilePanel")]
+        [InlineData(4, "wikiPanel")]
+        [InlineData(5, "artbookPanel")]
+        public void APauseMenuButtonOpensItsPanel(int button, string panel)
+        {
+            StartToMainMenu();
+            GamePrefManager.FinishedWholeGame();
+            PlayLevelFromMenu();
+            OpenPauseMenu();
+
+            Click(PauseButton(button));
+
+            Assert.True(Engine.RunUntil(() => Field<Component>(InGameGui.instance, panel).gameObject.activeInHierarchy, 5f));
             Assert.Empty(Engine.Exceptions);
         }
 
         [Fact]
-        public void ASkippedLevelIsConfirmedThenTheNextOneLoads()
+        public void ExitThenQuitEndsTheGameAndSaves()
         {
             StartToMainMenu();
             PlayLevelFromMenu();
-            InGameGui.instance.SkipLevelClicked();
+            OpenPauseMenu();
+            Click(PauseButton(9));
+            Engine.Run(1f);
+            File.Delete(SaveFile);
+
+            Click("Quit");
+
+            Assert.True(File.Exists(SaveFile));
+        }
+
+        [Fact]
+        public void ResetLevelFromThePauseMenuLoadsTheLevelAgain()
+        {
+            StartToMainMenu();
+            PlayLevelFromMenu();
+            OpenPauseMenu();
+
+            LoadsAndTheShotFlies(() => Click(PauseButton(6)), "Hole01");
+        }
+
+        [Fact]
+        public void ASkippedLevelIsConfirmedThenTheNextOneRuns()
+        {
+            StartToMainMenu();
+            PlayLevelFromMenu();
+            InGameGui.instance.UpdateScore(GameManager.instance.GetCurrentLevel().Pair + 5);
+            OpenPauseMenu();
+            Click(Field<Button>(Scroll, "skipLevelButton"));
             Engine.Run(1f);
 
-            Click(Field<Button>(InGameGui.instance.confirmationMenuSkipSwitch, "confirmButton"));
-
-            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Hole02", 10f));
+            LoadsAndTheShotFlies(() => Click(Field<Button>(InGameGui.instance.confirmationMenuSkipSwitch, "confirmButton")), "Hole02");
             Assert.Equal(-100, GamePrefManager.GetSceneScore("Hole01"));
+        }
+
+        [Fact]
+        public void AProgressResetFromALevelLeadsToTheTitleThenALevelRuns()
+        {
+            StartToMainMenu();
+            PlayLevelFromMenu();
+            OpenPauseMenu();
+            Click(PauseButton(2));
+            Engine.Run(1f);
+            Click("ResetProgress");
+            Engine.Run(1f);
+            Click("Back");
+            Assert.False(Field<ResetPanel>(InGameGui.instance, "resetPanel").gameObject.activeInHierarchy);
+            Click("ResetProgress");
+            Engine.Run(1f);
+            Click("Confirm");
+
+            Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<PressAnyKeyToContinue>() != null, 60f));
+            Assert.False(InGameGui.instance.QuickMenuButtons.OpenButton.gameObject.activeInHierarchy);
+            PassTitleToMainMenu();
+            LoadsAndTheShotFlies(() => Splash.Confirm(), "Hole01");
+        }
+
+        [Fact]
+        public void TheEndScreensResetLoadsTheLevelAgain()
+        {
+            StartToMainMenu("ChallengeMode");
+            PlayLevelFromMenu();
+            ShootWithMouse();
+            Engine.Run(0.3f);
+            StopBall(15f);
+            Assert.True(Engine.RunUntil(() => InGameGui.instance.IsEndScreenVisible, 20f));
+            Engine.Run(1f);
+
+            LoadsAndTheShotFlies(() => Click(Field<Button>(Field<LevelEndScreen>(InGameGui.instance, "levelEndScreen"), "resetLevelButton")), "Hole01");
+            Assert.False(InGameGui.instance.IsEndScreenVisible);
         }
     }
 }

@@ -39,7 +39,7 @@ namespace Game.Tests
             StartToMainMenu();
             PlayLevelFromMenu();
 
-            InGameGui.instance.TakeScreenshot();
+            ClickQuickMenu(2);
 
             Assert.True(Engine.RunUntil(() => NativeShare.Shared.Count > 0, 5f));
             var file = Assert.Single(NativeShare.Shared);

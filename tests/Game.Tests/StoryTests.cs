@@ -87,19 +87,16 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AHoleInOneUnlocksAWikiEntryThatTheWikiShows()
+        public void AHoleInOneUnlocksAWikiEntryThatTheEndScreensWikiButtonShows()
         {
-            StartToTitle();
-            PassTitle();
-            Click("ChallengeMode");
-            Assert.True(Engine.RunUntil(() => Splash.gameObject.activeInHierarchy, 5f));
+            StartToMainMenu("ChallengeMode");
             PlayLevelFromMenu();
 
             ShootAndStopAt(15f);
             var notification = Field<Text>(Field<BallNotification>(InGameGui.instance, "ballNotification"), "messageLabel");
             Assert.True(Engine.RunUntil(() => InGameGui.instance.IsEndScreenVisible && notification.text == "New wiki entry unlocked", 10f));
 
-            InGameGui.instance.ShowWiki();
+            Click(Field<Button>(Field<LevelEndScreen>(InGameGui.instance, "levelEndScreen"), "wikiButton"));
             Engine.Run(1f);
             var wiki = Field<WikiPanel>(InGameGui.instance, "wikiPanel");
             Assert.True(wiki.gameObject.activeInHierarchy);

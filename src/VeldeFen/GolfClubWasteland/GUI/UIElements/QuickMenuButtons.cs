@@ -12,10 +12,17 @@ namespace VeldeFen.GolfClubWasteland.GUI.UIElements
 
         public void Show()
         {
+            gameObject.SetActive(true);
+            closeButton.gameObject.SetActive(false);
+            foreach (var button in buttons)
+                button.gameObject.SetActive(false);
+            openButton.gameObject.SetActive(true);
+            openButton.AnimateShow();
         }
 
         public void Hide()
         {
+            gameObject.SetActive(false);
         }
 
         public void CloseButtons()
