@@ -81,6 +81,13 @@ namespace Example
             elements.Add(Ui<SettingsCreditsMenu>("Credits", profile.transform, "scrollText", credits, "bufferElementList", buffer, "verticalScroll", Ui<VerticalScroll>("CreditsScroll", profile.transform)));
         }
 
+        // The radio's episodes, each as long as its bank gives it, so that one passes to the next.
+        static partial void SetUpRadio(Radio radio)
+        {
+            FMOD.Studio.EventDescription.Lengths["event:/Radio/RNFM 1"] = 20000;
+            FMOD.Studio.EventDescription.Lengths["event:/Radio/RNFM 2"] = 20000;
+        }
+
         // The levels where the radio loses its signal.
         private static readonly string[] LevelsWithoutSignal = { "Hole01" };
 

@@ -13,7 +13,12 @@ public class OptionsSettings : SettingsHorizontalScrollElement
     {
         soundScale.posChange = SoundManager.SetVolume;
         radioScale.posChange = vol => Radio.instance.SetRadioVolume(vol);
-        radioButton.stateChangeCallback = state => Radio.instance.SetRadioEnabled(state == RadioButton.State.ON);
+        radioButton.stateChangeCallback = state =>
+        {
+            if (state == RadioButton.State.OFF) Radio.instance.StopRadio();
+            Radio.instance.SetRadioEnabled(state == RadioButton.State.ON);
+            if (state == RadioButton.State.ON) Radio.instance.StartRadio();
+        };
         sensitivityScale.posChange = GamePrefManager.SetSensitivity;
     }
 

@@ -65,6 +65,7 @@ public class StorySplashScreen : MonoBehaviour
         }
         else if (playButton.gameObject.activeInHierarchy)
         {
+            Radio.instance.StartRadio();
             InGameGui.instance.OnLevelSelect(level);
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for the FMOD Studio API (FMOD, FMOD.Studio): event instances, buses and global parameters keep their state; nothing is heard.
+// Stand-in for the FMOD Studio API (FMOD, FMOD.Studio): event instances, buses and global parameters keep their state; an event with a length ends; nothing is heard.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -25,6 +25,8 @@ namespace FMOD.Studio
     public struct EventDescription
     {
         private static readonly List<string> parameterNames = new List<string>();
+        // The length in milliseconds of each event, as its bank gives it (the host sets them); an event without one plays until stopped.
+        public static readonly Dictionary<string, int> Lengths = new Dictionary<string, int>();
         internal string path;
 
         internal static string ParameterName(PARAMETER_ID id) => parameterNames[(int)id.data1];
@@ -55,6 +57,7 @@ namespace FMOD.Studio
             public ATTRIBUTES_3D attributes;
             public readonly Dictionary<string, float> parameters = new Dictionary<string, float>();
             public int Position => position + (playback == PLAYBACK_STATE.PLAYING && !paused ? (int)((Time.unscaledTime - since) * 1000f) : 0);
+            public bool Ended => playback == PLAYBACK_STATE.PLAYING && path != null && EventDescription.Lengths.TryGetValue(path, out var length) && Position >= length;
         }
 
         private State state;
@@ -94,6 +97,7 @@ namespace FMOD.Studio
 
         public RESULT getPlaybackState(out PLAYBACK_STATE state)
         {
+            if (this.state != null && this.state.Ended) stop(STOP_MODE.IMMEDIATE);
             state = this.state?.playback ?? PLAYBACK_STATE.STOPPED;
             return Result;
         }
