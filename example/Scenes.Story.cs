@@ -117,6 +117,8 @@ namespace Example
             roots.Add(end.gameObject);
             var final = Build<FinalSceneController>("FinalScene", null, null, false);
             Place(final, "textCameraTransform", new Vector3(0f, 3f));
+            // The line that types out where the camera rises to, as it gets there.
+            Build<TextTypeAnim>("Line", t => { Set(t, "key", "TheEnd"); Set(t, "animateTime", 8f); }, (Transform)Get(final, "textCameraTransform"));
             roots.Add(final.gameObject);
 
             var credits = (EngGameCreditsText)Get(InGameGui.instance, "endGameCredits");

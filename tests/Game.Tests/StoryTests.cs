@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
@@ -32,12 +33,12 @@ namespace Game.Tests
             Engine.Run(1f);
             var steps = Field<List<InstructionStep>>(Field<List<InstructionsPanel>>(guide, "instructions")[0], "ingameSteps");
             Assert.True(guide.gameObject.activeInHierarchy);
-            Assert.Equal("InstructionStepSHOOT_BALL", Field<Text>(steps[0], "message").text);
+            Assert.Equal("Drag back with the mouse and let go to shoot.", Field<Text>(steps[0], "message").text);
 
             ShootAndStopAt(0f);
             Engine.Run(1f);
             Assert.True(steps[1].gameObject.activeInHierarchy);
-            Assert.Equal("InstructionStepMOVE_CAMERA", Field<Text>(steps[1], "message").text);
+            Assert.Equal("Hold the right button and drag to look around.", Field<Text>(steps[1], "message").text);
 
             Mouse.current.rightButton.SetValue(1f);
             Engine.Run(0.2f);
@@ -103,9 +104,9 @@ namespace Game.Tests
             Engine.Run(1f);
             var wiki = Field<WikiPanel>(InGameGui.instance, "wikiPanel");
             Assert.True(wiki.gameObject.activeInHierarchy);
-            Assert.Equal("Wiki0_0", Field<Text>(wiki, "entryText").text);
+            Assert.Equal("Hole 1, note 1: what the course keeps.", Field<Text>(wiki, "entryText").text);
             wiki.Select(Vector2.right);
-            Assert.Equal("Wiki0_1", Field<Text>(wiki, "entryText").text);
+            Assert.Equal("Hole 1, note 2: what the course keeps.", Field<Text>(wiki, "entryText").text);
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -131,8 +132,8 @@ namespace Game.Tests
             Assert.Empty(Engine.Exceptions);
         }
 
-        [Fact]
-        public void TheEndingWalksToTheCreditsAndReturnsToTheFirstHole()
+        // Starts the game at the last level, the end, and confirms its splash until the end scene loads.
+        private static void StartTheEnd()
         {
             StartToTitle();
             GamePrefManager.SetLastPlayedLevel(GameManager.Levels.Count - 1);
@@ -141,6 +142,45 @@ namespace Game.Tests
             Assert.True(Engine.RunUntil(() => Splash.gameObject.activeInHierarchy, 5f));
             Splash.Confirm();
             Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "TheEnd", 20f));
+        }
+
+        [Fact]
+        public void TheEndTypesItsLineLetterByLetterThenFadesIt()
+        {
+            StartTheEnd();
+            var line = Field<Text>(Object.FindObjectOfType<TextTypeAnim>(), "typeText");
+
+            Assert.True(Engine.RunUntil(() => line.text == "The e", 10f));
+            Assert.True(Engine.RunUntil(() => line.text == "The end", 10f));
+            Assert.Equal(1f, line.canvasRenderer.GetAlpha());
+            Assert.True(Engine.RunUntil(() => line.canvasRenderer.GetAlpha() == 0f, 5f));
+        }
+
+        [Fact]
+        public void TheWikiTutorialAndEndingTextsReadInEachLanguage()
+        {
+            StartToMainMenu();
+            InGameGui.instance.ShowSettinsPanel();
+            Engine.Run(1f);
+            var steps = new[] { "SHOOT_BALL", "MOVE_CAMERA", "ZOOM_CAMERA" }.SelectMany(s => new[] { s, "Controller" + s, "Controller" + s + "_PS4", "Controller" + s + "_XBOX" });
+            var keys = GameManager.Levels.SelectMany((level, i) => new[] { level.WikiUnlock1, level.WikiUnlock2 }.Where(unlock => unlock > 0).Select((_, n) => $"Wiki{i}_{n}"))
+                .Concat(steps.Concat(new[] { "HAZARD", "ControllerHAZARD" }).Select(s => "InstructionStep" + s))
+                .Concat(Enumerable.Range(0, 9).Select(i => "GameEnd" + i)).Append("wikiLocked").ToList();
+
+            var languages = new List<SystemLanguage>();
+            foreach (var language in Object.FindObjectsOfType<LanguageButton>())
+            {
+                language.button.onClick.Invoke();
+                languages.Add(LocalizationManager.instance.currentLanguage);
+                Assert.All(keys, key => Assert.NotEqual(key, LocalizationManager.instance.GetLocalizedValue(key)));
+            }
+            Assert.Equal(Scenes.Languages.OrderBy(l => l), languages.OrderBy(l => l));
+        }
+
+        [Fact]
+        public void TheEndingWalksToTheCreditsAndReturnsToTheFirstHole()
+        {
+            StartTheEnd();
             Engine.Run(1f);
 
             InGameGui.instance.Confirm();
@@ -151,7 +191,9 @@ namespace Game.Tests
             Engine.Step();
             Mouse.current.leftButton.SetValue(0f);
 
-            var credits = Field<Text>(Field<EngGameCreditsText>(InGameGui.instance, "endGameCredits"), "scrollCredits");
+            var endGame = Field<EngGameCreditsText>(InGameGui.instance, "endGameCredits");
+            Assert.True(Engine.RunUntil(() => Field<Text>(endGame, "endGame").text == "The last ball has fallen.", 200f, 0.1f));
+            var credits = Field<Text>(endGame, "scrollCredits");
             Assert.True(Engine.RunUntil(() => credits.text == "Thanks for playing", 200f, 0.1f));
             Assert.True(GamePrefManager.HasFinishedWholeGame());
             var artbook = Field<ArtbookPanel>(InGameGui.instance, "artbookPanel");
