@@ -42,11 +42,17 @@ namespace Example
             Engine.RunUntil(() => ball.isMoving, 5f);
             Engine.Run(1f);
             Console.WriteLine($"Shot: the ball flies at {ball.GetComponent<Rigidbody2D>().velocity.magnitude:0.0} m/s");
-            var hole = GameObject.Find("Hole").transform.position;
-            ball.transform.position = new Vector3(hole.x, -0.2f);
+            var hole = GameObject.Find("Hole");
+            ball.transform.position = new Vector3(hole.transform.position.x, -0.2f);
             ball.GetComponent<Rigidbody2D>().Sleep();
+            ball.SendMessage("OnTriggerEnter2D", hole.GetComponent<Collider2D>());
             Engine.RunUntil(() => SceneManager.GetActiveScene().name != level, 30f);
             Console.WriteLine($"In the hole: score {GamePrefManager.GetSceneScore(level)}, best {GamePrefManager.GetBestSceneScore(level)}; next: {SceneManager.GetActiveScene().name}");
+
+            Console.WriteLine("The window loses focus and regains it");
+            Engine.Focus(false);
+            Engine.Run(1f);
+            Engine.Focus(true);
 
             Engine.Quit();
             Console.WriteLine("Errors: " + Engine.Exceptions.Count);

@@ -182,6 +182,7 @@ namespace Example
             Set(ball, "rb2d", body);
             Set(scene, "ballCollider", ball.gameObject.AddComponent<CircleCollider2D>());
             var hole = new GameObject("Hole");
+            hole.tag = "Hole";
             hole.transform.SetParent(scene.transform, false);
             hole.transform.position = new Vector3(15f, 0f);
             var holeCollider = hole.AddComponent<BoxCollider2D>();

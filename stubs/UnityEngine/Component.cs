@@ -70,6 +70,7 @@ namespace UnityEngine
             {
                 awoken = true;
                 Engine.Call(this, "Awake");
+                Engine.Call(this, "OnApplicationPause", false); // as Unity does, once after Awake
             }
             if (enabledSelf && !isDestroyed)
                 SetEnabledState(true);

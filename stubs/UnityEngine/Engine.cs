@@ -86,6 +86,16 @@ namespace UnityEngine
                 Call(behaviour, "OnApplicationQuit");
         }
 
+        // The player's window loses or regains focus: every live behaviour gets OnApplicationFocus, then OnApplicationPause (paused while unfocused).
+        public static void Focus(bool focus)
+        {
+            foreach (var behaviour in LiveObjects().SelectMany(go => go.components.OfType<MonoBehaviour>()).ToList())
+            {
+                Call(behaviour, "OnApplicationFocus", focus);
+                Call(behaviour, "OnApplicationPause", !focus);
+            }
+        }
+
         public static void Reset()
         {
             foreach (var go in objects.ToList())

@@ -1,4 +1,6 @@
 using System.Linq;
+using FMOD.Studio;
+using FMODUnity;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
@@ -20,12 +22,35 @@ namespace Game.Tests
             Engine.Run(0.5f);
 
             StopBall(15f);
+            Ball.SendMessage("OnTriggerEnter2D", GameObject.Find("Hole").GetComponent<Collider2D>());
+            Assert.Contains(RuntimeManager.Instances, sound =>
+            {
+                sound.getDescription(out var description);
+                description.getPath(out var path);
+                sound.getPlaybackState(out var state);
+                return path == "event:/Zucko/Golfer_Ball_In_Hole" && state == PLAYBACK_STATE.PLAYING;
+            });
 
             Assert.True(Engine.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Hole02", 30f));
             Assert.Equal(1, GamePrefManager.GetSceneScore("Hole01"));
             Assert.Equal(1, GamePrefManager.GetBestSceneScore("Hole01"));
             Assert.Equal(1, VeldeFen.GolfClubWasteland.GameManager.instance.GetCurrentLevelIndex());
             Assert.Equal("New wiki entry unlocked", Field<string>(Field<BallNotification>(InGameGui.instance, "ballNotification"), "message"));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void LosingAndRegainingFocusReportsTheLeaveAndTheReturn()
+        {
+            StartToMainMenu();
+            Assert.False(Field<bool>(VeldeFen.GolfClubWasteland.GameManager.instance, "firstTime"));
+            UnityEngine.Analytics.Analytics.SentEvents.Clear();
+
+            Engine.Focus(false);
+            Engine.Run(1f);
+            Engine.Focus(true);
+
+            Assert.Equal(new object[] { true, false }, UnityEngine.Analytics.Analytics.SentEvents.Select(e => e.parameters["leave"]));
             Assert.Empty(Engine.Exceptions);
         }
 
