@@ -1,4 +1,4 @@
-// Stand-in for the Input System's actions (InputAction, CallbackContext, InputActionMap, InputActionAsset): raises started/performed/canceled when the host performs an action or presses a bound button.
+// Stand-in for the Input System's actions (InputAction, CallbackContext, InputActionMap, InputActionAsset): raises started/performed/canceled when the host performs an action or presses a bound button (or a part of a composite).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,13 +26,15 @@ namespace UnityEngine.InputSystem
     public class InputAction
     {
         private static readonly List<InputAction> enabledActions = new List<InputAction>();
-        private readonly string binding;
+        // Each binding's path; a part of a composite also has its direction and the composite's other parts.
+        private readonly List<(string path, Vector2 direction, CompositeSyntax composite)> bindings = new List<(string, Vector2, CompositeSyntax)>();
 
         public InputAction(string name = null, InputActionType type = default, string binding = null)
         {
             this.name = name;
             this.type = type;
-            this.binding = binding;
+            if (binding != null)
+                AddBinding(binding);
         }
 
         public string name { get; }
@@ -41,11 +43,16 @@ namespace UnityEngine.InputSystem
         public bool enabled => phase != InputActionPhase.Disabled;
 
         public ReadOnlyArray<InputControl> controls => new ReadOnlyArray<InputControl>(
-            binding == null ? new InputControl[0] : InputSystem.devices.SelectMany(d => d.allControls).Where(Binds).ToArray());
+            InputSystem.devices.SelectMany(d => d.allControls).Where(c => bindings.Any(b => Binds(b.path, c))).ToArray());
 
         public event Action<CallbackContext> started;
         public event Action<CallbackContext> performed;
         public event Action<CallbackContext> canceled;
+
+        public void AddBinding(string path) => bindings.Add((path, Vector2.zero, null));
+
+        // A "2DVector" (Up, Down, Left, Right) or "1DAxis" (Negative, Positive) made of buttons.
+        public CompositeSyntax AddCompositeBinding(string composite) => new CompositeSyntax(this, composite == "1DAxis");
 
         public void Enable()
         {
@@ -91,19 +98,21 @@ namespace UnityEngine.InputSystem
         {
             foreach (var action in enabledActions.ToList())
             {
-                if (!control.device.enabled || !action.Binds(control))
+                if (!control.device.enabled || !action.bindings.Any(b => Binds(b.path, control)))
                     continue;
-                if (action.type == InputActionType.PassThrough || actuated)
-                    action.Perform(value, control);
+                var composite = action.bindings.First(b => Binds(b.path, control)).composite;
+                var (actionValue, isActuated) = composite == null ? (value, actuated) : composite.Read();
+                if (action.type == InputActionType.PassThrough || isActuated)
+                    action.Perform(actionValue, control);
                 else
                     action.Cancel(control);
             }
         }
 
-        private bool Binds(InputControl control)
+        private static bool Binds(string path, InputControl control)
         {
-            var parts = binding?.TrimStart('/').Split('/');
-            return parts?.Length == 2 && Matches(parts[0], control.device) && Matches(parts[1], control);
+            var parts = path.TrimStart('/').Split('/', 2);
+            return parts.Length == 2 && Matches(parts[0], control.device) && Matches(parts[1], control);
         }
 
         private static bool Matches(string part, InputControl control)
@@ -116,6 +125,35 @@ namespace UnityEngine.InputSystem
                 if (string.Equals(part.Trim('<', '>'), t.Name.EndsWith("Control") ? t.Name[..^7] : t.Name, StringComparison.OrdinalIgnoreCase))
                     return true;
             return false;
+        }
+
+        public class CompositeSyntax
+        {
+            private readonly InputAction action;
+            private readonly bool axis;
+
+            internal CompositeSyntax(InputAction action, bool axis)
+            {
+                this.action = action;
+                this.axis = axis;
+            }
+
+            public CompositeSyntax With(string name, string binding)
+            {
+                var direction = name switch { "Up" => Vector2.up, "Down" => -Vector2.up, "Left" or "Negative" => -Vector2.right, _ => Vector2.right };
+                action.bindings.Add((binding, direction, this));
+                return this;
+            }
+
+            // The sum of the directions of the parts held: a Vector2, or its x for an axis.
+            internal (object value, bool actuated) Read()
+            {
+                var sum = Vector2.zero;
+                foreach (var part in action.bindings.Where(b => b.composite == this))
+                    if (InputSystem.devices.SelectMany(d => d.allControls).OfType<ButtonControl>().Any(c => c.device.enabled && c.isPressed && Binds(part.path, c)))
+                        sum += part.direction;
+                return (axis ? sum.x : sum, sum != Vector2.zero);
+            }
         }
 
         public struct CallbackContext

@@ -1,7 +1,8 @@
-// Stand-in for the Input System's devices and controls (InputSystem, InputDevice, Mouse, Gamepad, XInput, DualShock, Controls): keeps devices and control values that the host sets.
+// Stand-in for the Input System's devices and controls (InputSystem, InputDevice, Mouse, Keyboard, Gamepad, XInput, DualShock, Controls): keeps devices and control values that the host sets.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.InputSystem.Controls;
 using UnityEngine.InputSystem.Utilities;
 
@@ -121,17 +122,60 @@ namespace UnityEngine.InputSystem
         }
     }
 
+    public class Keyboard : InputDevice
+    {
+        public Keyboard()
+        {
+            foreach (var key in new[] { "enter", "escape", "space", "backspace", "upArrow", "downArrow", "leftArrow", "rightArrow", "w", "a", "s", "d", "q", "e", "c" })
+                Add(new KeyControl(), key);
+        }
+
+        public static Keyboard current { get; private set; }
+        public KeyControl enterKey => Key("enter");
+        public KeyControl escapeKey => Key("escape");
+        public KeyControl spaceKey => Key("space");
+        public KeyControl backspaceKey => Key("backspace");
+        public KeyControl downArrowKey => Key("downArrow");
+        public KeyControl rightArrowKey => Key("rightArrow");
+        public KeyControl wKey => Key("w");
+        public KeyControl dKey => Key("d");
+
+        private KeyControl Key(string name) => (KeyControl)allControls.First(c => c.name == name);
+
+        public override void MakeCurrent() => current = this;
+
+        protected internal override void OnRemoved()
+        {
+            if (current == this)
+                current = null;
+        }
+    }
+
     public class Gamepad : InputDevice
     {
         public Gamepad()
         {
             buttonSouth = Add(new ButtonControl(), "buttonSouth");
+            buttonEast = Add(new ButtonControl(), "buttonEast");
+            startButton = Add(new ButtonControl(), "start");
             leftStick = Add(new Vector2Control(), "leftStick");
+            rightStick = Add(new Vector2Control(), "rightStick");
+            rightStickButton = Add(new ButtonControl(), "rightStickPress");
+            dpad = Add(new DpadControl(), "dpad");
+            Add(dpad.up, "dpad/up");
+            Add(dpad.down, "dpad/down");
+            Add(dpad.left, "dpad/left");
+            Add(dpad.right, "dpad/right");
         }
 
         public static Gamepad current { get; private set; }
         public ButtonControl buttonSouth { get; }
+        public ButtonControl buttonEast { get; }
+        public ButtonControl startButton { get; }
         public Vector2Control leftStick { get; }
+        public Vector2Control rightStick { get; }
+        public ButtonControl rightStickButton { get; }
+        public DpadControl dpad { get; }
 
         public override void MakeCurrent() => current = this;
 
@@ -163,6 +207,38 @@ namespace UnityEngine.InputSystem.Controls
             InputAction.Actuate(this, value, value != Vector2.zero);
         }
     }
+
+    // A d-pad: four buttons whose state makes its direction.
+    public class DpadControl : Vector2Control
+    {
+        public DpadControl()
+        {
+            up = new DpadButton(this);
+            down = new DpadButton(this);
+            left = new DpadButton(this);
+            right = new DpadButton(this);
+        }
+
+        public ButtonControl up { get; }
+        public ButtonControl down { get; }
+        public ButtonControl left { get; }
+        public ButtonControl right { get; }
+
+        private class DpadButton : ButtonControl
+        {
+            private readonly DpadControl dpad;
+
+            public DpadButton(DpadControl dpad) { this.dpad = dpad; }
+
+            public override void SetValue(float value)
+            {
+                base.SetValue(value);
+                dpad.SetValue(new Vector2(dpad.right.ReadValue() - dpad.left.ReadValue(), dpad.up.ReadValue() - dpad.down.ReadValue()));
+            }
+        }
+    }
+
+    public class KeyControl : ButtonControl { }
 
     public class ButtonControl : InputControl<float>
     {

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's legacy Input, KeyCode, Touch and TouchPhase: reads mouse, keys and touches that the host sets; Down/Up hold in the frame after the change.
+// Stand-in for UnityEngine's legacy Input, KeyCode, Touch and TouchPhase: reads keys and touches that the host sets, and the Input System's current mouse; Down/Up hold in the frame after the change.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -39,7 +39,7 @@ namespace UnityEngine
         private static readonly Dictionary<KeyCode, int> upFrame = new Dictionary<KeyCode, int>();
         private static Touch[] touchList = new Touch[0];
 
-        public static Vector3 mousePosition { get; private set; }
+        public static Vector3 mousePosition => InputSystem.Mouse.current?.position.ReadValue() ?? Vector2.zero;
         public static int touchCount => touchList.Length;
 
         public static Touch GetTouch(int index) => touchList[index];
@@ -48,9 +48,12 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) => downFrame.TryGetValue(key, out var f) && f == Time.frameCount;
         public static bool GetKeyUp(KeyCode key) => upFrame.TryGetValue(key, out var f) && f == Time.frameCount;
 
-        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
+        public static bool GetMouseButton(int button) => MouseButton(button)?.isPressed == true;
+        public static bool GetMouseButtonDown(int button) => MouseButton(button)?.wasPressedThisFrame == true;
+        public static bool GetMouseButtonUp(int button) => MouseButton(button)?.wasReleasedThisFrame == true;
+
+        private static InputSystem.Controls.ButtonControl MouseButton(int button)
+            => button == 0 ? InputSystem.Mouse.current?.leftButton : button == 1 ? InputSystem.Mouse.current?.rightButton : null;
 
         public static bool touchSupported { get; set; }
 
@@ -68,12 +71,6 @@ namespace UnityEngine
             if (down ? !held.Add(key) : !held.Remove(key))
                 return;
             (down ? downFrame : upFrame)[key] = Time.frameCount + 1;
-        }
-
-        public static void SetMouse(Vector3 position, bool button0)
-        {
-            mousePosition = position;
-            SetKey(KeyCode.Mouse0, button0);
         }
 
         public static void SetTouches(params Touch[] touches) => touchList = touches ?? new Touch[0];
