@@ -24,7 +24,7 @@ namespace Example
 
         public static readonly SystemLanguage[] Languages = { SystemLanguage.English, SystemLanguage.German, SystemLanguage.French };
 
-        // Starts the game as a new run of the player (the last run quits first): an empty engine, the game's static state as at load, a mouse, then the first scene.
+        // Starts the game as a new run of the player (the last run quits first): an empty engine, the game's static state as at load, a mouse and a keyboard, then the first scene.
         public static void StartGame()
         {
             Engine.Quit();
@@ -37,6 +37,7 @@ namespace Example
                     ((delegate*<void>)type.TypeInitializer.MethodHandle.GetFunctionPointer())();
             }
             InputSystem.AddDevice<Mouse>();
+            InputSystem.AddDevice<Keyboard>();
             BuildFirstScene();
         }
 
@@ -79,7 +80,7 @@ namespace Example
             Root<CloudSyncManager>();
             Root<AchievementManager>();
             Root<GraphicSettingsManager>();
-            Root<PlatformInputManager>();
+            AddMenuInput(Root<PlatformInputManager>());
             roots.Add(BuildCanvas());
             foreach (var toggle in UnityEngine.Object.FindObjectsOfType<ToggleButton>(true))
                 if (toggle.GetComponent<Button>() == null)
@@ -93,7 +94,6 @@ namespace Example
         {
             var canvas = Build<DontDestroyCanvas>("Canvas", null, null, false);
             Build<UnityEngine.EventSystems.EventSystem>("EventSystem", null, canvas.transform);
-            Build<PlayerInput>("PlayerInput", null, canvas.transform);
             var gui = Build<InGameGui>("InGameGui", g => Set(g, "menuColors", new[] { new Color(0.9f, 0.85f, 0.7f), new Color(0.3f, 0.3f, 0.35f), new Color(0.5f, 0.6f, 0.7f), new Color(0.8f, 0.8f, 0.8f) }), canvas.transform);
             var settings = (SettingsPanel)Get(gui, "settingsPanel");
             ((List<ScrollListElement>)Get(settings, "settingsElements")).Add(Build<LanguageSettings>("LanguageSettings", null, settings.transform));
@@ -118,6 +118,7 @@ namespace Example
             foreach (var hidden in new[] { "storySplashScreen", "chooseGameModePanel", "levelEndScreen", "guide", "wikiPanel", "exitPanel", "resetPanel",
                          "confdConfirmationMenuSkipSwitch", "confirmationMenuSkipSwitch", "artbookPanel", "settingsPanel", "profilePanel", "endGameCredits", "buyFullGameButton", "shootIndicator", "selectLevelScroll" })
                 ((Component)Get(gui, hidden)).gameObject.SetActive(false);
+            AddMenuControls(gui);
             return canvas.gameObject;
         }
 
@@ -170,6 +171,7 @@ namespace Example
             var player = (ZuckoController)Get(scene, "player");
             Add<FlyingController>(player.gameObject);
             Set(player, "FlightDistance", 8f);
+            Set(player, "SAND_FORCE_RATIO", 0.6f);
             Build<ShadowController>("Shadow", shadow => shadow.gameObject.AddComponent<SpriteRenderer>(), player.transform);
             var golfer = (ZuckoAnimationController)Get(player, "animationController");
             golfer.skeletonAnimation.skeletonDataAsset = Spine.Unity.SkeletonDataAsset.FromJson(LoadAsset<TextAsset>("Spine/Zucko").text);
@@ -228,17 +230,33 @@ namespace Example
             input.actions = ScriptableObject.CreateInstance<InputActionAsset>();
             input.defaultActionMap = "Gameplay";
             var gameplay = input.actions.AddActionMap("Gameplay");
-            void Bind(string name, InputActionType type, string binding, Action<InputAction.CallbackContext> handler)
-            {
-                var action = gameplay.AddAction(name, type, binding);
-                action.started += handler;
-                action.performed += handler;
-                action.canceled += handler;
-            }
-            Bind("Aim", InputActionType.Value, "<Gamepad>/leftStick", manager.Aim);
-            Bind("Shot", InputActionType.Button, "<Gamepad>/buttonSouth", manager.Shot);
+            Bind(gameplay, "Aim", InputActionType.Value, manager.Aim, "<Gamepad>/leftStick").AddCompositeBinding("2DVector")
+                .With("Up", "<Keyboard>/w").With("Down", "<Keyboard>/s").With("Left", "<Keyboard>/a").With("Right", "<Keyboard>/d");
+            Bind(gameplay, "Shot", InputActionType.Button, manager.Shot, "<Gamepad>/buttonSouth", "<Keyboard>/space");
+            Bind(gameplay, "AimCancel", InputActionType.Button, manager.AimCancel, "<Gamepad>/buttonEast", "<Keyboard>/backspace");
+            var zoom = Bind(gameplay, "Zoom", InputActionType.Value, manager.Zoom);
+            zoom.AddCompositeBinding("1DAxis").With("Negative", "<Gamepad>/dpad/down").With("Positive", "<Gamepad>/dpad/up");
+            zoom.AddCompositeBinding("1DAxis").With("Negative", "<Keyboard>/q").With("Positive", "<Keyboard>/e");
+            Arrows(Bind(gameplay, "Move", InputActionType.Value, manager.Move, "<Gamepad>/rightStick"));
+            Bind(gameplay, "CenterCamera", InputActionType.Button, manager.CenterCamera, "<Gamepad>/rightStickPress", "<Keyboard>/c");
+            Bind(gameplay, "Pause", InputActionType.Button, manager.Pause, "<Gamepad>/start", "<Keyboard>/escape");
             return manager.gameObject;
         }
+
+        // An action of a PlayerInput that invokes its handler as Unity events do, on each of its bindings.
+        private static InputAction Bind(InputActionMap map, string name, InputActionType type, Action<InputAction.CallbackContext> handler, params string[] bindings)
+        {
+            var action = map.AddAction(name, type);
+            foreach (var binding in bindings)
+                action.AddBinding(binding);
+            action.started += handler;
+            action.performed += handler;
+            action.canceled += handler;
+            return action;
+        }
+
+        private static void Arrows(InputAction action) => action.AddCompositeBinding("2DVector")
+            .With("Up", "<Keyboard>/upArrow").With("Down", "<Keyboard>/downArrow").With("Left", "<Keyboard>/leftArrow").With("Right", "<Keyboard>/rightArrow");
 
         // Adds a component with its serialized references filled to an object being built.
         public static T Add<T>(GameObject go) where T : Component
@@ -263,6 +281,7 @@ namespace Example
             var array = Array.CreateInstance(type, count);
             for (int i = 0; i < count; i++)
             {
+                sceneObjects.Remove(type);
                 var element = (Component)Make(type, field + i, owner.transform, 1);
                 if (element is TweenFadeButtons)
                     Set(element, "button", element.gameObject.AddComponent<Button>());
@@ -298,6 +317,11 @@ namespace Example
         static partial void AddSettings(SettingsPanel settings);
 
         static partial void AddProfile(ProfilePanel profile);
+
+        // The menus' input, kept with the PlatformInputManager; the navigation between the menus' buttons and the gamepad button image beside the prompts (Scenes.Input.cs).
+        static partial void AddMenuInput(PlatformInputManager platform);
+
+        static partial void AddMenuControls(InGameGui gui);
 
         // A text whose key TextComponenetLocalization shows in the current language.
         public static Text Localized(string name, string key, Transform parent)
