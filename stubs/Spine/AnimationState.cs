@@ -1,4 +1,4 @@
-// Stand-in for the Spine runtime (namespace Spine): AnimationState plays tracks of placeholder animations (duration, named events) as time passes and raises Start, Event, Complete and End.
+// Stand-in for the Spine runtime (namespace Spine): SkeletonData holds the setup pose's box and the placeholder animations; AnimationState plays their tracks (duration, named events) as time passes and raises Start, Event, Complete and End.
 using System;
 using System.Collections.Generic;
 
@@ -7,6 +7,10 @@ namespace Spine
     public class SkeletonData
     {
         public List<Animation> Animations { get; } = new List<Animation>();
+        public float X { get; set; }
+        public float Y { get; set; }
+        public float Width { get; set; }
+        public float Height { get; set; }
 
         public Animation FindAnimation(string animationName) => Animations.Find(a => a.Name == animationName);
     }

@@ -1,4 +1,4 @@
-// Stand-in for spine-unity (namespace Spine.Unity): SkeletonAnimation advances its AnimationState each frame; SkeletonDataAsset reads placeholder skeleton data (animations, durations, events) from JSON.
+// Stand-in for spine-unity (namespace Spine.Unity): SkeletonAnimation advances its AnimationState each frame and gives its MeshRenderer the skeleton's box; SkeletonDataAsset reads placeholder skeleton data (box, animations, durations, events) from JSON.
 using System;
 using System.Text.Json;
 using UnityEngine;
@@ -29,6 +29,13 @@ namespace Spine.Unity
                 return skeletonData;
             skeletonData = new SkeletonData();
             using var document = JsonDocument.Parse(skeletonJSON.text);
+            if (document.RootElement.TryGetProperty("skeleton", out var box))
+            {
+                skeletonData.X = box.GetProperty("x").GetSingle();
+                skeletonData.Y = box.GetProperty("y").GetSingle();
+                skeletonData.Width = box.GetProperty("width").GetSingle();
+                skeletonData.Height = box.GetProperty("height").GetSingle();
+            }
             foreach (var item in document.RootElement.GetProperty("animations").EnumerateArray())
             {
                 var animation = new Animation(item.GetProperty("name").GetString(), item.TryGetProperty("duration", out var duration) ? duration.GetSingle() : 1f);
@@ -84,7 +91,9 @@ namespace Spine.Unity
         {
             if (state != null && !overwrite)
                 return;
-            state = new AnimationState(new AnimationStateData(skeletonDataAsset != null ? skeletonDataAsset.GetSkeletonData(false) : new SkeletonData()));
+            var data = skeletonDataAsset != null ? skeletonDataAsset.GetSkeletonData(false) : new SkeletonData();
+            state = new AnimationState(new AnimationStateData(data));
+            GetComponent<MeshRenderer>().localBounds = new Bounds(new Vector3(data.X + data.Width / 2f, data.Y + data.Height / 2f), new Vector3(data.Width, data.Height));
             if (!string.IsNullOrEmpty(_animationName))
                 state.SetAnimation(0, _animationName, loop);
         }

@@ -12,7 +12,17 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
-        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
+        // The box of what it draws around its object (a mesh renderer's comes from its mesh); bounds is that box in the world.
+        public Bounds localBounds { get; set; }
+
+        public virtual Bounds bounds
+        {
+            get
+            {
+                var scaled = Vector3.Scale(localBounds.size, transform.lossyScale);
+                return new Bounds(transform.TransformPoint(localBounds.center), new Vector3(Mathf.Abs(scaled.x), Mathf.Abs(scaled.y), Mathf.Abs(scaled.z)));
+            }
+        }
     }
 
     public sealed class SpriteRenderer : Renderer
