@@ -22,8 +22,7 @@ namespace Example
                 Addressables.Register(page, new Texture2D(4, 4, TextureFormat.RGB24, false));
         }
 
-        // The first hole; the first scene's canvas gets, once, the tutorial of that hole in its guide (shoot the ball, then move the camera)
-        // and the level end screen's navigation.
+        // The first hole; the first scene's canvas gets, once, the tutorial of that hole in its guide (shoot the ball, then move the camera).
         public static void BuildTutorialLevel()
         {
             BuildLevel();
@@ -31,7 +30,6 @@ namespace Example
             var instructions = (List<InstructionsPanel>)Get(guide, "instructions");
             if (instructions.Count > 0)
                 return;
-            ((Component)Get(InGameGui.instance, "levelEndScreen")).gameObject.AddComponent<UIPanelNavigation>();
             var panel = Build<InstructionsPanel>("Instructions0", null, guide.transform, false);
             var steps = (List<InstructionStep>)Get(panel, "ingameSteps");
             steps.Add(Build<InstructionStep>("ShootBall", s =>
