@@ -110,6 +110,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AShotFromTheSandFliesWithTheReducedForce()
+        {
+            PlayLevel("Hole03");
+            var golfer = Object.FindObjectOfType<ZuckoController>();
+            ShootWithMouse();
+            var fromGrass = Ball.GetComponent<Rigidbody2D>().velocity.magnitude;
+            StopBall(2f);
+            Assert.True(Engine.RunUntil(() => Field<object>(golfer, "zuckoState").ToString() == "IDLE", 30f));
+
+            ShootWithMouse();
+
+            Assert.InRange(Ball.GetComponent<Rigidbody2D>().velocity.magnitude, 0.55f * fromGrass, 0.65f * fromGrass);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
         public void TheSeagullsFlyOffAndTheSquirrelStealsTheBall()
         {
             PlayLevel("Hole07");
