@@ -133,12 +133,8 @@ namespace UnityEngine.InputSystem
         public static Keyboard current { get; private set; }
         public KeyControl enterKey => Key("enter");
         public KeyControl escapeKey => Key("escape");
-        public KeyControl spaceKey => Key("space");
-        public KeyControl backspaceKey => Key("backspace");
         public KeyControl downArrowKey => Key("downArrow");
         public KeyControl rightArrowKey => Key("rightArrow");
-        public KeyControl wKey => Key("w");
-        public KeyControl dKey => Key("d");
 
         private KeyControl Key(string name) => (KeyControl)allControls.First(c => c.name == name);
 
@@ -159,8 +155,8 @@ namespace UnityEngine.InputSystem
             buttonEast = Add(new ButtonControl(), "buttonEast");
             startButton = Add(new ButtonControl(), "start");
             leftStick = Add(new Vector2Control(), "leftStick");
-            rightStick = Add(new Vector2Control(), "rightStick");
-            rightStickButton = Add(new ButtonControl(), "rightStickPress");
+            Add(new Vector2Control(), "rightStick");
+            Add(new ButtonControl(), "rightStickPress");
             dpad = Add(new DpadControl(), "dpad");
             Add(dpad.up, "dpad/up");
             Add(dpad.down, "dpad/down");
@@ -173,8 +169,6 @@ namespace UnityEngine.InputSystem
         public ButtonControl buttonEast { get; }
         public ButtonControl startButton { get; }
         public Vector2Control leftStick { get; }
-        public Vector2Control rightStick { get; }
-        public ButtonControl rightStickButton { get; }
         public DpadControl dpad { get; }
 
         public override void MakeCurrent() => current = this;
