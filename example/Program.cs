@@ -33,7 +33,8 @@ namespace Example
 
             var level = GameManager.Levels[GamePrefManager.GetLastPlayedLevel()].FileName;
             Console.WriteLine("Main menu: play " + level);
-            ((StorySplashScreen)Scenes.Get(InGameGui.instance, "storySplashScreen")).Confirm();
+            Engine.Run(1f);
+            Player.Press(Keyboard.current.enterKey);
             Engine.RunUntil(() => SceneManager.GetActiveScene().name == level, 10f);
             Engine.Run(20f);
 

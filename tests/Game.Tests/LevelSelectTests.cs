@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Example;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using VeldeFen.GolfClubWasteland;
@@ -100,7 +101,9 @@ namespace Game.Tests
             Assert.True(Engine.RunUntil(() => zoomed.gameObject.activeInHierarchy && !Field<bool>(InGameGui.instance, "switchingScrolls"), 5f));
             var levels = zoomed.GetComponentsInChildren<FullScreenLevelScrollElement>();
             Assert.Equal(4, levels.Length);
-            levels[2].Clicked();
+            var tapped = levels[2].GetComponent<RectTransform>();
+            Mouse.current.position.SetValue((Vector2)tapped.TransformPoint(new Vector3(tapped.rect.x + tapped.rect.width / 2f, tapped.rect.y + tapped.rect.height / 2f)));
+            Player.Press(Mouse.current.leftButton);
             Assert.True(Engine.RunUntil(() => Scroll.gameObject.activeInHierarchy && !zoomed.gameObject.activeInHierarchy, 5f));
             Assert.Equal(2, Scroll.CalculateNearestToMiddle());
 
