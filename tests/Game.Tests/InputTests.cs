@@ -115,10 +115,7 @@ namespace Game.Tests
         [Fact]
         public void AGamepadPluggedInOnTheLevelEndScreenLeavesItUsable()
         {
-            StartToTitle();
-            PassTitle();
-            Click("ChallengeMode");
-            Assert.True(Engine.RunUntil(() => Splash.gameObject.activeInHierarchy, 5f));
+            StartToMainMenu("ChallengeMode");
             PlayLevelFromMenu();
             ShootWithMouse();
             Engine.Run(0.5f);
