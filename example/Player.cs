@@ -30,8 +30,8 @@ namespace Example
                 button.onClick.Invoke();
         }
 
-        // Presses in the middle of the screen, pulls back by the given offset, then releases.
-        public static void PullBack(Vector2 pullBack)
+        // Presses in the middle of the screen and pulls back by the given offset, holding the button.
+        public static void Aim(Vector2 pullBack)
         {
             var middle = new Vector2(960f, 540f);
             Mouse.current.position.SetValue(middle);
@@ -39,6 +39,12 @@ namespace Example
             Engine.Run(0.5f);
             Mouse.current.position.SetValue(middle + pullBack);
             Engine.Run(0.5f);
+        }
+
+        // Aims by the given pull back, then releases.
+        public static void PullBack(Vector2 pullBack)
+        {
+            Aim(pullBack);
             Mouse.current.leftButton.SetValue(0f);
         }
     }

@@ -95,16 +95,10 @@ namespace Game.Tests
             var indicator = Object.FindObjectOfType<ShootIndicatorNew>(true);
             var circle = Field<ShootIndicatorCircle>(indicator, "circle").transform;
             var arrow = Field<Image>(Field<ShootLineArrowIndicator>(indicator, "arrow"), "arrowImage").rectTransform;
-            var middle = new Vector2(960f, 540f);
-            Mouse.current.position.SetValue(middle);
-            Mouse.current.leftButton.SetValue(1f);
-            Engine.Run(0.5f);
-
-            Mouse.current.position.SetValue(middle + new Vector2(-90f, -60f));
-            Engine.Run(0.5f);
+            Player.Aim(new Vector2(-90f, -60f));
             var shortCircle = circle.localScale.x;
             var shortArrow = arrow.anchoredPosition.magnitude;
-            Mouse.current.position.SetValue(middle + new Vector2(-180f, -120f));
+            Mouse.current.position.SetValue(new Vector2(780f, 420f));
             Engine.Run(0.5f);
 
             Assert.InRange(indicator.zoomFactor, 0.2f, 5f);

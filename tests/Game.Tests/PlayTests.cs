@@ -1,3 +1,4 @@
+using Example;
 using System.Linq;
 using FMOD.Studio;
 using FMODUnity;
@@ -103,13 +104,7 @@ namespace Game.Tests
             StartToMainMenu();
             PlayLevelFromMenu();
             var golfer = Object.FindObjectOfType<ZuckoController>();
-            var middle = new Vector2(960f, 540f);
-            Mouse.current.position.SetValue(middle);
-            Mouse.current.leftButton.SetValue(1f);
-            Engine.Run(0.5f);
-            Mouse.current.position.SetValue(middle + new Vector2(-10f, -5f));
-            Engine.Run(0.2f);
-            Mouse.current.leftButton.SetValue(0f);
+            Player.PullBack(new Vector2(-10f, -5f));
             Engine.Run(1f);
             Assert.False(Ball.isMoving);
             Assert.Equal("IDLE", Field<object>(golfer, "zuckoState").ToString());
@@ -151,12 +146,7 @@ namespace Game.Tests
             PlayLevelFromMenu();
             var start = Ball.transform.position;
 
-            Mouse.current.position.SetValue(new Vector2(960f, 540f));
-            Mouse.current.leftButton.SetValue(1f);
-            Engine.Run(0.5f);
-            Mouse.current.position.SetValue(new Vector2(720f, 380f));
-            Engine.Run(0.5f);
-            Mouse.current.leftButton.SetValue(0f);
+            Player.PullBack(new Vector2(-240f, -160f));
 
             Assert.True(Engine.RunUntil(() => Ball.GetComponent<Rigidbody2D>().velocity.x > 0f, 5f));
             Engine.Run(0.3f);
