@@ -29,7 +29,7 @@ namespace Example
             var inverted = Toggle<ToggleButton>("InvertedControls", page, _ => () => options.SwitchInvertedControls());
             var windowsMode = Toggle<ToggleButton>("WindowsMode", page, _ => () => options.SwitchWindowsMode());
             Set(settings, "windowsModeButton", windowsMode.GetComponent<Button>());
-            options = Ui<OptionsSettings>("Options", page, "firstToFocus", sound.gameObject, "soundScale", sound, "radioScale", radioVolume, "radioButton", radio,
+            options = Ui<OptionsSettings>("Options", page, "firstToFocus", ((Slider)Get(sound, "slider")).gameObject, "soundScale", sound, "radioScale", radioVolume, "radioButton", radio,
                 "sensitivityScale", sensitivity, "invertedControlsButton", inverted, "windowsModeButton", windowsMode);
             var grid = ((GridLayoutGroup)Get(settings, "optionsGridLayout")).transform;
             grid.SetParent(options.transform, false);

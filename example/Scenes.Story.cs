@@ -110,8 +110,12 @@ namespace Example
             ((GameObject)Get(scroll, "nightScene")).SetActive(false);
             var input = end.gameObject.AddComponent<PlayerInput>();
             input.actions = ScriptableObject.CreateInstance<InputActionAsset>();
-            input.actions.AddActionMap("UI");
-            input.actions.AddActionMap("EndLevel");
+            input.defaultActionMap = "EndLevel";
+            BindMenu(input.actions.AddActionMap("UI"), end.Confirm, end.Select, end.SecondarySelect, end.Cancel);
+            var walk = input.actions.AddActionMap("EndLevel");
+            Axis(Bind(walk, "MoveCharacter", InputActionType.Value, end.MoveCharacter, "<Gamepad>/leftStick/x"),
+                "<Gamepad>/dpad/left", "<Gamepad>/dpad/right", "<Keyboard>/a", "<Keyboard>/d", "<Keyboard>/leftArrow", "<Keyboard>/rightArrow");
+            Bind(walk, "Pause", InputActionType.Button, end.Pause, "<Keyboard>/escape", "<Gamepad>/start");
             roots.Add(end.gameObject);
             var final = Build<FinalSceneController>("FinalScene", null, null, false);
             Place(final, "textCameraTransform", new Vector3(0f, 3f));

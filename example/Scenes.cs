@@ -93,7 +93,6 @@ namespace Example
         public static GameObject BuildCanvas()
         {
             var canvas = Build<DontDestroyCanvas>("Canvas", null, null, false);
-            Build<UnityEngine.EventSystems.EventSystem>("EventSystem", null, canvas.transform);
             var gui = Build<InGameGui>("InGameGui", g => Set(g, "menuColors", new[] { new Color(0.9f, 0.85f, 0.7f), new Color(0.3f, 0.3f, 0.35f), new Color(0.5f, 0.6f, 0.7f), new Color(0.8f, 0.8f, 0.8f) }), canvas.transform);
             var settings = (SettingsPanel)Get(gui, "settingsPanel");
             ((List<ScrollListElement>)Get(settings, "settingsElements")).Add(Build<LanguageSettings>("LanguageSettings", null, settings.transform));
@@ -129,20 +128,29 @@ namespace Example
             quick.OpenButton.onClick.AddListener(quick.ShowButtons);
             ((OpenCloseMenuButton)Get(quick, "closeButton")).GetButton().onClick.AddListener(gui.HideIngameMenuButtons);
             ((LevelSelectZoomButton)Get(gui, "zoomButton")).GetButton().onClick.AddListener(gui.SwitchScrolls);
+            // The level scroll's arrows: a press snaps one level, by the pointer (ScrollButton) or by Submit (the Button).
+            var scroll = (FullScreenLevelScroll)Get(gui, "fullScreenScroll");
             foreach (var arrow in new[] { "leftScrollButton", "rightScrollButton" })
             {
-                var scrollButton = (ScrollButton)Get(Get(gui, "fullScreenScroll"), arrow);
-                Set(scrollButton, "button", scrollButton.gameObject.AddComponent<Button>());
+                var scrollButton = (ScrollButton)Get(scroll, arrow);
+                var button = scrollButton.gameObject.AddComponent<Button>();
+                button.onClick.AddListener(arrow == "leftScrollButton" ? scroll.SnapToLeft : scroll.SnapToRight);
+                Set(scrollButton, "button", button);
             }
+            // One confirmation panel, which both of InGameGui's fields name.
+            UnityEngine.Object.DestroyImmediate(((Component)Get(gui, "confdConfirmationMenuSkipSwitch")).gameObject);
+            Set(gui, "confdConfirmationMenuSkipSwitch", gui.confirmationMenuSkipSwitch);
             var levelEnd = (LevelEndScreen)Get(gui, "levelEndScreen");
-            Add<UIPanelNavigation>(levelEnd.gameObject);
+            StartAt(Add<UIPanelNavigation>(levelEnd.gameObject), (Button)Get(levelEnd, "nextLevelButton"));
             ((Button)Get(levelEnd, "nextLevelButton")).onClick.AddListener(gui.LoadNextScene);
             ((Button)Get(levelEnd, "resetLevelButton")).onClick.AddListener(gui.Resetlevel);
             ((Button)Get(levelEnd, "wikiButton")).onClick.AddListener(gui.ShowWiki);
             foreach (var hidden in new[] { "quickMenuButtons", "storySplashScreen", "chooseGameModePanel", "levelEndScreen", "guide", "wikiPanel", "exitPanel", "resetPanel",
-                         "confdConfirmationMenuSkipSwitch", "confirmationMenuSkipSwitch", "artbookPanel", "settingsPanel", "profilePanel", "endGameCredits", "buyFullGameButton", "shootIndicator", "selectLevelScroll" })
+                         "confirmationMenuSkipSwitch", "artbookPanel", "settingsPanel", "profilePanel", "endGameCredits", "buyFullGameButton", "shootIndicator", "selectLevelScroll", "fullScreenScroll" })
                 ((Component)Get(gui, hidden)).gameObject.SetActive(false);
             AddMenuControls(gui);
+            // The EventSystem after the menus, so that it still holds the selection while they close with the canvas.
+            Build<UnityEngine.EventSystems.EventSystem>("EventSystem", null, canvas.transform);
             return canvas.gameObject;
         }
 

@@ -1,9 +1,11 @@
 using Example;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using VeldeFen.GolfClubWasteland;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -24,10 +26,12 @@ namespace Game.Tests
             SceneController.LevelIntro += intro => levelsStarted += intro ? 0 : 1;
         }
 
-        [Fact]
-        public void AGamepadAlonePassesTheTitleAndPlaysAHole()
+        // Starts the game (with the first holes played, if asked) and plays the first hole in story mode with a gamepad alone.
+        private Gamepad PlayWithAPad(int holesPlayed = 0)
         {
             StartAndCountLevels();
+            for (int i = 0; i < holesPlayed; i++)
+                GamePrefManager.SetSceneScore(GameManager.Levels[i].FileName, 4);
             var pad = InputSystem.AddDevice<Gamepad>();
             Player.Press(pad.buttonSouth);
             Assert.True(Engine.RunUntil(() => Selected == "StoryMode", 5f));
@@ -36,7 +40,21 @@ namespace Game.Tests
             Engine.Run(1f);
             Player.Press(pad.buttonSouth);
             Assert.True(Engine.RunUntil(() => levelsStarted == 1, 30f));
+            return pad;
+        }
 
+        private static bool InTransition => Field<bool>(InGameGui.instance, "isInTransition");
+
+        private static void OpenPauseMenu(Gamepad pad)
+        {
+            Player.Press(pad.startButton);
+            Assert.True(Engine.RunUntil(() => Selected == "buttons0" && !InTransition, 5f));
+        }
+
+        [Fact]
+        public void AGamepadAlonePassesTheTitleAndPlaysAHole()
+        {
+            var pad = PlayWithAPad();
             pad.leftStick.SetValue(new Vector2(0.6f, 0.4f));
             Engine.Run(1f);
             Assert.NotNull(Object.FindObjectOfType<ShootIndicatorNew>());
@@ -45,10 +63,9 @@ namespace Game.Tests
             Engine.Run(1f);
             Assert.Null(Object.FindObjectOfType<ShootIndicatorNew>());
             Assert.Equal("IDLE", GolferState);
-            Player.Press(pad.startButton);
-            Assert.True(Engine.RunUntil(() => Selected == "buttons0", 5f));
+            OpenPauseMenu(pad);
             Player.Press(pad.buttonEast);
-            Assert.True(Engine.RunUntil(() => !InGameGui.instance.IsInMenu && !Field<bool>(InGameGui.instance, "isInTransition"), 10f));
+            Assert.True(Engine.RunUntil(() => !InGameGui.instance.IsInMenu && !InTransition, 10f));
 
             pad.leftStick.SetValue(new Vector2(0.6f, 0.4f));
             Engine.Run(1f);
@@ -128,6 +145,94 @@ namespace Game.Tests
 
             Player.Press(pad.buttonSouth);
             Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Hole02", 30f));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void AfterTheSettingsCloseThePadReachesExitAndItsPanel()
+        {
+            var pad = PlayWithAPad();
+            OpenPauseMenu(pad);
+            Player.Press(pad.dpad.down);
+            Assert.Equal("buttons2", Selected);
+            Player.Press(pad.buttonSouth);
+            var settings = Field<SettingsPanel>(InGameGui.instance, "settingsPanel");
+            Assert.True(Engine.RunUntil(() => settings.gameObject.activeInHierarchy && !InTransition, 5f));
+            Player.Press(pad.buttonEast);
+            Assert.True(Engine.RunUntil(() => !settings.gameObject.activeInHierarchy && !InTransition, 5f));
+            Assert.Equal("buttons2", Selected);
+
+            for (int i = 0; i < 4; i++)
+                Player.Press(pad.dpad.down);
+            Assert.Equal("buttons9", Selected);
+            Player.Press(pad.buttonSouth);
+            Assert.True(Engine.RunUntil(() => Selected == "ToTitle", 5f));
+            Player.Press(pad.dpad.down);
+            Player.Press(pad.dpad.down);
+            Assert.Equal("Cancel", Selected);
+            Player.Press(pad.buttonSouth);
+            Assert.True(Engine.RunUntil(() => Selected == "buttons9", 5f));
+            Assert.False(Field<ExitPanel>(InGameGui.instance, "exitPanel").gameObject.activeInHierarchy);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void ThePadPicksALevelWithTheScrollsArrowsAndPlaysIt()
+        {
+            var pad = PlayWithAPad(3);
+            var scroll = Field<FullScreenLevelScroll>(InGameGui.instance, "fullScreenScroll");
+            OpenPauseMenu(pad);
+            Player.Press(pad.dpad.right);
+            Player.Press(pad.dpad.right);
+            Assert.Equal("rightScrollButton", Selected);
+            Player.Press(pad.buttonSouth);
+            Engine.Run(0.5f);
+            Player.Press(pad.buttonSouth);
+            Engine.Run(0.5f);
+            Assert.Equal(2, scroll.CalculateNearestToMiddle());
+
+            Player.Press(pad.dpad.left);
+            Player.Press(pad.dpad.left);
+            Assert.Equal("leftScrollButton", Selected);
+            Player.Press(pad.buttonSouth);
+            Engine.Run(0.5f);
+            Assert.Equal(1, scroll.CalculateNearestToMiddle());
+            Player.Press(pad.dpad.right);
+            Assert.Equal("startResetLevelButton", Selected);
+            Player.Press(pad.buttonSouth);
+            Assert.True(Engine.RunUntil(() => levelsStarted == 2, 30f));
+            Assert.Equal("Hole02", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void ThePadSetsTheVolumeLeavesTheResetPanelAndChangesTheSettingsTab()
+        {
+            var pad = PlayWithAPad();
+            OpenPauseMenu(pad);
+            Player.Press(pad.dpad.down);
+            Player.Press(pad.buttonSouth);
+            Assert.True(Engine.RunUntil(() => Selected == "languageTab" && !InTransition, 5f));
+            Player.Press(pad.rightShoulder);
+            var sound = Field<Slider>(Object.FindObjectsOfType<ScaleButtonSound>().Single(s => s.name == "SoundVolume"), "slider");
+            Assert.True(Engine.RunUntil(() => EventSystem.current.currentSelectedGameObject == sound.gameObject, 2f));
+            var volume = GamePrefManager.GetSoundVol();
+            Player.Press(pad.dpad.left);
+            Assert.Equal(volume - 0.1f, GamePrefManager.GetSoundVol(), 3);
+
+            for (int i = 0; i < 4; i++)
+                Player.Press(pad.dpad.down);
+            for (int i = 0; i < 3; i++)
+                Player.Press(pad.dpad.right);
+            Assert.Equal("ResetProgress", Selected);
+            Player.Press(pad.buttonSouth);
+            Assert.True(Engine.RunUntil(() => Selected == "Confirm", 2f));
+            Player.Press(pad.dpad.right);
+            Player.Press(pad.buttonSouth);
+            Assert.True(Engine.RunUntil(() => EventSystem.current.currentSelectedGameObject == sound.gameObject, 2f));
+            Assert.False(Field<ResetPanel>(InGameGui.instance, "resetPanel").gameObject.activeInHierarchy);
+
+            Player.Press(pad.rightShoulder);
+            Assert.True(Engine.RunUntil(() => Selected == "Grain", 2f));
             Assert.Empty(Engine.Exceptions);
         }
     }

@@ -203,5 +203,26 @@ namespace Game.Tests
             Assert.Equal(1f, Time.timeScale);
             Assert.Empty(Engine.Exceptions);
         }
+
+        [Fact]
+        public void TheEndingIsWalkedWithTheStickAndPausedWithStart()
+        {
+            StartTheEnd();
+            var pad = InputSystem.AddDevice<Gamepad>();
+            Engine.Run(1f);
+            Player.Press(pad.buttonSouth);
+            Assert.True(Engine.RunUntil(() => !Splash.gameObject.activeInHierarchy, 10f));
+            Engine.Run(5f);
+            var golfer = Object.FindObjectOfType<ZuckoEndGameController>().transform;
+            var start = golfer.position.x;
+
+            pad.leftStick.SetValue(Vector2.right);
+            Engine.Run(2f);
+            pad.leftStick.SetValue(Vector2.zero);
+            Assert.True(golfer.position.x > start + 1f);
+            Player.Press(pad.startButton);
+            Assert.True(Engine.RunUntil(() => InGameGui.instance.IsInMenu, 5f));
+            Assert.Empty(Engine.Exceptions);
+        }
     }
 }

@@ -126,7 +126,7 @@ namespace UnityEngine.InputSystem
     {
         public Keyboard()
         {
-            foreach (var key in new[] { "enter", "escape", "space", "backspace", "upArrow", "downArrow", "leftArrow", "rightArrow", "w", "a", "s", "d", "q", "e", "c" })
+            foreach (var key in new[] { "enter", "escape", "space", "backspace", "upArrow", "downArrow", "leftArrow", "rightArrow", "w", "a", "s", "d", "q", "e", "c", "pageUp", "pageDown" })
                 Add(new KeyControl(), key);
         }
 
@@ -155,8 +155,11 @@ namespace UnityEngine.InputSystem
             buttonEast = Add(new ButtonControl(), "buttonEast");
             startButton = Add(new ButtonControl(), "start");
             leftStick = Add(new Vector2Control(), "leftStick");
+            Add(leftStick.x, "leftStick/x");
             Add(new Vector2Control(), "rightStick");
             Add(new ButtonControl(), "rightStickPress");
+            leftShoulder = Add(new ButtonControl(), "leftShoulder");
+            rightShoulder = Add(new ButtonControl(), "rightShoulder");
             dpad = Add(new DpadControl(), "dpad");
             Add(dpad.up, "dpad/up");
             Add(dpad.down, "dpad/down");
@@ -168,6 +171,8 @@ namespace UnityEngine.InputSystem
         public ButtonControl buttonSouth { get; }
         public ButtonControl buttonEast { get; }
         public ButtonControl startButton { get; }
+        public ButtonControl leftShoulder { get; }
+        public ButtonControl rightShoulder { get; }
         public Vector2Control leftStick { get; }
         public DpadControl dpad { get; }
 
@@ -193,12 +198,26 @@ namespace UnityEngine.InputSystem.DualShock
 
 namespace UnityEngine.InputSystem.Controls
 {
+    // Two axes; the x axis is its own control where a device lists it (a stick's "x").
     public class Vector2Control : InputControl<Vector2>
     {
+        public AxisControl x { get; } = new AxisControl();
+
         public override void SetValue(Vector2 value)
         {
             base.SetValue(value);
             InputAction.Actuate(this, value, value != Vector2.zero);
+            if (x.device != null)
+                x.SetValue(value.x);
+        }
+    }
+
+    public class AxisControl : InputControl<float>
+    {
+        public override void SetValue(float value)
+        {
+            base.SetValue(value);
+            InputAction.Actuate(this, value, value != 0f);
         }
     }
 

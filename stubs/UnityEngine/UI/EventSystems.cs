@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.EventSystems: the EventSystem that keeps the selected object and, as its input module does with the default UI actions, moves the selection and presses the selected Button; the pointer handler interfaces.
+// Stand-in for UnityEngine.EventSystems: the EventSystem that keeps the selected object and, as its input module does with the default UI actions, moves the selection (or a selected slider) and presses the selected Button; the pointer handler interfaces.
 using System.Collections.Generic;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
@@ -61,16 +61,21 @@ namespace UnityEngine.EventSystems
             submitted = false;
         }
 
-        // Explicit navigation only: automatic navigation would need the layout, which nothing computes here.
+        // Explicit navigation only: automatic navigation would need the layout, which nothing computes here. A slider takes a
+        // move along it that leads to no other control as a step of a tenth of its range.
         private void Navigate(Vector2 direction)
         {
-            var navigation = currentSelectedGameObject != null ? currentSelectedGameObject.GetComponent<Selectable>()?.navigation : null;
-            if (navigation?.mode != Navigation.Mode.Explicit)
+            var selected = currentSelectedGameObject != null ? currentSelectedGameObject.GetComponent<Selectable>() : null;
+            if (selected == null || selected.navigation.mode != Navigation.Mode.Explicit)
                 return;
-            var next = Mathf.Abs(direction.x) > Mathf.Abs(direction.y)
-                ? direction.x > 0f ? navigation.Value.selectOnRight : navigation.Value.selectOnLeft
-                : direction.y > 0f ? navigation.Value.selectOnUp : navigation.Value.selectOnDown;
-            if (next != null && next.isActiveAndEnabled)
+            var navigation = selected.navigation;
+            var across = Mathf.Abs(direction.x) > Mathf.Abs(direction.y);
+            var next = across
+                ? direction.x > 0f ? navigation.selectOnRight : navigation.selectOnLeft
+                : direction.y > 0f ? navigation.selectOnUp : navigation.selectOnDown;
+            if (next == null && across && selected is Slider slider)
+                slider.value += Mathf.Sign(direction.x) * (slider.maxValue - slider.minValue) * 0.1f;
+            else if (next != null && next.isActiveAndEnabled)
                 SetSelectedGameObject(next.gameObject);
         }
 
