@@ -88,7 +88,11 @@ namespace Example
             Chain(true, row);
             Chain(false, sensitivity, row[0]);
             foreach (var toggle in row)
-                toggle.navigation = new Navigation { mode = Navigation.Mode.Explicit, selectOnUp = sensitivity, selectOnLeft = toggle.navigation.selectOnLeft, selectOnRight = toggle.navigation.selectOnRight };
+            {
+                var up = toggle.navigation;
+                up.selectOnUp = sensitivity;
+                toggle.navigation = up;
+            }
             Chain(false, pages[2].GetComponentsInChildren<Button>(true));
             var reset = (ResetPanel)Get(gui, "resetPanel");
             var confirm = reset.transform.Find("Confirm").GetComponent<Button>();

@@ -51,6 +51,18 @@ namespace Game.Tests
             Assert.True(Engine.RunUntil(() => Selected == "buttons0" && !InTransition, 5f));
         }
 
+        // From a level, opens the pause menu, then its settings on the language tab.
+        private static SettingsPanel OpenSettings(Gamepad pad)
+        {
+            OpenPauseMenu(pad);
+            Player.Press(pad.dpad.down);
+            Assert.Equal("buttons2", Selected);
+            Player.Press(pad.buttonSouth);
+            var settings = Field<SettingsPanel>(InGameGui.instance, "settingsPanel");
+            Assert.True(Engine.RunUntil(() => settings.gameObject.activeInHierarchy && Selected == "languageTab" && !InTransition, 5f));
+            return settings;
+        }
+
         [Fact]
         public void AGamepadAlonePassesTheTitleAndPlaysAHole()
         {
@@ -152,12 +164,7 @@ namespace Game.Tests
         public void AfterTheSettingsCloseThePadReachesExitAndItsPanel()
         {
             var pad = PlayWithAPad();
-            OpenPauseMenu(pad);
-            Player.Press(pad.dpad.down);
-            Assert.Equal("buttons2", Selected);
-            Player.Press(pad.buttonSouth);
-            var settings = Field<SettingsPanel>(InGameGui.instance, "settingsPanel");
-            Assert.True(Engine.RunUntil(() => settings.gameObject.activeInHierarchy && !InTransition, 5f));
+            var settings = OpenSettings(pad);
             Player.Press(pad.buttonEast);
             Assert.True(Engine.RunUntil(() => !settings.gameObject.activeInHierarchy && !InTransition, 5f));
             Assert.Equal("buttons2", Selected);
@@ -208,10 +215,7 @@ namespace Game.Tests
         public void ThePadSetsTheVolumeLeavesTheResetPanelAndChangesTheSettingsTab()
         {
             var pad = PlayWithAPad();
-            OpenPauseMenu(pad);
-            Player.Press(pad.dpad.down);
-            Player.Press(pad.buttonSouth);
-            Assert.True(Engine.RunUntil(() => Selected == "languageTab" && !InTransition, 5f));
+            OpenSettings(pad);
             Player.Press(pad.rightShoulder);
             var sound = Field<Slider>(Object.FindObjectsOfType<ScaleButtonSound>().Single(s => s.name == "SoundVolume"), "slider");
             Assert.True(Engine.RunUntil(() => EventSystem.current.currentSelectedGameObject == sound.gameObject, 2f));
