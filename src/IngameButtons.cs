@@ -124,6 +124,7 @@ public class IngameButtons : MonoBehaviour
                 var navigation = storyAddButton.GetButton().navigation;
                 navigation.selectOnUp = buttons[6].GetButton();
                 navigation.selectOnDown = null;
+                storyAddButton.GetButton().navigation = navigation;
                 SetExitButtonNavigable();
             }
             else

@@ -184,6 +184,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void UpFromExitLeadsBackToThePauseMenusColumn()
+        {
+            StartToMainMenu();
+            PlayLevelFromMenu();
+            var keys = Keyboard.current;
+            Player.Press(keys.escapeKey);
+            Assert.True(Engine.RunUntil(() => Selected == "buttons0" && !InTransition, 5f));
+            for (int i = 0; i < 5; i++)
+                Player.Press(keys.downArrowKey);
+            Assert.Equal("buttons9", Selected);
+
+            Player.Press(keys.upArrowKey);
+            Assert.Equal("buttons6", Selected);
+            Player.Press(keys.downArrowKey);
+            Assert.Equal("buttons9", Selected);
+        }
+
+        [Fact]
         public void ThePadPicksALevelWithTheScrollsArrowsAndPlaysIt()
         {
             var pad = PlayWithAPad(3);

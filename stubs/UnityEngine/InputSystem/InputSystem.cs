@@ -133,7 +133,9 @@ namespace UnityEngine.InputSystem
         public static Keyboard current { get; private set; }
         public KeyControl enterKey => Key("enter");
         public KeyControl escapeKey => Key("escape");
+        public KeyControl upArrowKey => Key("upArrow");
         public KeyControl downArrowKey => Key("downArrow");
+        public KeyControl leftArrowKey => Key("leftArrow");
         public KeyControl rightArrowKey => Key("rightArrow");
 
         private KeyControl Key(string name) => (KeyControl)allControls.First(c => c.name == name);
