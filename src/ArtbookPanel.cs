@@ -64,6 +64,7 @@ public class ArtbookPanel : FadePanel
 
     public void Close(Action callback)
     {
+        InGameGui.instance.EnableFullScreenScroll();
         FadeOutContent(() =>
         {
             gameObject.SetActive(false);

@@ -41,6 +41,7 @@ public class WikiPanel : FadePanel
 
     public void Close(Action callback)
     {
+        InGameGui.instance.EnableFullScreenScroll();
         FadeOutContent(() =>
         {
             gameObject.SetActive(false);
