@@ -34,8 +34,7 @@ public class MainMenu : MonoBehaviour
     public void Restart()
     {
         IS_START_UP = true;
-        FindObjectOfType<StorySplashScreen>()?.gameObject.SetActive(false);
-        GameManager.instance.OpenMenuScene();
+        DontDestroyCanvas.ResetingGame();
     }
 
     public void FadeInMain()

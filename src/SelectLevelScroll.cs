@@ -51,7 +51,7 @@ public class SelectLevelScroll : SwipeScrollHorizontal
             clickEvent.start();
             clickEvent.release();
         }
-        base.SnapToElement(index, callback);
+        base.SnapToElement(index, callback, true);
     }
 
     public void FadeIn()

@@ -97,17 +97,56 @@ namespace Game.Tests
             OpenPauseMenu();
             var zoomed = Field<SelectLevelScroll>(InGameGui.instance, "selectLevelScroll");
 
+            TapZoomedOutLevel(2, 1);
+
+            LoadsAndTheShotFlies(() => Click(Field<Button>(Scroll, "startResetLevelButton")), "Hole03");
+        }
+
+        // Zooms out with the zoom button, taps a level the given number of times, a tenth of a second apart, and sees the
+        // full-screen scroll come back on that level.
+        private static void TapZoomedOutLevel(int level, int taps)
+        {
+            var zoomed = Field<SelectLevelScroll>(InGameGui.instance, "selectLevelScroll");
             Click(Field<LevelSelectZoomButton>(InGameGui.instance, "zoomButton").GetButton());
             Assert.True(Engine.RunUntil(() => zoomed.gameObject.activeInHierarchy && !Field<bool>(InGameGui.instance, "switchingScrolls"), 5f));
             var levels = zoomed.GetComponentsInChildren<FullScreenLevelScrollElement>();
             Assert.Equal(4, levels.Length);
-            var tapped = levels[2].GetComponent<RectTransform>();
+            var tapped = levels[level].GetComponent<RectTransform>();
             Mouse.current.position.SetValue((Vector2)tapped.TransformPoint(new Vector3(tapped.rect.x + tapped.rect.width / 2f, tapped.rect.y + tapped.rect.height / 2f)));
-            Player.Press(Mouse.current.leftButton);
+            for (int i = 0; i < taps; i++)
+            {
+                Player.Press(Mouse.current.leftButton);
+                Engine.Run(0.1f);
+            }
             Assert.True(Engine.RunUntil(() => Scroll.gameObject.activeInHierarchy && !zoomed.gameObject.activeInHierarchy, 5f));
-            Assert.Equal(2, Scroll.CalculateNearestToMiddle());
+            Assert.Equal(level, Scroll.CalculateNearestToMiddle());
+        }
 
-            LoadsAndTheShotFlies(() => Click(Field<Button>(Scroll, "startResetLevelButton")), "Hole03");
+        [Fact]
+        public void AfterTheWikiClosesALevelIsPickedOnTheZoomedOutScroll()
+        {
+            PlayTheFirstOfThreeHolesPlayed();
+            OpenPauseMenu();
+            Click(PauseButton(4));
+            var wiki = Field<WikiPanel>(InGameGui.instance, "wikiPanel");
+            Assert.True(Engine.RunUntil(() => wiki.gameObject.activeInHierarchy && !Field<bool>(InGameGui.instance, "isInTransition"), 5f));
+            Player.Press(Keyboard.current.escapeKey);
+            Assert.True(Engine.RunUntil(() => !wiki.gameObject.activeInHierarchy && !Field<bool>(InGameGui.instance, "isInTransition"), 5f));
+            Assert.True(InGameGui.instance.IsInMenu);
+
+            TapZoomedOutLevel(2, 1);
+        }
+
+        [Fact]
+        public void ADoubleTapOnAZoomedOutLevelShowsItAndLeavesTheZoomButtonWorking()
+        {
+            PlayTheFirstOfThreeHolesPlayed();
+            OpenPauseMenu();
+
+            TapZoomedOutLevel(1, 2);
+
+            Assert.True(Engine.RunUntil(() => !Field<bool>(InGameGui.instance, "switchingScrolls"), 5f));
+            TapZoomedOutLevel(2, 1);
         }
 
         [Fact]
@@ -211,8 +250,14 @@ namespace Game.Tests
 
             Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<PressAnyKeyToContinue>() != null, 60f));
             Assert.False(InGameGui.instance.QuickMenuButtons.OpenButton.gameObject.activeInHierarchy);
+            Assert.False(InGameGui.instance.IsInMenu);
+            foreach (var panel in new[] { "settingsPanel", "resetPanel", "fullScreenScroll" })
+                Assert.False(Field<Component>(InGameGui.instance, panel).gameObject.activeInHierarchy, panel);
             PassTitleToMainMenu();
             LoadsAndTheShotFlies(() => Splash.Confirm(), "Hole01");
+            Assert.False(InGameGui.instance.IsInMenu);
+            Assert.False(Field<SettingsPanel>(InGameGui.instance, "settingsPanel").gameObject.activeInHierarchy);
+            Assert.Equal(0, GamePrefManager.GetSceneScore("Hole01"));
         }
 
         [Fact]
