@@ -79,7 +79,12 @@ namespace Example
             components.Insert(components.IndexOf(settings), navigation);
             var pages = (List<ScrollListElement>)Get(settings, "settingsElements");
             var tab = (Button)Get(pages[0], "languageTab");
+            tab.navigation = new Navigation { mode = Navigation.Mode.Explicit };
             pages[0].firstToFocus = tab.gameObject;
+            // The language prefab holds its Button on its own object, the one the code focuses.
+            var language = (LanguageButton)Get(pages[0], "prefabButton");
+            UnityEngine.Object.DestroyImmediate(language.button.gameObject);
+            language.button = language.gameObject.AddComponent<Button>();
             Set(settings, "uiPanelNavigation", StartAt(navigation, tab));
             Selectable Slider(string scale) => (Slider)Get(Get(pages[1], scale), "slider");
             var sensitivity = Slider("sensitivityScale");

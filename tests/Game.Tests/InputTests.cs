@@ -184,6 +184,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheKeyboardAndThePadChooseALanguage()
+        {
+            var pad = PlayWithAPad();
+            OpenSettings(pad);
+            var keys = Keyboard.current;
+            string SelectedLanguage() => Field<Text>(EventSystem.current.currentSelectedGameObject.GetComponent<LanguageButton>(), "label").text;
+            Player.Press(keys.downArrowKey);
+            Assert.Equal("English", SelectedLanguage());
+            Player.Press(keys.rightArrowKey);
+            Assert.Equal("German", SelectedLanguage());
+            Player.Press(keys.enterKey);
+            Assert.Equal(SystemLanguage.German, LocalizationManager.instance.currentLanguage);
+            Assert.Equal("Einstellungen", Object.FindObjectsOfType<Text>().Single(t => t.name == "Title").text);
+
+            Player.Press(pad.dpad.right);
+            Assert.Equal("French", SelectedLanguage());
+            Player.Press(pad.buttonSouth);
+            Assert.Equal(SystemLanguage.French, LocalizationManager.instance.currentLanguage);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
         public void UpFromExitLeadsBackToThePauseMenusColumn()
         {
             StartToMainMenu();
