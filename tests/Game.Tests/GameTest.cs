@@ -103,6 +103,17 @@ namespace Game.Tests
             Click(Field<TweenFadeButtons[]>(InGameGui.instance.QuickMenuButtons, "buttons")[button].GetButton());
         }
 
+        // Plays the first hole in challenge mode with one mouse shot until the level end screen shows.
+        protected static void HoleOutInChallengeMode()
+        {
+            StartToMainMenu("ChallengeMode");
+            PlayLevelFromMenu();
+            ShootWithMouse();
+            Engine.Run(0.5f);
+            StopBall(15f);
+            Assert.True(Engine.RunUntil(() => InGameGui.instance.IsEndScreenVisible, 20f));
+        }
+
         protected static void OpenPauseMenu()
         {
             ClickQuickMenu(0);

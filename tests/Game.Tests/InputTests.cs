@@ -138,12 +138,7 @@ namespace Game.Tests
         [Fact]
         public void AGamepadPluggedInOnTheLevelEndScreenLeavesItUsable()
         {
-            StartToMainMenu("ChallengeMode");
-            PlayLevelFromMenu();
-            ShootWithMouse();
-            Engine.Run(0.5f);
-            StopBall(15f);
-            Assert.True(Engine.RunUntil(() => InGameGui.instance.IsEndScreenVisible, 10f));
+            HoleOutInChallengeMode();
 
             // The mouse that played has moved, then a gamepad comes.
             Mouse.current.delta.SetValue(new Vector2(5f, 5f));
@@ -158,6 +153,46 @@ namespace Game.Tests
             Player.Press(pad.buttonSouth);
             Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Hole02", 30f));
             Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void ThePadReachesResetAndTheWikiOnTheLevelEndScreen()
+        {
+            HoleOutInChallengeMode();
+            var pad = InputSystem.AddDevice<Gamepad>();
+            Assert.True(Engine.RunUntil(() => Selected == "nextLevelButton", 2f));
+            Player.Press(pad.dpad.left);
+            Assert.Equal("resetLevelButton", Selected);
+            Player.Press(pad.dpad.right);
+            Player.Press(pad.dpad.right);
+            Assert.Equal("wikiButton", Selected);
+
+            Player.Press(pad.buttonSouth);
+            var wiki = Field<WikiPanel>(InGameGui.instance, "wikiPanel");
+            Assert.True(Engine.RunUntil(() => wiki.gameObject.activeInHierarchy, 5f));
+            Player.Press(pad.buttonEast);
+            Assert.True(Engine.RunUntil(() => !wiki.gameObject.activeInHierarchy, 5f));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void TheKeyboardReachesIronModeOnceUnlockedAndStartsIt()
+        {
+            StartAndCountLevels();
+            GamePrefManager.SetHasFinishedChallengeMode();
+            var keys = Keyboard.current;
+            Player.Press(keys.enterKey);
+            Assert.True(Engine.RunUntil(() => Selected == "StoryMode", 5f));
+            Player.Press(keys.downArrowKey);
+            Player.Press(keys.downArrowKey);
+            Assert.Equal("ironModeButton", Selected);
+            Player.Press(keys.enterKey);
+            Assert.True(GamePrefManager.IsIronModeSelected());
+            Assert.True(Engine.RunUntil(() => Splash.gameObject.activeInHierarchy, 5f));
+            Engine.Run(1f);
+            Player.Press(keys.enterKey);
+            Assert.True(Engine.RunUntil(() => levelsStarted == 1, 30f));
+            Assert.True(GamePrefManager.IsIronModeSelected());
         }
 
         [Fact]

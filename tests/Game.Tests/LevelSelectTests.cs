@@ -263,12 +263,7 @@ namespace Game.Tests
         [Fact]
         public void TheEndScreensResetLoadsTheLevelAgain()
         {
-            StartToMainMenu("ChallengeMode");
-            PlayLevelFromMenu();
-            ShootWithMouse();
-            Engine.Run(0.3f);
-            StopBall(15f);
-            Assert.True(Engine.RunUntil(() => InGameGui.instance.IsEndScreenVisible, 20f));
+            HoleOutInChallengeMode();
             Engine.Run(1f);
 
             LoadsAndTheShotFlies(() => Click(Field<Button>(Field<LevelEndScreen>(InGameGui.instance, "levelEndScreen"), "resetLevelButton")), "Hole01");
