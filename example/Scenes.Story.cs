@@ -116,6 +116,7 @@ namespace Example
             Axis(Bind(walk, "MoveCharacter", InputActionType.Value, end.MoveCharacter, "<Gamepad>/leftStick/x"),
                 "<Gamepad>/dpad/left", "<Gamepad>/dpad/right", "<Keyboard>/a", "<Keyboard>/d", "<Keyboard>/leftArrow", "<Keyboard>/rightArrow");
             Bind(walk, "Pause", InputActionType.Button, end.Pause, "<Keyboard>/escape", "<Gamepad>/start");
+            end.gameObject.AddComponent<EndingHoldsTheDevices>();
             roots.Add(end.gameObject);
             var final = Build<FinalSceneController>("FinalScene", null, null, false);
             Place(final, "textCameraTransform", new Vector3(0f, 3f));
@@ -129,6 +130,21 @@ namespace Example
                 Add<TweenPos>(scrollCredits.gameObject).rectTransform = scrollCredits.rectTransform;
             roots.Add(BuildRadio());
             Engine.Activate(roots);
+        }
+
+        // As Unity pairs the devices, they go to the ending's PlayerInput while the ending switches it to its own "UI" map for
+        // the menus: then the PlayerInput kept with the PlatformInputManager, whose "UI" map calls the same menus, hears none.
+        private class EndingHoldsTheDevices : MonoBehaviour
+        {
+            private static PlayerInput Kept => PlatformInputManager.instance?.GetComponentInChildren<PlayerInput>(true);
+
+            private void Update() => Kept.enabled = GetComponent<PlayerInput>().currentActionMap?.name != "UI";
+
+            private void OnDisable()
+            {
+                if (Kept != null)
+                    Kept.enabled = true;
+            }
         }
     }
 }

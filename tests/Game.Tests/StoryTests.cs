@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -205,9 +206,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheEndingIsWalkedWithTheStickAndPausedWithStart()
+        public void TheEndingIsWalkedWithTheStickAndItsMenusHearEachPadPressOnce()
         {
             StartTheEnd();
+            GamePrefManager.FinishedWholeGame();
             var pad = InputSystem.AddDevice<Gamepad>();
             Engine.Run(1f);
             Player.Press(pad.buttonSouth);
@@ -221,8 +223,45 @@ namespace Game.Tests
             pad.leftStick.SetValue(Vector2.zero);
             Assert.True(golfer.position.x > start + 1f);
             Player.Press(pad.startButton);
-            Assert.True(Engine.RunUntil(() => InGameGui.instance.IsInMenu, 5f));
+            Assert.True(Engine.RunUntil(() => InGameGui.instance.IsInMenu && !Field<bool>(InGameGui.instance, "isInTransition"), 5f));
+
+            // One shoulder press moves one settings tab; one d-pad press turns one artbook page.
+            PressUntilSelected(pad, "buttons2");
+            var settings = Field<SettingsPanel>(InGameGui.instance, "settingsPanel");
+            Player.Press(pad.buttonSouth);
+            Assert.True(Engine.RunUntil(() => settings.gameObject.activeInHierarchy && !Field<bool>(InGameGui.instance, "isInTransition"), 5f));
+            Engine.Run(0.5f);
+            Player.Press(pad.rightShoulder);
+            Assert.Equal(1, Field<int>(settings, "selectedID"));
+            Player.Press(pad.buttonEast);
+            Assert.True(Engine.RunUntil(() => !settings.gameObject.activeInHierarchy && !Field<bool>(InGameGui.instance, "isInTransition"), 5f));
+            Assert.True(InGameGui.instance.IsInMenu);
+            PressUntilSelected(pad, "buttons5");
+            var artbook = Field<ArtbookPanel>(InGameGui.instance, "artbookPanel");
+            Player.Press(pad.buttonSouth);
+            Assert.True(Engine.RunUntil(() => artbook.gameObject.activeInHierarchy, 5f));
+            Player.Press(pad.dpad.right);
+            Assert.Equal(1, Field<int>(artbook, "currentPage"));
+            Player.Press(pad.buttonEast);
+            Assert.True(Engine.RunUntil(() => !artbook.gameObject.activeInHierarchy, 5f));
+            Player.Press(pad.buttonEast);
+            Assert.True(Engine.RunUntil(() => !InGameGui.instance.IsInMenu && !Field<bool>(InGameGui.instance, "isInTransition"), 10f));
+
+            // The mouse still walks him.
+            var before = golfer.position.x;
+            var camera = Camera.main;
+            Mouse.current.position.SetValue((Vector2)camera.WorldToScreenPoint(golfer.position - new Vector3(2f, 0f)));
+            Player.Press(Mouse.current.leftButton);
+            Engine.Run(2f);
+            Assert.True(golfer.position.x < before - 1f);
             Assert.Empty(Engine.Exceptions);
+        }
+
+        private static void PressUntilSelected(Gamepad pad, string button)
+        {
+            for (int i = 0; i < 10 && EventSystem.current.currentSelectedGameObject?.name != button; i++)
+                Player.Press(pad.dpad.down);
+            Assert.Equal(button, EventSystem.current.currentSelectedGameObject?.name);
         }
     }
 }
