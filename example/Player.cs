@@ -41,6 +41,21 @@ namespace Example
             Engine.Run(0.5f);
         }
 
+        // Drags the mouse with its left button held from one point to another over six frames, then releases.
+        public static void Drag(Vector2 from, Vector2 to)
+        {
+            Mouse.current.position.SetValue(from);
+            Mouse.current.leftButton.SetValue(1f);
+            Engine.Step();
+            for (int i = 1; i <= 6; i++)
+            {
+                Mouse.current.position.SetValue(Vector2.Lerp(from, to, i / 6f));
+                Engine.Step();
+            }
+            Mouse.current.leftButton.SetValue(0f);
+            Engine.Step();
+        }
+
         // Aims by the given pull back, then releases.
         public static void PullBack(Vector2 pullBack)
         {

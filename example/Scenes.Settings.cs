@@ -54,6 +54,7 @@ namespace Example
             Toggle<ButtonForColorGrading>("ColorGrading", graphics.transform, b => b.ToggleColorGrading);
             Toggle<ButtonForParticlesSystem>("ParticlesSystem", graphics.transform, b => b.ToggleParticlesSystem);
             elements.Add(graphics);
+            SizePages((SettingsHorizontalScroll)Get(settings, "horizontalScroll"), elements);
             if (sceneObjects.TryGetValue(typeof(GraphicSettingsManager), out var manager))
             {
                 Set(manager, "pcGraphicDefaultValues", new GraphicDefaultValues { chromaticAberration = true, vignette = true, bloom = true, colorGradient = true, grainEffect = true, particleSystem = true });
@@ -75,11 +76,27 @@ namespace Example
             Set(profile, "horizontalScroll", Ui<SettingsHorizontalScroll>("HorizontalScroll", profile.transform));
             Set(profile, "uiPanelNavigation", Ui<UIPanelNavigation>("Navigation", profile.transform));
             var elements = (List<ScrollListElement>)Get(profile, "settingsElements");
-            elements.Add(Ui<SettingsHighScore>("HighScore", profile.transform, "verticalScroll", Ui<VerticalScroll>("Scores", profile.transform)));
+            var scores = Ui<SettingsHighScore>("HighScore", profile.transform, "verticalScroll", Ui<VerticalScroll>("Scores", profile.transform), "hasVecticalList", true);
+            ((ScrollListElement)Get(scores, "prefab")).SetSize(new Vector2(PageSize.x, 80f));
+            elements.Add(scores);
             var credits = Ui<Text>("CreditsText", profile.transform);
-            credits.gameObject.AddComponent<ScrollListElement>();
+            credits.gameObject.AddComponent<ScrollListElement>().SetSize(new Vector2(PageSize.x, 2400f));
             var buffer = new List<CreditsVecticalListelement> { Ui<CreditsVecticalListelement>("Buffer", profile.transform), Ui<CreditsVecticalListelement>("Buffer", profile.transform) };
-            elements.Add(Ui<SettingsCreditsMenu>("Credits", profile.transform, "scrollText", credits, "bufferElementList", buffer, "verticalScroll", Ui<VerticalScroll>("CreditsScroll", profile.transform)));
+            buffer.ForEach(b => b.SetSize(new Vector2(PageSize.x, 400f)));
+            elements.Add(Ui<SettingsCreditsMenu>("Credits", profile.transform, "scrollText", credits, "bufferElementList", buffer, "verticalScroll", Ui<VerticalScroll>("CreditsScroll", profile.transform), "hasVecticalList", true));
+            SizePages((SettingsHorizontalScroll)Get(profile, "horizontalScroll"), elements);
+            foreach (var page in elements)
+                ((RectTransform)Get(Get(page, "verticalScroll"), "rectTransform")).sizeDelta = PageSize;
+        }
+
+        // A page of the settings and of the profile, as the scene sizes it.
+        private static readonly Vector2 PageSize = new Vector2(1200f, 800f);
+
+        // A panel's horizontal scroll and each of its pages one page wide.
+        private static void SizePages(SettingsHorizontalScroll scroll, List<ScrollListElement> pages)
+        {
+            ((RectTransform)Get(scroll, "rectTransform")).sizeDelta = PageSize;
+            pages.ForEach(page => page.SetSize(PageSize));
         }
 
         // The radio's episodes, each as long as its bank gives it, so that one passes to the next.

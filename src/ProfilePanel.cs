@@ -65,6 +65,46 @@ public class ProfilePanel : FadePanel
         horizontalScroll.SetButtons();
     }
 
+    // Hands a drag that leaves the threshold mostly up or down, from its start to its end, to the vertical list of the page it
+    // began on; a drag mostly sideways stays with the horizontal scroll, which reads the pointer itself.
+    private void Update()
+    {
+        if (Input.touchCount == 0 && !Input.GetMouseButton(0) && !Input.GetMouseButtonUp(0))
+            return;
+        if (Input.GetMouseButtonDown(0))
+            previousMousePosition = Input.mousePosition;
+        Touch touch = Input.touchCount > 0 ? Input.GetTouch(0) : new Touch
+        {
+            position = Input.mousePosition,
+            deltaPosition = Input.mousePosition - previousMousePosition,
+            deltaTime = Time.unscaledDeltaTime,
+            phase = Input.GetMouseButtonDown(0) ? TouchPhase.Began : Input.GetMouseButton(0) ? TouchPhase.Moved : TouchPhase.Ended
+        };
+        previousMousePosition = Input.mousePosition;
+
+        if (touch.phase == TouchPhase.Began)
+        {
+            isTouchDown = true;
+            remeberTouchBegan = touch;
+            currentState = State.IDLE;
+            currentElementIndex = horizontalScroll.CalculateNearestToMiddle();
+            return;
+        }
+        if (!isTouchDown)
+            return;
+        var page = settingsElements[currentElementIndex] as SettingsHorizontalScrollElement;
+        Vector2 moved = touch.position - remeberTouchBegan.position;
+        if (currentState == State.IDLE && moved.magnitude > threshold)
+        {
+            currentState = Mathf.Abs(moved.y) > Mathf.Abs(moved.x) && page != null && page.hasVecticalList ? State.VERTICAL : State.HORIZONTAL;
+            if (currentState == State.VERTICAL)
+                page.PassTouchToVertical(remeberTouchBegan);
+        }
+        if (currentState == State.VERTICAL)
+            page.PassTouchToVertical(touch);
+        isTouchDown = touch.phase != TouchPhase.Ended && touch.phase != TouchPhase.Canceled;
+    }
+
     public void ClickedIndex(int id)
     {
         if (id < 0)

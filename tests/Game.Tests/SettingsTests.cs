@@ -132,6 +132,67 @@ namespace Game.Tests
             Assert.Equal("Total score   <size=38><b>+1</b></size>", Field<Text>(Named<SettingsHighScore>("HighScore"), "totalScore").text);
         }
 
+        private static readonly Vector2 Right = new Vector2(1300f, 540f), Left = new Vector2(600f, 540f);
+
+        // From a level, opens a panel of the pause menu (2 the settings, 3 the profile) and gives its horizontal scroll.
+        private static SettingsHorizontalScroll OpenFromPauseMenu(int button, string panel)
+        {
+            Click(PauseButton(button));
+            Engine.Run(1f);
+            return Field<SettingsHorizontalScroll>(Field<Component>(InGameGui.instance, panel), "horizontalScroll");
+        }
+
+        private static void Swipe(Vector2 from, Vector2 to)
+        {
+            Player.Drag(from, to);
+            Engine.Run(2f);
+        }
+
+        [Fact]
+        public void TheSettingsAndTheProfilePagesAreSwiped()
+        {
+            StartToMainMenu();
+            PlayLevelFromMenu();
+            OpenPauseMenu();
+            var settings = OpenFromPauseMenu(2, "settingsPanel");
+            foreach (var page in new[] { 1, 2, 2 })
+            {
+                Swipe(Right, Left);
+                Assert.Equal(page, settings.CalculateNearestToMiddle());
+                Assert.Equal(-1200f * page, settings.GetContentPos().x, 1);
+            }
+            Swipe(Left, Right);
+            Assert.Equal(1, settings.CalculateNearestToMiddle());
+            Click(Field<Button>(Field<SettingsPanel>(InGameGui.instance, "settingsPanel"), "exitButt"));
+            Engine.Run(1f);
+
+            var profile = OpenFromPauseMenu(3, "profilePanel");
+            Swipe(Right, Left);
+            Assert.Equal(1, profile.CalculateNearestToMiddle());
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void TheProfilesListsAreDraggedUpAndItsPagesSideways()
+        {
+            StartToMainMenu();
+            PlayLevelFromMenu();
+            OpenPauseMenu();
+            var profile = OpenFromPauseMenu(3, "profilePanel");
+            RectTransform List(string page) => Field<RectTransform>(Field<VerticalScroll>(Named<SettingsHorizontalScrollElement>(page), "verticalScroll"), "content");
+            var scores = List("HighScore");
+            Swipe(new Vector2(960f, 300f), new Vector2(960f, 700f));
+            Assert.Equal(35 * 80f - 800f, scores.anchoredPosition.y, 1);
+
+            Swipe(Right, Left);
+            Assert.Equal(1, profile.CalculateNearestToMiddle());
+            Assert.Equal(35 * 80f - 800f, scores.anchoredPosition.y, 1);
+            var credits = List("Credits");
+            Player.Drag(new Vector2(960f, 300f), new Vector2(960f, 700f));
+            Assert.True(credits.anchoredPosition.y >= 400f);
+            Assert.Empty(Engine.Exceptions);
+        }
+
         [Fact]
         public void TheSensitivitySliderRunsFromOneToTenAndSavesAFraction()
         {
