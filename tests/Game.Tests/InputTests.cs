@@ -43,6 +43,21 @@ namespace Game.Tests
             return pad;
         }
 
+        // Passes the title with Enter, goes down the mode panel from Story, picks that mode and plays the level of the story splash.
+        private void PickAModeAndPlayWithTheKeyboard(int downs)
+        {
+            var keys = Keyboard.current;
+            Player.Press(keys.enterKey);
+            Assert.True(Engine.RunUntil(() => Selected == "StoryMode", 5f));
+            for (int i = 0; i < downs; i++)
+                Player.Press(keys.downArrowKey);
+            Player.Press(keys.enterKey);
+            Assert.True(Engine.RunUntil(() => Splash.gameObject.activeInHierarchy, 5f));
+            Engine.Run(1f);
+            Player.Press(keys.enterKey);
+            Assert.True(Engine.RunUntil(() => levelsStarted == 1, 30f));
+        }
+
         private static bool InTransition => Field<bool>(InGameGui.instance, "isInTransition");
 
         private static void OpenPauseMenu(Gamepad pad)
@@ -93,16 +108,9 @@ namespace Game.Tests
         public void TheKeyboardPicksAModeAndPressesAButtonOfThePauseMenu()
         {
             StartAndCountLevels();
-            var keys = Keyboard.current;
-            Player.Press(keys.enterKey);
-            Assert.True(Engine.RunUntil(() => Selected == "StoryMode", 5f));
-            Player.Press(keys.downArrowKey);
-            Player.Press(keys.enterKey);
+            PickAModeAndPlayWithTheKeyboard(1);
             Assert.True(GamePrefManager.AreSmartBallsSelected());
-            Assert.True(Engine.RunUntil(() => Splash.gameObject.activeInHierarchy, 5f));
-            Engine.Run(1f);
-            Player.Press(keys.enterKey);
-            Assert.True(Engine.RunUntil(() => levelsStarted == 1, 30f));
+            var keys = Keyboard.current;
 
             Player.Press(keys.escapeKey);
             Assert.True(Engine.RunUntil(() => Selected == "buttons0", 5f));
@@ -180,18 +188,7 @@ namespace Game.Tests
         {
             StartAndCountLevels();
             GamePrefManager.SetHasFinishedChallengeMode();
-            var keys = Keyboard.current;
-            Player.Press(keys.enterKey);
-            Assert.True(Engine.RunUntil(() => Selected == "StoryMode", 5f));
-            Player.Press(keys.downArrowKey);
-            Player.Press(keys.downArrowKey);
-            Assert.Equal("ironModeButton", Selected);
-            Player.Press(keys.enterKey);
-            Assert.True(GamePrefManager.IsIronModeSelected());
-            Assert.True(Engine.RunUntil(() => Splash.gameObject.activeInHierarchy, 5f));
-            Engine.Run(1f);
-            Player.Press(keys.enterKey);
-            Assert.True(Engine.RunUntil(() => levelsStarted == 1, 30f));
+            PickAModeAndPlayWithTheKeyboard(2);
             Assert.True(GamePrefManager.IsIronModeSelected());
         }
 
