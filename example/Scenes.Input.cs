@@ -54,7 +54,7 @@ namespace Example
             StartAt(Add<UIPanelNavigation>(exitPanel.gameObject), exits[0]);
             Chain(false, exits);
 
-            // The level end screen is a row: reset, next, wiki. The level scroll: the arrows lead back to the Play/Reset button, and the left one to the pause menu; the skip button back to Play.
+            // The level scroll: the arrows lead back to the Play/Reset button, and the left one to the pause menu; the skip button back to Play.
             var scroll = (FullScreenLevelScroll)Get(gui, "fullScreenScroll");
             var start = (Button)Get(scroll, "startResetLevelButton");
             Set(scroll, "uiPanelNavigation", StartAt(Add<UIPanelNavigation>(scroll.gameObject), start));
@@ -62,6 +62,7 @@ namespace Example
             left.navigation = new Navigation { mode = Navigation.Mode.Explicit, selectOnLeft = buttons[0].GetButton() };
             Chain(true, start, (Button)Get(scroll, "skipLevelButton"));
             Chain(true, left, start, ((ScrollButton)Get(scroll, "rightScrollButton")).GetButton());
+            // The level end screen is a row: reset, next, wiki.
             var levelEnd = (LevelEndScreen)Get(gui, "levelEndScreen");
             Chain(true, (Button)Get(levelEnd, "resetLevelButton"), (Button)Get(levelEnd, "nextLevelButton"), (Button)Get(levelEnd, "wikiButton"));
             var skip = gui.confirmationMenuSkipSwitch;

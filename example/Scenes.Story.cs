@@ -136,14 +136,20 @@ namespace Example
         // the menus: then the PlayerInput kept with the PlatformInputManager, whose "UI" map calls the same menus, hears none.
         private class EndingHoldsTheDevices : MonoBehaviour
         {
-            private static PlayerInput Kept => PlatformInputManager.instance?.GetComponentInChildren<PlayerInput>(true);
+            private PlayerInput kept, own;
 
-            private void Update() => Kept.enabled = GetComponent<PlayerInput>().currentActionMap?.name != "UI";
+            private void Awake()
+            {
+                kept = PlatformInputManager.instance.GetComponentInChildren<PlayerInput>(true);
+                own = GetComponent<PlayerInput>();
+            }
+
+            private void Update() => kept.enabled = own.currentActionMap?.name != "UI";
 
             private void OnDisable()
             {
-                if (Kept != null)
-                    Kept.enabled = true;
+                if (kept != null)
+                    kept.enabled = true;
             }
         }
     }

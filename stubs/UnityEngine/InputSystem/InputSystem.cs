@@ -135,7 +135,6 @@ namespace UnityEngine.InputSystem
         public KeyControl escapeKey => Key("escape");
         public KeyControl upArrowKey => Key("upArrow");
         public KeyControl downArrowKey => Key("downArrow");
-        public KeyControl leftArrowKey => Key("leftArrow");
         public KeyControl rightArrowKey => Key("rightArrow");
 
         private KeyControl Key(string name) => (KeyControl)allControls.First(c => c.name == name);
