@@ -95,8 +95,6 @@ namespace Game.Tests
         {
             PlayTheFirstOfThreeHolesPlayed();
             OpenPauseMenu();
-            var zoomed = Field<SelectLevelScroll>(InGameGui.instance, "selectLevelScroll");
-
             TapZoomedOutLevel(2, 1);
 
             LoadsAndTheShotFlies(() => Click(Field<Button>(Scroll, "startResetLevelButton")), "Hole03");
