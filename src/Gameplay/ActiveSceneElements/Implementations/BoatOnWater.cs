@@ -18,6 +18,8 @@ namespace Gameplay.ActiveSceneElements.Implementations
 
         private Vector3 boatPosition;
         private Vector3 boatReflectionPosition;
+        private Transform zuckoParent;
+        private Transform ballParent;
 
         void Start()
         {
@@ -27,6 +29,12 @@ namespace Gameplay.ActiveSceneElements.Implementations
 
         public override void ResetState()
         {
+            StopAllCoroutines();
+            if (zucko.transform.parent == boat)
+            {
+                zucko.transform.SetParent(zuckoParent);
+                ball.transform.SetParent(ballParent);
+            }
             zoneToActivate.enabled = true;
             boat.transform.position = boatPosition;
             boatReflection.transform.position = boatReflectionPosition;
@@ -48,8 +56,8 @@ namespace Gameplay.ActiveSceneElements.Implementations
 
         private IEnumerator BoatBuoyancy()
         {
-            Transform zuckoParent = zucko.transform.parent;
-            Transform ballParent = ball.transform.parent;
+            zuckoParent = zucko.transform.parent;
+            ballParent = ball.transform.parent;
 
             zucko.transform.SetParent(boat);
             ball.transform.SetParent(boat);
