@@ -30,6 +30,7 @@ namespace Gameplay.ActiveSceneElements.Implementations
         private string afterLoop;
 
         private Spine.AnimationState spineAnimationState;
+        private Transform parent;
 
         void Start()
         {
@@ -40,6 +41,11 @@ namespace Gameplay.ActiveSceneElements.Implementations
         public override void ResetState()
         {
             StopAllCoroutines();
+            if (zucko.transform.parent == earth)
+            {
+                zucko.transform.SetParent(parent);
+                zucko.transform.rotation = Quaternion.identity;
+            }
             spineAnimationState.SetAnimation(0, beforeLoop, loop : true);
             zoneToActivate.enabled = true;
         }
@@ -66,7 +72,7 @@ namespace Gameplay.ActiveSceneElements.Implementations
         {
             PlaySoundEvent(PLANET_COLLAPSES);
 
-            Transform parent = zucko.transform.parent;
+            parent = zucko.transform.parent;
             zucko.transform.parent = earth;
 
             yield return _ANIMATION_DELAY;
