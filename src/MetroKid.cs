@@ -21,6 +21,7 @@ public class MetroKid : KidAnimationController
 
     public override void ResetState()
     {
+        CancelInvoke();
         StartCrouchLoop();
         transform.right = Vector3.left;
         startedRunning = false;
