@@ -105,6 +105,7 @@ public class SeagullController : SeagullAnimController
     public override void ResetState()
     {
         base.transform.position = intialScenePosition;
+        spineAnimationState.TimeScale = 1f;
 
         InitStartState();
 
