@@ -52,7 +52,7 @@ public class PipeControlPair : ControlObjectResume
 
     private void OnTriggerEnter2D(Collider2D other)
     {
-        if (other.tag.Equals("Ball"))
+        if (useEntryVelocity && other.tag.Equals("Ball"))
         {
             entryVelocity = ball.GetVelocityMagnitude();
         }
