@@ -69,7 +69,7 @@ public class MetroSwitch : ControlObjectFinished
 
     void OnTriggerEnter2D(Collider2D other)
     {
-        if (other.tag.Equals("Ball") && !switchOccured)
+        if (other.tag.Equals("Ball") && !switchOccured && !reverbZone.IsOn)
         {
             bottomLeft.position = secondBottomLeft.position;
             reverbZone.SwitchReverbSlowly();
