@@ -163,6 +163,7 @@ namespace VeldeFen.GolfClubWasteland.Gameplay
 
 		public void PlayLaugh()
 		{
+			StopSound();
 			PlaySoundEvent((int)Squirrel_State.Laugh);
 		}
 
