@@ -33,7 +33,7 @@ public class PostProcessing : MonoBehaviour
     {
         changeGrainTime -= Time.deltaTime;
 
-        if (changeGrainTime < 0)
+        if (changeGrainTime < 0 && curMaterial != null)
         {
             curMaterial.SetFloat(_GRAIN_POSITION, UnityEngine.Random.Range(0f, .5f));
 
@@ -44,6 +44,9 @@ public class PostProcessing : MonoBehaviour
 
     private void OnDestroy()
     {
-        curMaterial.SetFloat(_GRAIN_POSITION, 0);
+        if (curMaterial != null)
+        {
+            curMaterial.SetFloat(_GRAIN_POSITION, 0);
+        }
     }
 }
