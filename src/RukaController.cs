@@ -58,10 +58,11 @@ public class RukaController : ControlObjectFinished
 
         zucko.Balance(null, ANIMATION_TIME);
         PlaySoundEvent(SWAYS_SOUND);
+        float damping = 0.3f * Mathf.Sign(rotateAngle);
         yield return StartCoroutine(RotateHand(0, rotateAngle, 0.6666667f));
-        yield return StartCoroutine(RotateHand(rotateAngle, -(rotateAngle - 0.3f), 1));
-        yield return StartCoroutine(RotateHand(-(rotateAngle - 0.3f), (rotateAngle - 0.6f), 1.5f));
-        yield return StartCoroutine(RotateHand((rotateAngle - 0.6f), 0, 1.5f));
+        yield return StartCoroutine(RotateHand(rotateAngle, -(rotateAngle - damping), 1));
+        yield return StartCoroutine(RotateHand(-(rotateAngle - damping), (rotateAngle - 2 * damping), 1.5f));
+        yield return StartCoroutine(RotateHand((rotateAngle - 2 * damping), 0, 1.5f));
 
         zucko.transform.SetParent(originalZuckoParent);
         ball.transform.SetParent(originalParentBall);
