@@ -2,8 +2,10 @@ using Commons;
 using FMODUnity;
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
+using UnityEngine.ResourceManagement.AsyncOperations;
 using UnityEngine.Rendering;
 
 public class SimpleMoovinSteps : ControlObjectResume
@@ -35,6 +37,7 @@ public class SimpleMoovinSteps : ControlObjectResume
     FMOD.Studio.EventInstance instance;
 
     private bool isReady;
+    private readonly List<AsyncOperationHandle<GameObject>> stepHandles = new List<AsyncOperationHandle<GameObject>>();
 
     private IEnumerator Start()
     {
@@ -77,6 +80,7 @@ public class SimpleMoovinSteps : ControlObjectResume
     private IEnumerator InstantiateStepAsync(Vector3 curLocalPosition, int maxOrderInLayer, int index)
     {
         var handle = Addressables.LoadAssetAsync<GameObject>(stepPrefab);
+        stepHandles.Add(handle);
 
         yield return handle;
 
@@ -105,6 +109,10 @@ public class SimpleMoovinSteps : ControlObjectResume
     {
         InGameGui.MenuSwitch -= MenuSwitch;
         instance.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
+        foreach (var handle in stepHandles)
+        {
+            Addressables.Release(handle);
+        }
     }
 
     private void FixedUpdate()
