@@ -18,7 +18,7 @@ public class FadePanel : MonoBehaviour
     {
         fadeContent.interactable = false;
         fadeContent.gameObject.SetActive(true);
-        yield return StartCoroutine(FadeInElement(fadeContent, 0f, 1f, fadeTime));
+        yield return FadeInElement(fadeContent, 0f, 1f, fadeTime);
         fadeContent.interactable = true;
         if (callback != null)
             callback();
@@ -27,7 +27,7 @@ public class FadePanel : MonoBehaviour
     protected virtual IEnumerator FadeOut(Action callback = null)
     {
         fadeContent.interactable = false;
-        yield return StartCoroutine(FadeInElement(fadeContent, 1f, 0f, fadeTime));
+        yield return FadeInElement(fadeContent, 1f, 0f, fadeTime);
 
         fadeContent.gameObject.SetActive(false);
         if (callback != null)
