@@ -154,7 +154,9 @@ public class InGameGui : FadePanel, IMenuInput {
         }
         SceneManager.sceneLoaded -= OnSceneLoaded;
 
-        CloudSyncManager.instance.onCouldSyncedChange -= RefreshUIOnSync;
+        if (CloudSyncManager.instance != null) {
+            CloudSyncManager.instance.onCouldSyncedChange -= RefreshUIOnSync;
+        }
         LocalizationManager.instance.onLanguageChange -= ReloadText;
 
         instance = null;
