@@ -53,7 +53,7 @@ public class HorziontalScrollIndicator : MonoBehaviour {
             numOfDots = Utils.NUM_OF_DEMO_LEVELS;
         }
 
-        content.sizeDelta = Vector2.up * dotPrefab.rectTransform.sizeDelta.y;
+        content.sizeDelta = new Vector2(dotsList.Count * dotPrefab.rectTransform.sizeDelta.x, dotPrefab.rectTransform.sizeDelta.y);
 
         for (int i = dotsList.Count; i < numOfDots; i++) {
             Image instance = Instantiate(dotPrefab);
