@@ -196,6 +196,7 @@ public class UIPanelNavigation : MonoBehaviour
 
     public void OnMouseMovedChange(bool mouseMoved)
     {
+        UIPanelNavigation.mouseMoved = mouseMoved;
         if (mouseMoved)
         {
             if (currentNavigationType == InputNavigationType.Keyboard)
