@@ -111,7 +111,7 @@ public class InstructionStep : FadePanel
 
     private IEnumerator DelayTimer(float delay, Action callback)
     {
-        startTimer = Time.time;
+        startTimer = Time.time - (timerLimit - delay);
         yield return new WaitForSeconds(delay);
         ResetTimers();
         FadeOutContent(callback);
