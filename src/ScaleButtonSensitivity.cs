@@ -21,7 +21,7 @@ public class ScaleButtonSensitivity : MonoBehaviour
     {
 
         Debug.Log("SETANDO PÒSSSSS: " + newPos.ToString());
-        float newPerc = Mathf.InverseLerp(1f, 10f, newPos);
+        float newPerc = Mathf.InverseLerp(minScale, maxScale, newPos);
         percentage.text = Mathf.RoundToInt(newPos * 10f).ToString() + "%";
         if (posChange != null)
             posChange(newPerc);
