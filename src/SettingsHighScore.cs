@@ -71,11 +71,11 @@ public class SettingsHighScore : SettingsHorizontalScrollElement
 
             if (currentScore > 0)
             {
-                totalScore.text = LocalizationManager.instance.GetLocalizedValue("TotalScoreLabel") + "   +" + currentScore.ToString();
+                totalScore.text = LocalizationManager.instance.GetLocalizedValue("TotalScoreLabel") + "   <size=38><b>+" + currentScore.ToString() + "</b></size>";
             }
             else
             {
-                totalScore.text = LocalizationManager.instance.GetLocalizedValue("TotalScoreLabel") + "   " + currentScore.ToString();
+                totalScore.text = LocalizationManager.instance.GetLocalizedValue("TotalScoreLabel") + "   <size=38><b>" + currentScore.ToString() + "</b></size>";
             }
         }
     }
@@ -95,10 +95,10 @@ public class SettingsHighScore : SettingsHorizontalScrollElement
 
             if (currentScore > 0)
             {
-                totalScore.text = LocalizationManager.instance.GetLocalizedValue("TotalScoreLabel") + "   +" + currentScore.ToString();
+                totalScore.text = LocalizationManager.instance.GetLocalizedValue("TotalScoreLabel") + "   <size=38><b>+" + currentScore.ToString() + "</b></size>";
             } else
             {
-                totalScore.text = LocalizationManager.instance.GetLocalizedValue("TotalScoreLabel") + "   " + currentScore.ToString();
+                totalScore.text = LocalizationManager.instance.GetLocalizedValue("TotalScoreLabel") + "   <size=38><b>" + currentScore.ToString() + "</b></size>";
             }
         }
     }
