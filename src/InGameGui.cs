@@ -425,7 +425,7 @@ public class InGameGui : FadePanel, IMenuInput {
                 StopCoroutine(switchScrollCoroutine);
             }
             if (i == -1) {
-                selectLevelScroll.SnapToElement(fullScreenScroll.CalculateNearestToMiddle(), () => {
+                selectLevelScroll.SnapToElement(selectLevelScroll.CalculateNearestToMiddle(), () => {
                     switchScrollCoroutine = StartCoroutine(SwitchToFullScreenLevelScroll(selectLevelScroll.CalculateNearestToMiddle()));
                 }, playSound: true);
             }
