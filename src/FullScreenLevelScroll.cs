@@ -241,6 +241,8 @@ public class FullScreenLevelScroll : SwipeScrollHorizontal
             listLevels = new List<FullScreenLevelScrollElement>();
             ClearElements();
         }
+        if (minLevel >= Utils.NUM_OF_DEMO_LEVELS && Utils.IsDemoBuild())
+            minLevel = Utils.NUM_OF_DEMO_LEVELS - 1;
         while (minLevel >= listLevels.Count)
         {
             AddElement(listLevels.Count, callback);
@@ -262,6 +264,8 @@ public class FullScreenLevelScroll : SwipeScrollHorizontal
             listLevels = new List<FullScreenLevelScrollElement>();
             ClearElements();
         }
+        if (level >= Utils.NUM_OF_DEMO_LEVELS && Utils.IsDemoBuild())
+            level = Utils.NUM_OF_DEMO_LEVELS - 1;
         while (level >= listLevels.Count)
         {
             AddElement(listLevels.Count, callback);
