@@ -26,7 +26,7 @@ public class DemoResetPanel : FadePanel
         else
         {
             var last = UnityEngine.EventSystems.EventSystem.current.lastSelectedGameObject;
-            lastSelectable = last.GetComponent<Selectable>();
+            lastSelectable = last != null ? last.GetComponent<Selectable>() : null;
         }
 
         AnayliticManager.ReportScreenVisit("reset_panel");
@@ -63,7 +63,8 @@ public class DemoResetPanel : FadePanel
     {
         panel.SetActive(true);
         gameObject.SetActive(false);
-        lastSelectable.Select();
+        if (lastSelectable != null)
+            lastSelectable.Select();
     }
 
     public void EnableTutorialButton()
