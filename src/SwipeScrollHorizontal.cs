@@ -145,7 +145,7 @@ public abstract class SwipeScrollHorizontal : MonoBehaviour
 
     public void HandleTouch(Touch touch)
     {
-        if (ForceScrollBlocked)
+        if (ForceScrollBlocked || elements == null || elements.Count == 0)
             return;
 
         if (ignoreCurrentTouch)
