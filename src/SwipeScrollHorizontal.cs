@@ -65,7 +65,7 @@ public abstract class SwipeScrollHorizontal : MonoBehaviour
 
     public void AddElements(ScrollListElement element)
     {
-        if (elements == null)
+        if (elements == null || elements.Count == 0)
         {
             elements = new List<ScrollListElement>();
             content.sizeDelta = new Vector2(0, rectTransform.sizeDelta.y);

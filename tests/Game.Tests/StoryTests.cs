@@ -202,6 +202,7 @@ namespace Game.Tests
             Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Hole01", 20f));
             Assert.Equal(0, GamePrefManager.GetLastPlayedLevel());
             Assert.Equal(1f, Time.timeScale);
+            Assert.Equal(600f, Field<FullScreenLevelScroll>(InGameGui.instance, "fullScreenScroll").GetComponentsInChildren<FullScreenLevelScrollElement>(true)[0].GetPosition().x);
             Assert.Empty(Engine.Exceptions);
         }
 
