@@ -303,8 +303,8 @@ public abstract class SwipeScrollHorizontal : MonoBehaviour
             {
                 SnapToNearest();
             }
-
-            SnapIsDone?.Invoke();
+            else
+                SnapIsDone?.Invoke();
         }));
     }
 
