@@ -98,10 +98,9 @@ public class GuideController : MonoBehaviour, IGuide
                 {
                     instructions[currentLevel].CompleteCurrentTask();
                 }
+                ball.onShotCallback -= CompleteAim;
             }
         }
-
-        ball.onShotCallback -= CompleteAim;
     }
 
     private void CameraMoved()
@@ -114,10 +113,9 @@ public class GuideController : MonoBehaviour, IGuide
                 {
                     instructions[currentLevel].CompleteCurrentTask();
                 }
+                camera.OnCameraInputMooved -= CameraMoved;
             }
         }
-
-        camera.OnCameraInputMooved -= CameraMoved;
     }
 
     public void CancelTouch()

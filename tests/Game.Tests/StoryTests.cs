@@ -35,17 +35,24 @@ namespace Game.Tests
             var steps = Field<List<InstructionStep>>(Field<List<InstructionsPanel>>(guide, "instructions")[0], "ingameSteps");
             Assert.True(guide.gameObject.activeInHierarchy);
             Assert.Equal("Drag back with the mouse and let go to shoot.", Field<Text>(steps[0], "message").text);
+            void MoveCamera(Vector2 to)
+            {
+                Mouse.current.rightButton.SetValue(1f);
+                Engine.Run(0.2f);
+                Mouse.current.position.SetValue(to);
+                Engine.Run(0.2f);
+                Mouse.current.rightButton.SetValue(0f);
+                Engine.Run(0.2f);
+            }
+            MoveCamera(new Vector2(900f, 500f));
+            Assert.True(steps[0].gameObject.activeInHierarchy);
 
             ShootAndStopAt(0f);
             Engine.Run(1f);
             Assert.True(steps[1].gameObject.activeInHierarchy);
             Assert.Equal("Hold the right button and drag to look around.", Field<Text>(steps[1], "message").text);
 
-            Mouse.current.rightButton.SetValue(1f);
-            Engine.Run(0.2f);
-            Mouse.current.position.SetValue(new Vector2(600f, 500f));
-            Engine.Run(0.2f);
-            Mouse.current.rightButton.SetValue(0f);
+            MoveCamera(new Vector2(600f, 500f));
             Assert.True(Engine.RunUntil(() => !guide.gameObject.activeInHierarchy, 5f));
             Assert.Empty(Engine.Exceptions);
         }
