@@ -125,6 +125,7 @@ public class GuideController : MonoBehaviour, IGuide
 
     void OnDestroy()
     {
+        InputSystem.onDeviceChange -= InputSystem_onDeviceChange;
         if(instructions.Count > 0 && currentLevel < instructions.Count && instructions[currentLevel]!=null)
         {
             instructions[currentLevel].HideTasks();
