@@ -35,12 +35,12 @@ public class ToggleButton : MonoBehaviour
 
     public void SetAvailable()
     {
+        locked = false;
         SetEnabled();
         GetComponent<Button>().interactable = true;
         GetComponentInChildren<Text>().color = Color.white;
         toggleImage.color = Color.white;
         disabledText.color = Color.white;
-        locked = false;
     }
 
     public void SetUnavailable()

@@ -113,6 +113,12 @@ namespace Game.Tests
             GamePrefManager.ToggleBloom(true);
             manager.SetUpLevelGraphics();
             Assert.True(Effect("Bloom"));
+
+            options[options.FindIndex(o => o.effect == GraphicEffect.Vignette)] = new GraphicOption { effect = GraphicEffect.Vignette, enabled = true };
+            manager.SetUpLevelGraphics();
+            var vignette = Field<ToggleButton>(manager, "vignetteComponent");
+            Assert.True(vignette.GetComponent<Button>().interactable);
+            Assert.True(Field<Text>(vignette, "enableText").gameObject.activeSelf);
         }
 
         private static bool Effect(string name) => Object.FindObjectOfType<PostProcessVolume>().profile.settings.Single(s => s.name == name + "(Clone)").active;
