@@ -133,7 +133,7 @@ public class VerticalScroll : MonoBehaviour
         {
             if (snapCoroutine != null)
                 StopCoroutine(snapCoroutine);
-            float offset = content.sizeDelta.y - rectTransform.sizeDelta.y;
+            float offset = Mathf.Max(0f, content.sizeDelta.y - rectTransform.sizeDelta.y);
             snapCoroutine = StartCoroutine(_snapToELement(0, 0.7f, null, offset));
         }
 

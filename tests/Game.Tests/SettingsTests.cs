@@ -196,6 +196,10 @@ namespace Game.Tests
             var credits = List("Credits");
             Player.Drag(new Vector2(960f, 300f), new Vector2(960f, 700f));
             Assert.True(credits.anchoredPosition.y >= 400f);
+
+            Field<RectTransform>(Field<VerticalScroll>(Named<SettingsHorizontalScrollElement>("Credits"), "verticalScroll"), "rectTransform").sizeDelta = new Vector2(1200f, 4000f);
+            Swipe(new Vector2(960f, 300f), new Vector2(960f, 700f));
+            Assert.Equal(0f, credits.anchoredPosition.y, 1);
             Assert.Empty(Engine.Exceptions);
         }
 
