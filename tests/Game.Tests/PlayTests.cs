@@ -185,6 +185,14 @@ namespace Game.Tests
 
             Input.SetTouches(new Touch { position = start, phase = TouchPhase.Began });
             Engine.Step();
+            Input.SetTouches(new Touch { position = start, phase = TouchPhase.Canceled });
+            Engine.Step();
+            Input.SetTouches();
+            Engine.Run(0.5f);
+            Assert.Empty(Engine.Exceptions);
+
+            Input.SetTouches(new Touch { position = start, phase = TouchPhase.Began });
+            Engine.Step();
             Input.SetTouches(new Touch { position = start, phase = TouchPhase.Stationary });
             Engine.Run(0.5f);
             Input.SetTouches(new Touch { position = pulled, phase = TouchPhase.Moved });

@@ -67,6 +67,10 @@ namespace com.veldefen.input
                         touchIndex = 0;
                         SwitchInputStateTo(State.TWO_FINGERS);
                     }
+                    else if (Input.touchCount == 0)
+                    {
+                        SwitchInputStateTo(State.FREE);
+                    }
                     else if (Vector2.Distance(Input.GetTouch(0).position, firstFingerInitialPosition) >
                              FirstFingerThreshold)
                     {
