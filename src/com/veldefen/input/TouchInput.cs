@@ -214,6 +214,7 @@ namespace com.veldefen.input
                         }
                         else if (Input.touchCount == 1)
                         {
+                            deltaMagnitudeTimes[touchIndex] = 0;
                             deltaMagnitudes[touchIndex++] = 0;
                             if (touchIndex == deltaMagnitudes.Length)
                                 touchIndex = 0;
