@@ -15,6 +15,7 @@ public class SomaMusicController : ResetableGameObject
     private const string SONG_EVENT = "event:/Club/Repetition";
     private const string LOW_PASS_PARAM = "Club Low Pass";
     private FMOD.Studio.EventInstance instance;
+    private Coroutine switchCoroutine;
 
     private void Start()
     {
@@ -77,7 +78,12 @@ public class SomaMusicController : ResetableGameObject
         var endParamValue = loud ? 1 : 0;
         var deltaParam = endParamValue - startParamValue;
 
-        StartCoroutine(AnimateValue(0.5f, movePerc =>
+        if (switchCoroutine != null)
+        {
+            StopCoroutine(switchCoroutine);
+        }
+
+        switchCoroutine = StartCoroutine(AnimateValue(0.5f, movePerc =>
         {
             instance.setParameterByName(LOW_PASS_PARAM, startParamValue + deltaParam * movePerc);
         }, () => { instance.setParameterByName(LOW_PASS_PARAM, endParamValue); },

@@ -311,11 +311,11 @@ namespace Game.Tests
             PlayLevel("Hole10");
             var music = Last("event:/Club/Repetition");
             var door = Object.FindObjectOfType<SwitchDoorController>();
-            void PressDoorSwitch()
+            void PressDoorSwitch(float wait = 2.2f)
             {
                 Ball.GetComponent<Rigidbody2D>().velocity = new Vector2(5f, 0f);
                 door.SendMessage("OnTriggerEnter2D", BallCollider);
-                Engine.Run(2.2f);
+                Engine.Run(wait);
             }
             Assert.Equal(0f, Param(music, "Club Low Pass"));
 
@@ -323,10 +323,13 @@ namespace Game.Tests
             Assert.Equal(1f, Param(music, "Club Low Pass"));
             PressDoorSwitch();
             Assert.Equal(0f, Param(music, "Club Low Pass"));
+            PressDoorSwitch();
+            PressDoorSwitch(0.1f);
 
             Object.FindObjectOfType<ZuckoController>().transform.position = new Vector3(6f, 1f);
             Engine.Run(0.6f);
             Assert.True(Named<GlassController>("ClubWindow").broken);
+            Engine.Run(1.5f);
             Assert.Equal(1f, Param(music, "Club Low Pass"));
             PressDoorSwitch();
             PressDoorSwitch();
