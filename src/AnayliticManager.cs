@@ -97,7 +97,7 @@ public class AnayliticManager
 
     public static void ReportGameLeave(bool leave, int time)
     {
-        string eventName = "game_start";
+        string eventName = "game_leave";
         Dictionary<string, object> parameters = new Dictionary<string, object>();
         parameters.Add("time", time);
         parameters.Add("leave", leave);
