@@ -32,6 +32,7 @@ public class AtmosphereSoundController : MonoBehaviour
     private void OnDestroy()
     {
         eventInstance.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
+        eventInstance.release();
         CameraController.CameraUp -= CameraUp;
         ArtbookPanel.Visible -= ArtBookOpen;
     }
