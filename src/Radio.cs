@@ -70,6 +70,7 @@ public class Radio : MonoBehaviour, IPlayerSubtitle
         LocalizationManager.instance.onLanguageChange -= UpdateSubtitleState;
 
         radioInstance.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
+        radioInstance.release();
     }
 
     private void SetRadioStart()
@@ -110,6 +111,7 @@ public class Radio : MonoBehaviour, IPlayerSubtitle
         GamePrefManager.SetRadioTime(0f, true);
 
         radioInstance.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
+        radioInstance.release();
         radioInstance = CreateRadioEventInstanceForEpisode(newEpisode);
         radioInstance.setVolume(radioVolume);
         radioInstance.start();
