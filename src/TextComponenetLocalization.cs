@@ -90,7 +90,8 @@ public class TextComponenetLocalization : MonoBehaviour
 
     void OnDestroy()
     {
-        LocalizationManager.instance.onLanguageChange -= LoadText;
+        if (LocalizationManager.instance != null)
+            LocalizationManager.instance.onLanguageChange -= LoadText;
     }
 
 
