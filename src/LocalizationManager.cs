@@ -87,7 +87,7 @@ public class LocalizationManager : MonoBehaviour
     private Dictionary<string, string> LoadLocalizedText(TextAsset languageTextAsset)
     {
         Dictionary<string, string> _localizedTexts = new Dictionary<string, string>();
-        Log.D("[Localization Manager] LoadLocalizedText Loading Text Asset! => " + languageTextAsset.name);
+        Log.D("[Localization Manager] LoadLocalizedText Loading Text Asset! => " + languageTextAsset?.name);
         if (languageTextAsset != null)
         {
             string[] dataLines = languageTextAsset.ToString().Split('\n');
@@ -251,7 +251,10 @@ public class LocalizationManager : MonoBehaviour
         if (handle.Status == AsyncOperationStatus.Succeeded)
             callback?.Invoke(handle.Result);
         else
+        {
             Log.D("Language file not found.");
+            callback?.Invoke(null);
+        }
     }
 
     public IEnumerator GetCutsceneSubtitleFile(Action<TextAsset> callback)
