@@ -170,6 +170,8 @@ public class LocalizationManager : MonoBehaviour
 
     public string TryGetLocalizedByPlatform(string key)
     {
+        if (key == null)
+            return key;
         var platformKey = key;
         var language = allLocalizedLanguages[currentLanguage];
         if (language.ContainsKey(platformKey))
