@@ -257,6 +257,7 @@ public class LocalizationManager : MonoBehaviour
             Log.D("Language file not found.");
             callback?.Invoke(null);
         }
+        Addressables.Release(handle);
     }
 
     public IEnumerator GetCutsceneSubtitleFile(Action<TextAsset> callback)
@@ -270,6 +271,7 @@ public class LocalizationManager : MonoBehaviour
             callback?.Invoke(handle.Result);
         else
             Log.D("Cutscene Subtitle file not found.");
+        Addressables.Release(handle);
     }
 
 
@@ -291,6 +293,7 @@ public class LocalizationManager : MonoBehaviour
             callback?.Invoke(handle.Result);
         else
             Log.D("Radio Subtitle file not found.");
+        Addressables.Release(handle);
     }
     
     public void ForceSystemLanguage()
