@@ -570,8 +570,8 @@ public class CameraController : MonoBehaviour, ICameraInput {
             deltaVolume = atmosphericVolume;
         }
         CameraUp?.Invoke(directionUp);
-        var dinstanceToScreenFromCamera = tanHalfFov * Mathf.Abs(transform.position.z);
-        float menuOffset = (topPosition - transform.position.y) / (dinstanceToScreenFromCamera * 2);
+        var dinstanceToScreenFromCamera = tanHalfFov * Mathf.Abs(newPosition.z);
+        float menuOffset = (topPosition - newPosition.y) / (dinstanceToScreenFromCamera * 2);
         menuCameraOffset(menuOffset);
         MenuOffset?.Invoke(Mathf.Clamp01(menuOffset));
         if (hasAtmosphericsAudioSource) {
