@@ -47,6 +47,7 @@ public class FlyingController : MonoBehaviour
 
     public void FlyTo(Vector2 clickPosition, Action flightStarted, Action flightFinished)
     {
+        StopInFlight();
         // A new job replaces any pending one, whose result is then never picked up.
         pathFindingJob = new AdvancePathFindingJob(flyingGrid.nodes);
         this.flightStarted = flightStarted;

@@ -1,4 +1,5 @@
 using Example;
+using System.Collections.Generic;
 using System.Linq;
 using FMOD.Studio;
 using FMODUnity;
@@ -71,6 +72,24 @@ namespace Game.Tests
             Assert.True(Engine.RunUntil(() => Field<object>(golfer, "zuckoState").ToString() == "MOVING", 5f));
             Assert.True(Engine.RunUntil(() => Field<object>(golfer, "zuckoState").ToString() == "IDLE", 30f));
             Assert.InRange(golfer.transform.position.x, ballX - 2f, ballX + 2f);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void AFlightAskedForInFlightReplacesTheFirstAndLandsOnce()
+        {
+            StartToMainMenu();
+            PlayLevelFromMenu();
+            var flying = Object.FindObjectOfType<FlyingController>();
+            var landings = new List<Vector3>();
+
+            flying.FlyTo(new Vector2(5f, -0.2f), null, null);
+            Engine.Run(1.5f);
+            flying.FlyTo(new Vector2(-10f, -0.2f), null, () => landings.Add(flying.transform.position));
+
+            Assert.True(Engine.RunUntil(() => landings.Count > 0, 30f));
+            Engine.Run(10f);
+            Assert.Equal(new[] { new Vector3(-10f, -0.2f) }, landings);
             Assert.Empty(Engine.Exceptions);
         }
 
