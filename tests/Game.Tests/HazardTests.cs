@@ -208,6 +208,22 @@ namespace Game.Tests
             Assert.True(Engine.RunUntil(() => Strokes(0), 10f));
             Assert.False(window.broken);
             Assert.Equal(liftBottom, lift.position);
+            Engine.Step();
+            Assert.True(cabin.position.y < -0.5f, "the elevator starts again from the bottom");
+
+            // A ball above the cabin's floor surface rides at its height, and a level reset during the ride leaves it at the start.
+            var start = Ball.transform.position;
+            Shoot();
+            Ball.transform.position = cabin.position + 0.55f * Vector3.up;
+            Ball.GetComponent<Rigidbody2D>().Sleep();
+            Engine.Run(0.3f);
+            var height = Ball.transform.position.y - cabin.position.y;
+            Engine.Run(0.5f);
+            Assert.Equal(height, Ball.transform.position.y - cabin.position.y, 2);
+            GameManager.instance.ReloadLevel(true);
+            Assert.True(Engine.RunUntil(() => Ball.transform.position == start, 10f));
+            Engine.Run(1f);
+            Assert.Equal(start, Ball.transform.position);
             Assert.Empty(Engine.Exceptions);
         }
 

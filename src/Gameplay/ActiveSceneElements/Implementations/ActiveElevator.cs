@@ -76,8 +76,13 @@ namespace Gameplay.ActiveSceneElements.Implementations
         public override void ResetState()
         {
             cabin.position = transform.TransformPoint(firstPosition);
+            t = 0;
             direction = 1;
             limit = 1;
+            if (state == State.STOPPING)
+            {
+                ball.transform.SetParent(ballParent);
+            }
             state = State.RUNNING;
             
             StopSoundLoop();
@@ -194,6 +199,7 @@ namespace Gameplay.ActiveSceneElements.Implementations
                 }
             }
 
+            correctionSpeed = 0;
             if (ball.transform.localPosition.y < surfaceLimit.localPosition.y)
             {
                 var delta = Mathf.Abs(t - limit);
