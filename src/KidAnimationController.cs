@@ -112,7 +112,7 @@ public abstract class KidAnimationController : ResetableGameObject
     {
         TrackEntry t = spineAnimationState.SetAnimation(0, standingLoopAnimationName, true);
         StopRunningSound();
-        t.Complete += (entry) => finished?.Invoke();
+        t.Complete += (entry) => { finished?.Invoke(); finished = null; };
     }
 
     private void PlayRunningSound()
