@@ -247,11 +247,11 @@ public class ZuckoAnimationController : MonoBehaviour
 
     public void StartWalking(Action animationLoopStart = null)
     {
-        spineAnimationState.TimeScale = 1.3f;
         Log.D("StartWalking ");
         animState = ZuckoAnimationState.WALKING;
             TrackEntry entry;
             entry = spineAnimationState.SetAnimation(0, idleToWalkAnimationName, false);
+            entry.TimeScale = 1.3f;
             spineAnimationState.AddAnimation(0, walkAnimationName, true, 0);
             entry.Complete += delegate(TrackEntry a)
             {

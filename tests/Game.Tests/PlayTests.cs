@@ -59,6 +59,7 @@ namespace Game.Tests
         [Theory]
         [InlineData(-10f)]
         [InlineData(8f)]
+        [InlineData(-14.8f)]
         public void TheGolferWalksOrFliesToTheStoppedBall(float ballX)
         {
             StartToMainMenu();
@@ -72,6 +73,7 @@ namespace Game.Tests
             Assert.True(Engine.RunUntil(() => Field<object>(golfer, "zuckoState").ToString() == "MOVING", 5f));
             Assert.True(Engine.RunUntil(() => Field<object>(golfer, "zuckoState").ToString() == "IDLE", 30f));
             Assert.InRange(golfer.transform.position.x, ballX - 2f, ballX + 2f);
+            Assert.Equal(1f, Field<ZuckoAnimationController>(golfer, "animationController").spineAnimationState.TimeScale);
             Assert.Empty(Engine.Exceptions);
         }
 
