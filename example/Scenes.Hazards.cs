@@ -159,10 +159,10 @@ namespace Example
         private static void SwitchLiftsAndPlatform(Transform level, SceneController scene)
         {
             var line = Build<CarryingMechanismController>("BarrelLine", null, level);
-            line.transform.position = new Vector3(20f, 3f);
+            line.transform.position = new Vector3(20f, 2f);
             Spot(line, "leftLimit", new Vector3(-3f, 0f));
             Spot(line, "rightLimit", new Vector3(3f, 0f));
-            Set(line, "speed", 1f);
+            Set(line, "speed", 2f);
             Set(line, "numberOfHands", 2);
             var arm = (GameObject)Get(line, "armWithBarrel");
             var barrelHand = Add<CarryingBarrelHand>(arm);
@@ -176,7 +176,7 @@ namespace Example
             Spot(garbage, "rightLimit", new Vector3(3f, 0f));
             Set(garbage, "speed", 1f);
             Set(garbage, "numberOfBags", 3);
-            HazardPart<SwitchController>("BarrelSwitch", level, new Vector3(-11f, 0f), Vector2.one);
+            Set(HazardPart<SwitchController>("BarrelSwitch", level, new Vector3(-11f, 0f), Vector2.one), "carryingMechanism", line);
             HazardPart<RampaScript>("Ramp", level, new Vector3(-13f, -0.2f), Vector2.one);
             var window = HazardPart<GlassController>("Window", level, new Vector3(12f, 0f), new Vector2(1f, 2f), "breakZone");
             Set(window, "glassCollider", Area(window.transform, "Pane", Vector3.zero, new Vector2(0.2f, 2f), false));

@@ -83,6 +83,7 @@ public class CarryingBarrelHand : MonoBehaviour
         coroutine = StartCoroutine(MoveSmooth(topPosition.localPosition, collapsedSize, time));
         boxCollider2.offset = colliderOffsetCollapsed;
         expanded = false;
+        evasing = false;
     }
 
     public void Expand(float time = 0.4f)

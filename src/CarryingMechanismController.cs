@@ -61,6 +61,7 @@ public class CarryingMechanismController : MonoBehaviour
     {
         direction = -1;
         currentSpeed = direction * speed;
+        transitionTime = 0;
 
         foreach (var hand in carryingBarrelhands)
         {
@@ -91,9 +92,9 @@ public class CarryingMechanismController : MonoBehaviour
         foreach (var hand in carryingBarrelhands)
         {
             hand.transform.position += distance;
-            // Only the limit on the side direction points to is checked; when off (0), hands check
-            // the right limit.
-            if (direction < 0)
+            // Only the limit on the side the hands move to is checked; at rest, hands check the
+            // right limit.
+            if (currentSpeed < 0)
             {
                 if (hand.transform.position.x < leftLimit.position.x)
                 {
@@ -112,7 +113,7 @@ public class CarryingMechanismController : MonoBehaviour
         foreach (var arm in emptyArms)
         {
             arm.transform.position -= distance;
-            if (direction > 0)
+            if (currentSpeed > 0)
             {
                 if (arm.transform.position.x < leftLimit.position.x)
                 {

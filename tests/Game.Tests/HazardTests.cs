@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Gameplay.ActiveSceneElements.Implementations;
 using UnityEngine;
@@ -224,6 +225,30 @@ namespace Game.Tests
             Assert.True(Engine.RunUntil(() => Ball.transform.position == start, 10f));
             Engine.Run(1f);
             Assert.Equal(start, Ball.transform.position);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void TheBarrelLineKeepsItsArmsOnTheBeltAndTurnedOffKeepsItsHandsUpOnceTheGolferLeaves()
+        {
+            PlayLevel(5);
+            var line = GameObject.Find("BarrelLine").GetComponent<CarryingMechanismController>();
+            var lineSwitch = Object.FindObjectsOfType<SwitchController>().Single(s => Field<CarryingMechanismController>(s, "carryingMechanism") == line);
+            var arms = Field<List<GameObject>>(line, "emptyArms");
+            float left = Field<Transform>(line, "leftLimit").position.x, right = Field<Transform>(line, "rightLimit").position.x;
+
+            // The switch turns the line from left to right as an arm nears the right end, then, with the golfer under the hands, off as one nears the left end.
+            foreach (var (nearEnd, pullBack, stop) in new (System.Func<float, bool>, Vector2, float)[] { (x => x > right - 1f, new Vector2(-240f, -160f), 20f), (x => x < left + 0.8f, new Vector2(240f, -160f), -8f) })
+            {
+                ShootWithMouse(pullBack);
+                Assert.True(Engine.RunUntil(() => arms.Any(arm => nearEnd(arm.transform.position.x)), 2f));
+                Ball.GetComponent<Rigidbody2D>().velocity = new Vector2(5f, 0f);
+                lineSwitch.SendMessage("OnTriggerEnter2D", Ball.GetComponent<Collider2D>());
+                StopBall(stop);
+                Assert.False(Engine.RunUntil(() => arms.Any(arm => arm.transform.position.x < left || arm.transform.position.x > right), 1.5f));
+                Assert.True(Engine.RunUntil(() => Field<object>(Golfer, "zuckoState").ToString() == "IDLE", 30f));
+            }
+            Assert.All(Field<List<CarryingBarrelHand>>(line, "carryingBarrelhands"), hand => Assert.Equal(Field<Transform>(hand, "topPosition").localPosition, Field<GameObject>(hand, "bottom").transform.localPosition));
             Assert.Empty(Engine.Exceptions);
         }
 
