@@ -118,7 +118,7 @@ namespace Example
             Set(escalator, "cameraZPozition", -30f);
             var skylight = HazardPart<HorizontalGlassController>("Skylight", level, new Vector3(-5f, -0.6f), new Vector2(2f, 1f));
             Set(skylight, "glassCollider", Area(skylight.transform, "Pane", Vector3.zero, new Vector2(2f, 0.2f), false));
-            Set(skylight, "topZuckoBreakZone", Area(skylight.transform, "BreakZone", new Vector3(0f, -3f), new Vector2(2f, 1f)));
+            Set(skylight, "topZuckoBreakZone", Area(skylight.transform, "BreakZone", new Vector3(0f, 0.5f), new Vector2(2f, 1f)));
             Spot(skylight, "leftLimitPosition", new Vector3(-1f, 0.4f));
             Spot(skylight, "rightLimitPosition", new Vector3(1f, 0.4f));
             var nest = HazardPart<SquirrelBallInHole>("SquirrelNest", level, new Vector3(3f, -0.2f), Vector2.one, "zoneForPickup");

@@ -203,6 +203,7 @@ namespace Example
             var player = (ZuckoController)Get(scene, "player");
             Add<FlyingController>(player.gameObject);
             Set(player, "FlightDistance", 8f);
+            ((Transform)Get(player, "headPosition")).localPosition = new Vector3(0f, 2f);
             Set(player, "SAND_FORCE_RATIO", 0.6f);
             Build<ShadowController>("Shadow", shadow => shadow.gameObject.AddComponent<SpriteRenderer>(), player.transform);
             var golfer = (ZuckoAnimationController)Get(player, "animationController");

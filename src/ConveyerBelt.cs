@@ -54,6 +54,10 @@ public class ConveyerBelt : ControlObjectResume {
         isCameraReady = false;
     }
 
+    public override void ResetState() {
+        Reset();
+    }
+
     public override bool IsControlObjectTriggered(Collider2D ballCollider, Vector2 ballPosition) {        
         return colliderOfBelt.IsTouching(ballCollider);
     }

@@ -69,6 +69,7 @@ public class HorizontalGlassController : ControlObjectResume
     {
         spineAnimationState.SetAnimation(0, wholeAnimationName, true);
         broken = false;
+        zuckoComing = false;
         glassCollider.enabled = false;
     }
 

@@ -142,6 +142,20 @@ namespace Game.Tests
                 Assert.True(Engine.RunUntil(() => Strokes(stroke), 20f));
                 Assert.True(Vector3.Distance(Golfer.transform.position, Ball.transform.position) < 1f || Mathf.Abs(Ball.transform.position.x - x) > 1f);
             }
+
+            // A level reset while the belt carries the ball leaves the ball at the start, and the golfer walking onto the skylight breaks it again.
+            Assert.True(Engine.RunUntil(() => Field<object>(Golfer, "zuckoState").ToString() == "IDLE", 20f));
+            Shoot();
+            Land(7f);
+            belt.SendMessage("OnCollisionStay2D", new Collision2D(ball));
+            GameManager.instance.ReloadLevel(true);
+            Assert.True(Engine.RunUntil(() => Strokes(0), 10f));
+            var start = Ball.transform.position;
+            Engine.Run(1f);
+            Assert.Equal(start, Ball.transform.position);
+            Shoot();
+            StopBall(-5f);
+            Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<HorizontalGlassController>().skeletonAnimation.AnimationState.GetCurrent(0).Animation.Name == "breakDownAnimationName", 20f));
             Assert.Empty(Engine.Exceptions);
         }
 
