@@ -696,13 +696,13 @@ public class InGameGui : FadePanel, IMenuInput {
         overlayLeft.CrossFadeAlpha(0f, 0f, true);
         overlayRight.CrossFadeAlpha(0f, 0f, true);
 
-        camController.MenuSwitchCamera(
+        camController.MenuSwitchCameraInstant(
                 s => {
                     OnCameraMenu(1 - s);
                     fullScreenScroll.SetPos(s);
                 },
                 () => {
-                });
+                }, false);
         this.SetInTransition(false);
 
         MenuSwitch?.Invoke(false);
