@@ -41,19 +41,19 @@ public class DebugCameraLines : MonoBehaviour
     /// </summary>
     private void Update()
     {
-        topLine.rectTransform.anchoredPosition = new Vector2(Screen.width / 2, Screen.height * 0.9f);
-        botLine.rectTransform.anchoredPosition = new Vector2(Screen.width / 2, Screen.height * 0.2f);
-        leftLine.rectTransform.anchoredPosition = new Vector2(Screen.width * 0.05f, Screen.height / 2);
-        rightLine.rectTransform.anchoredPosition = new Vector2(Screen.width * 0.95f, Screen.height / 2);
+        topLine.rectTransform.anchoredPosition = new Vector2(Screen.width / 2, Screen.height * CameraController.TOP_BORDER_RATIO);
+        botLine.rectTransform.anchoredPosition = new Vector2(Screen.width / 2, Screen.height * CameraController.BOTTOM_BORDER_RATIO);
+        leftLine.rectTransform.anchoredPosition = new Vector2(Screen.width * CameraController.LEFT_BORDER_RATIO, Screen.height / 2);
+        rightLine.rectTransform.anchoredPosition = new Vector2(Screen.width * CameraController.RIGHT_BORDER_RATIO, Screen.height / 2);
 
         botLine.rectTransform.sizeDelta = topLine.rectTransform.sizeDelta = new Vector2(Screen.width, topLine.rectTransform.sizeDelta.y);
         rightLine.rectTransform.sizeDelta = leftLine.rectTransform.sizeDelta = new Vector2(leftLine.rectTransform.sizeDelta.x, Screen.height);
 
 
-        topLine2.rectTransform.anchoredPosition = new Vector2(Screen.width / 2, Screen.height * 0.8f);
+        topLine2.rectTransform.anchoredPosition = new Vector2(Screen.width / 2, Screen.height * CameraController.FIRST_TOP_RATIO);
         botLine2.rectTransform.anchoredPosition = new Vector2(Screen.width / 2, Screen.height * cameraController.firstBottomRatio);
-        leftLine2.rectTransform.anchoredPosition = new Vector2(Screen.width * 0.2f, Screen.height / 2);
-        rightLine2.rectTransform.anchoredPosition = new Vector2(Screen.width * 0.8f, Screen.height / 2);
+        leftLine2.rectTransform.anchoredPosition = new Vector2(Screen.width * CameraController.FIRST_LEFT_RATIO, Screen.height / 2);
+        rightLine2.rectTransform.anchoredPosition = new Vector2(Screen.width * CameraController.FIRST_RIGHT_RATIO, Screen.height / 2);
 
         botLine2.rectTransform.sizeDelta = topLine2.rectTransform.sizeDelta = new Vector2(Screen.width, topLine2.rectTransform.sizeDelta.y);
         rightLine2.rectTransform.sizeDelta = leftLine2.rectTransform.sizeDelta = new Vector2(leftLine2.rectTransform.sizeDelta.x, Screen.height);
