@@ -192,13 +192,13 @@ public class CameraController : MonoBehaviour, ICameraInput {
 
         if (ballScreenPosition.y > TOP_BORDER_RATIO * Screen.height) {
             verticalDelta = TOP_BORDER_RATIO * Screen.height - ballScreenPosition.y;
-        } else if (ballScreenPosition.y < 0.20f * Screen.height) {
-            verticalDelta = 0.20f * Screen.height - ballScreenPosition.y;
+        } else if (ballScreenPosition.y < BOTTOM_BORDER_RATIO * Screen.height) {
+            verticalDelta = BOTTOM_BORDER_RATIO * Screen.height - ballScreenPosition.y;
         } else if (ballScreenPosition.y > FIRST_TOP_RATIO * Screen.height) {
             verticalDelta = Mathf.Pow((ballScreenPosition.y / Screen.height) - FIRST_TOP_RATIO, 2) * Screen.height / (FIRST_TOP_RATIO - TOP_BORDER_RATIO);
             topExtended = true;
         } else if (ballScreenPosition.y < firstBottomRatio * Screen.height) {
-            verticalDelta = Mathf.Pow(firstBottomRatio - (ballScreenPosition.y / Screen.height), 2) * Screen.height / (firstBottomRatio - 0.2f);
+            verticalDelta = Mathf.Pow(firstBottomRatio - (ballScreenPosition.y / Screen.height), 2) * Screen.height / (firstBottomRatio - BOTTOM_BORDER_RATIO);
             topExtended = true;
         }
 
