@@ -54,7 +54,7 @@ public class EngGameCreditsText : MonoBehaviour {
             }
         }
 
-        delayBetweenLetters = (totalTime - endGameLines.Count * (delatBeforeFadout + lineFadeoutTime + delatAfterFadout)) / (float)count;
+        delayBetweenLetters = (totalTime - endGameLines.Count * (delatBeforeFadout + lineFadeoutTime + delatAfterFadout)) / count;
         VeldeFen.Debug.Log.D("COUNT =" + count.ToString());
     }
 
