@@ -52,7 +52,7 @@ public class FlyingController : MonoBehaviour
         pathFindingJob = new AdvancePathFindingJob(flyingGrid.nodes);
         this.flightStarted = flightStarted;
         this.flightFinished = flightFinished;
-        Vector2 currentPosition = (Vector2)transform.position;
+        Vector2 currentPosition = transform.position;
         endPosition = clickPosition;
         AdvanceNode goalNode = null;
         AdvanceNode startNode = null;
