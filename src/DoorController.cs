@@ -37,7 +37,7 @@ public class DoorController : MonoBehaviour {
         instance.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
     }
 
-    void OpenDoor(bool closed) {
+    void SetDoorClosed(bool closed) {
         doorColider.enabled =  closed;
         PlaySoundEvent(closed ? 0 : 1);
     }
@@ -55,7 +55,7 @@ public class DoorController : MonoBehaviour {
                 spineAnimationState.SetAnimation(0, doorAnimationOpening, false);
                 spineAnimationState.AddAnimation(0, doorAnimationOPEN, false, 0);
 
-                OpenDoor(false);
+                SetDoorClosed(false);
             } else {
                 // stay open
                 spineAnimationState.SetAnimation(0, doorAnimationOPEN, false);
@@ -67,14 +67,14 @@ public class DoorController : MonoBehaviour {
         if (zuckoPassing == false) {
             // if door were open and zucko is not going through open it to close it
             if (index % 2 == 1 &&  zuckoPassed == false ) {
-                OpenDoor( false);
+                SetDoorClosed( false);
                 spineAnimationState.SetAnimation(0, doorAnimationOpening, false);
                 spineAnimationState.AddAnimation(0, doorAnimationOPEN, false, 0);
             } // zucko was pass so open needs to be skiped
             else if (zuckoPassed && index % 2 == 1) {
                 zuckoPassed = false;
             } else {
-                OpenDoor( true);
+                SetDoorClosed( true);
                 spineAnimationState.SetAnimation(0, doorAnimationClosing, false);
                 spineAnimationState.AddAnimation(0, doorAnimationClose, false, 0);
                 // if zucko passed open and closed reset to close again when zucko is in range
