@@ -40,9 +40,9 @@ public class AdvanceNode
         {
             return false;
         }
-        AdvanceNode featureSpaceNode = (AdvanceNode)obj;
+        AdvanceNode other = (AdvanceNode)obj;
 
-        return this.id == featureSpaceNode.id;
+        return this.id == other.id;
     }
 
     public override int GetHashCode()
