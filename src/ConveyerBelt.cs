@@ -66,7 +66,7 @@ public class ConveyerBelt : ControlObjectResume {
         ball.EnableTrail(false);
         ball.ActiveWaiting(false);
         isControlActive = true;
-        if (shouldRidePlayer && ball.transform.position.x < rideCallLimit.transform.position.x && zucko.transform.position.x < rideCallLimit.transform.position.x) {            
+        if (shouldRidePlayer && ball.transform.position.x < rideCallLimit.position.x && zucko.transform.position.x < rideCallLimit.position.x) {            
             isZuckoIsRiding = true;
             zucko.MoveZuckoTo(leftBorder.position, ZuckoArrived);
             cameraController.GoToCinematicView(leftBorder.position, cameraZPosition, 2, CameraArrived);                        
@@ -144,8 +144,8 @@ public class ConveyerBelt : ControlObjectResume {
             botPart2.transform.position -= speed * deltaTime;
         }
 
-        Vector3 rightBorderPosition = rightBorder.transform.position;
-        Vector3 leftBorderPosition = leftBorder.transform.position;
+        Vector3 rightBorderPosition = rightBorder.position;
+        Vector3 leftBorderPosition = leftBorder.position;
         if (speed.x > 0) {
             if (topPart1.transform.position.x > topPart1.size.x / 2 + rightBorderPosition.x) {
                 topPart1.transform.position = topPart2.transform.position - (topPart2.size.x + BELT_OFFSET) * Vector3.right;

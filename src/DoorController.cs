@@ -43,11 +43,11 @@ public class DoorController : MonoBehaviour {
     }
     
     private void Update() {
-        if (zuckoPassing && zuckoOpenArea.OverlapPoint(zuckoTransform.transform.position) == false) {
+        if (zuckoPassing && zuckoOpenArea.OverlapPoint(zuckoTransform.position) == false) {
             zuckoPassing = false;
             zuckoPassed = true;
         }
-        else if (zuckoPassing == false && zuckoOpenArea.OverlapPoint(zuckoTransform.transform.position)) {
+        else if (zuckoPassing == false && zuckoOpenArea.OverlapPoint(zuckoTransform.position)) {
             zuckoPassing = true;
 
             if (doorColider.enabled) {
