@@ -98,11 +98,7 @@ public class FullScreenLevelScroll : SwipeScrollHorizontal
         }
 
         startResetLevelButton.gameObject.SetActive(true);
-        startResetLevelButton.interactable = GamePrefManager.IsIronModeSelected() switch
-        {
-            true => false,
-            false => true
-        };
+        startResetLevelButton.interactable = !GamePrefManager.IsIronModeSelected();
         positionText.text = "<b>" + (centralLevel + 1) + "</b> / " + GameManager.Levels.Count;
         UpdateNavigation(centralLevel);
     }
