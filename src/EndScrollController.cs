@@ -63,8 +63,6 @@ public class EndScrollController : MonoBehaviour {
     }
 
     IEnumerator SwitchDayToNight(float delay, float moveTime) {
-        var color = nightSky.color;
-        
         yield return new WaitForSeconds(delay);
 
         var currentTime = Time.time;
