@@ -102,16 +102,16 @@ public class GamePrefManager
     {
         // Stored as 0..1 over a 1..10 range; the default is InverseLerp(1,10,5) = 4/9 ≈ 0.444.
         // Lerp then InverseLerp clamps the value, so a stored 1.3 reads as 1 and -0.2 as 0.
-        float val = Belbelia.PlayerPrefs.GetFloat(SENSITIVITY, Mathf.InverseLerp(1, 10, 5));
-        val = Mathf.InverseLerp(1, 10, Mathf.Lerp(1, 10, val));
+        float sensitivity = Belbelia.PlayerPrefs.GetFloat(SENSITIVITY, Mathf.InverseLerp(1, 10, 5));
+        sensitivity = Mathf.InverseLerp(1, 10, Mathf.Lerp(1, 10, sensitivity));
         // Writes the clamped value back, so the key exists after the first read.
-        SetSensitivity(val);
-        return val;
+        SetSensitivity(sensitivity);
+        return sensitivity;
     }
 
-    public static void SetSensitivity(float vol)
+    public static void SetSensitivity(float sensitivity)
     {
-        Belbelia.PlayerPrefs.SetFloat(SENSITIVITY, vol);
+        Belbelia.PlayerPrefs.SetFloat(SENSITIVITY, sensitivity);
     }
 
     public static float GetSoundVol()
@@ -190,9 +190,9 @@ public class GamePrefManager
         return Belbelia.PlayerPrefs.GetInt(SHULD_PLAY_INTRO, IsFirstLaunch() ? 1 : 0) == 1;
     }
 
-    public static void SetShouldPlayIntro(bool firstLaunch)
+    public static void SetShouldPlayIntro(bool shouldPlayIntro)
     {
-        Belbelia.PlayerPrefs.SetInt(SHULD_PLAY_INTRO, firstLaunch ? 1 : 0);
+        Belbelia.PlayerPrefs.SetInt(SHULD_PLAY_INTRO, shouldPlayIntro ? 1 : 0);
     }
 
     /// <summary>
