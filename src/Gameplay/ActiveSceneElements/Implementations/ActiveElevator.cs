@@ -210,9 +210,9 @@ namespace Gameplay.ActiveSceneElements.Implementations
                 }
                 else
                 {
-                    var cpos = ball.transform.localPosition;
-                    cpos.y = surfaceLimit.localPosition.y;
-                    ball.transform.localPosition = cpos;
+                    var ballPosition = ball.transform.localPosition;
+                    ballPosition.y = surfaceLimit.localPosition.y;
+                    ball.transform.localPosition = ballPosition;
                 }
             }
 
