@@ -38,14 +38,14 @@ public class HazardAnimController : MonoBehaviour
             spineAnimationState.SetAnimation(0, g1AnimationName, false);
             if (playSound)
             {
-                EventInstance testSound = RuntimeManager.CreateInstance(soundEvent);
+                EventInstance sound = RuntimeManager.CreateInstance(soundEvent);
                 // Volume scales with ball speed: 5 units/s gives 0.5, and 10 or more gives full
                 // volume.
-                testSound.setVolume(Mathf.Clamp01(other.attachedRigidbody.velocity.magnitude / 10f));
-                testSound.set3DAttributes(RuntimeUtils.To3DAttributes(transform));
-                testSound.start();
+                sound.setVolume(Mathf.Clamp01(other.attachedRigidbody.velocity.magnitude / 10f));
+                sound.set3DAttributes(RuntimeUtils.To3DAttributes(transform));
+                sound.start();
                 // Released right after start, so FMOD frees the instance once playback ends.
-                testSound.release();
+                sound.release();
             }
 
         }
