@@ -499,22 +499,22 @@ public class InGameGui : FadePanel, IMenuInput {
     }
 
     private IEnumerator ChangeBackgroundColor(Color c) {
-        Color c1;
+        Color buttonColor;
 
         if(c == menuColors[0]) {
-            c1 = menuColors[3];
+            buttonColor = menuColors[3];
         }
         else if (c == menuColors[1]) {
-            c1 = menuColors[0];
+            buttonColor = menuColors[0];
         }
         else if( c == menuColors[2]) {
-            c1 = menuColors[1];
+            buttonColor = menuColors[1];
         }
         else {
-            c1 = menuColors[0];
+            buttonColor = menuColors[0];
         }
 
-        this.menuButtons.SetButtonBackgroundColor(c1);
+        this.menuButtons.SetButtonBackgroundColor(buttonColor);
 
         float animationTime = 0.8f;
         Color startColor = menuBackground.color; 
@@ -1196,7 +1196,7 @@ public class InGameGui : FadePanel, IMenuInput {
         this.ingameScoreText.Hide();
     }
 
-    public void ShowNotification(string message, float duration = 5f) {
+    public void ShowNotification(string message, float duration = BallNotification.TURN_OFF_TIMER) {
         this.ballNotification?.Show(message, duration);
     }
 
