@@ -275,13 +275,13 @@ public class IngameButtons : MonoBehaviour
         }
     }
 
-    void LoadedSprite(AsyncOperationHandle<Sprite> sprite)
+    void LoadedSprite(AsyncOperationHandle<Sprite> handle)
     {
         try
         {
-            if (sprite.Status == AsyncOperationStatus.Succeeded)
+            if (handle.Status == AsyncOperationStatus.Succeeded)
             {
-                backButtonImage.sprite = sprite.Result;
+                backButtonImage.sprite = handle.Result;
                 backButtonImage.transform.localScale = new Vector3(
                     backButtonImage.transform.localScale.x * -1f,
                     1f,
