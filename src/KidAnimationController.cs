@@ -68,9 +68,9 @@ public abstract class KidAnimationController : ResetableGameObject
     protected void StandToRun(Action transitionFinished = null)
     {
         TrackEntry t = spineAnimationState.SetAnimation(0, standToRunAnimationName, false);
-        TrackEntry t2 = spineAnimationState.AddAnimation(0, runLoopAnimationName, true, 0);
+        TrackEntry runLoop = spineAnimationState.AddAnimation(0, runLoopAnimationName, true, 0);
         t.TimeScale = 10;
-        t2.TimeScale = 1.5f;
+        runLoop.TimeScale = 1.5f;
         PlayRunningSound();
         t.Complete += (entry) => transitionFinished?.Invoke();
     }
