@@ -60,10 +60,10 @@ public class LevelSelectZoomButton : AnimatedButtons
         float startTime = Time.unscaledTime;
         while (t < 1)
         {
-            float pos = Mathf.Lerp(scaleFrom, scaleTo, t);
+            float scale = Mathf.Lerp(scaleFrom, scaleTo, t);
             for (int i = 0; i < arrows.Length; i++)
             {
-                arrows[i].rectTransform.localScale = Vector2.one * pos;
+                arrows[i].rectTransform.localScale = Vector2.one * scale;
             }
             yield return null;
             t = (Time.unscaledTime - startTime) / animTime;
