@@ -283,9 +283,9 @@ public class LocalizationManager : MonoBehaviour
         var language = languageList.Find(p => p.languageID == currentLanguage);
 
         
-        var state = episode == 2 ? language.episode2Sub : language.episode1Sub;
+        var subtitleFile = episode == 2 ? language.episode2Sub : language.episode1Sub;
 
-        var handle = Addressables.LoadAssetAsync<TextAsset>(state);
+        var handle = Addressables.LoadAssetAsync<TextAsset>(subtitleFile);
 
         yield return handle;
 
