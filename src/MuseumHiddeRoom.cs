@@ -77,10 +77,10 @@ public class MuseumHiddeRoom : BaseSwitchController
 
         var deltaPosition = newPosition - startPosition;
 
-        float dif;
-        while ((dif = (Time.time - startTime) / moveTime) <= 1.0f)
+        float elapsedRatio;
+        while ((elapsedRatio = (Time.time - startTime) / moveTime) <= 1.0f)
         {
-            var alphaTime = CommonConstants.SMOOTH_ANIMATION_CURVE.Evaluate(dif);
+            var alphaTime = CommonConstants.SMOOTH_ANIMATION_CURVE.Evaluate(elapsedRatio);
             movingFloor.position = startPosition + deltaPosition * alphaTime;
 
             yield return null;
