@@ -59,14 +59,14 @@ public class PS4Platform : ISocialPlatform
 		Debug.Log("Achievement name => " +achievementID);
 		// Throws KeyNotFoundException for an ID with no entry. All 28 achievements are mapped, so
 		// only COUNT can throw.
-		var ret = AchievementDictionary[achievementID];
+		var trophyId = AchievementDictionary[achievementID];
 		
 		// The enum ordinal and the trophy number differ. For example, FirstPar is ordinal 2 but
 		// trophy 1.
 		Debug.Log("Achievement Normal ID => " + (int)achievementID);
-		Debug.Log("Achievement Normal Specific PS4 ID => " + ret);
+		Debug.Log("Achievement Normal Specific PS4 ID => " + trophyId);
 
-		return ret;
+		return trophyId;
 	}
 
     /// <summary>
