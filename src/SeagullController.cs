@@ -104,7 +104,7 @@ public class SeagullController : SeagullAnimController
 
     public override void ResetState()
     {
-        base.transform.position = intialScenePosition;
+        transform.position = intialScenePosition;
         spineAnimationState.TimeScale = 1f;
 
         InitStartState();
