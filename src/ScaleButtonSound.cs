@@ -12,7 +12,7 @@ public class ScaleButtonSound : MonoBehaviour
     public void SetPos(float newPos)
     {
         float available = Mathf.Clamp(newPos, 0f, 1f);
-        percentage.text = Mathf.RoundToInt((float)available * 100).ToString() + "%";
+        percentage.text = Mathf.RoundToInt(available * 100).ToString() + "%";
         if (posChange != null)
             posChange(available);
     }
