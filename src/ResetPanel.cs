@@ -27,7 +27,7 @@ public class ResetPanel : FadePanel
     public void ResetProgress()
     {
         int totalNetScore = 0;
-        int totalNonNegativeNetScore = 0;
+        int playedLevelCount = 0;
         for(int i = 0; i < GameManager.instance.GetSceneListItems().Count; i++)
         {
             int score = GameManager.instance.GetLevelScore(GameManager.instance.GetSceneListItems()[i].FileName);
@@ -35,10 +35,10 @@ public class ResetPanel : FadePanel
             totalNetScore += score != 0 ? netScore : 0;
             if(score != 0)
             {
-                totalNonNegativeNetScore += 1;
+                playedLevelCount += 1;
             }
         }
-        AnayliticManager.ReportGameProgresReset(totalNetScore, totalNonNegativeNetScore);
+        AnayliticManager.ReportGameProgresReset(totalNetScore, playedLevelCount);
         Radio.instance.StopRadio();
         GamePrefManager.ResetGameProgress(GameManager.Levels.Select(p => p.FileName).ToList());
         GamePrefManager.SetShowTutorial(enableTutorial);
