@@ -23,10 +23,10 @@ public class SettingsHighScore : SettingsHorizontalScrollElement
             verticalScroll.AddElements(scoreElement);
             scoreEleemnts.Add(scoreElement);
 
-            int level = GameManager.instance.GetLevelScore(GameManager.instance.GetSceneListItems()[i].FileName);
-            int netScore = level - GameManager.instance.GetSceneListItems()[i].Pair;
-            bool played = level != 0;
-            totalNetScore += played ? (level == -100 ? 0 : netScore) : 0;
+            int score = GameManager.instance.GetLevelScore(GameManager.instance.GetSceneListItems()[i].FileName);
+            int netScore = score - GameManager.instance.GetSceneListItems()[i].Pair;
+            bool played = score != 0;
+            totalNetScore += played ? (score == -100 ? 0 : netScore) : 0;
         }
 
         if(totalNetScore > 0)
