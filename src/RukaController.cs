@@ -94,9 +94,9 @@ public class RukaController : ControlObjectFinished
 
     private void PlaySoundEvent(string eventName)
     {
-        FMOD.Studio.EventInstance sinew = RuntimeManager.CreateInstance(eventName);
-        sinew.set3DAttributes(RuntimeUtils.To3DAttributes(transform));
-        sinew.start();
-        sinew.release();
+        FMOD.Studio.EventInstance soundEvent = RuntimeManager.CreateInstance(eventName);
+        soundEvent.set3DAttributes(RuntimeUtils.To3DAttributes(transform));
+        soundEvent.start();
+        soundEvent.release();
     }
 }
