@@ -52,8 +52,8 @@ public class SinglePlatform : ControlObjectFinished
     {
         Log.D("WTF");
 
-        float diffTime = Time.time;
-        var t = (Time.time - diffTime) / time;
+        float startTime = Time.time;
+        var t = (Time.time - startTime) / time;
 
         var startingPos = platform.transform.position;
 
@@ -62,7 +62,7 @@ public class SinglePlatform : ControlObjectFinished
             platform.transform.position = Vector3.Lerp(startingPos, position, t);
 
             yield return null;
-            t = (Time.time - diffTime) / time;
+            t = (Time.time - startTime) / time;
         }
 
         platform.transform.position = position;

@@ -101,8 +101,8 @@ public class ThreePlatforms : ControlObjectFinished
     {
         Log.D("WTF");
 
-        float diffTime = Time.time;
-        var t = (Time.time - diffTime) / time;
+        float startTime = Time.time;
+        var t = (Time.time - startTime) / time;
 
         var startingPos = platform.transform.position;
 
@@ -111,7 +111,7 @@ public class ThreePlatforms : ControlObjectFinished
             platform.transform.position = Vector3.Lerp(startingPos, position, t);
 
             yield return null;
-            t = (Time.time - diffTime) / time;
+            t = (Time.time - startTime) / time;
         }
 
         platform.transform.position = position;
