@@ -38,9 +38,9 @@ public class SwitchController : BaseSwitchController
                 {
                     PlayOnAnimation();
                     ball.SetUnLuckyShot();
-                    // The golfer receives -1 stroke for activating the switch incorrectly. 
+                    // Activating the switch incorrectly makes the golfer extra angry when he walks to the ball.
                     ball.IsExtraUnlucky = true;
-                    // We count +1 Wrong switch, like mislucky shot.
+                    // It also unlocks the ButtonHitBarrels achievement.
                     AchievementManager.instance.TryToTriggerAchievement(AchievementManager.AchievementID.ButtonHitBarrels);
                 }
                 break;
