@@ -52,17 +52,17 @@ public class PressAnyKeyToContinue : MonoBehaviour
         yield return true;
     }
 
-    private void AnyInputAction_performed(InputAction.CallbackContext obj)
+    private void AnyInputAction_performed(InputAction.CallbackContext context)
     {
         Log.D("Pressed!");
 
 
-        Log.D("value type=> " + obj.valueType);
-        Log.D("action => " + obj.action);
-        Log.D("Called from controller => " + obj.control);
+        Log.D("value type=> " + context.valueType);
+        Log.D("action => " + context.action);
+        Log.D("Called from controller => " + context.control);
 
         // The device that pressed becomes the active device before the control scheme is chosen.
-        PlatformInputManager.instance.SetActiveDeviceUID(obj.control.device.deviceId);
+        PlatformInputManager.instance.SetActiveDeviceUID(context.control.device.deviceId);
         PlatformInputManager.SetCorrectControlSchemeForPlayer();
 
         ContinueProgress();
