@@ -87,11 +87,11 @@ public class SimpleMoovinSteps : ControlObjectResume
         if (handle.Status == UnityEngine.ResourceManagement.AsyncOperations.AsyncOperationStatus.Succeeded
             && handle.Result != null)
         {
-            var instaniating = Instantiate(handle.Result);
-            instaniating.gameObject.SetActive(true);
-            instaniating.transform.SetParent(steps);
-            instaniating.transform.localPosition = curLocalPosition;
-            instaniating.GetComponent<SpriteRenderer>().sortingOrder = maxOrderInLayer - index;
+            var step = Instantiate(handle.Result);
+            step.gameObject.SetActive(true);
+            step.transform.SetParent(steps);
+            step.transform.localPosition = curLocalPosition;
+            step.GetComponent<SpriteRenderer>().sortingOrder = maxOrderInLayer - index;
         }
         else
         {
