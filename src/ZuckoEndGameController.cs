@@ -20,9 +20,9 @@ public class ZuckoEndGameController : ZuckoController
 				soundController.PlayStartWalking();
 			});
 			targetEndSet = true;
-			waitTime = 0.263f;
+			waitTime = START_WALK_DELAY;
 		}
-		base.transform.localScale = ((base.transform.position.x < position.x) ? forwardZuckoOrientation : backwardZuckoOrientation);
+		transform.localScale = (transform.position.x < position.x) ? forwardZuckoOrientation : backwardZuckoOrientation;
 		goalPosition = position;
 	}
 
@@ -30,7 +30,7 @@ public class ZuckoEndGameController : ZuckoController
 	{
 		if (targetEndSet)
 		{
-			base.transform.localScale = ((base.transform.position.x < position.x) ? forwardZuckoOrientation : backwardZuckoOrientation);
+			transform.localScale = (transform.position.x < position.x) ? forwardZuckoOrientation : backwardZuckoOrientation;
 			goalPosition = position;
 		}
 		else
@@ -48,19 +48,19 @@ public class ZuckoEndGameController : ZuckoController
 				waitTime -= Time.fixedDeltaTime;
 				return;
 			}
-			float num = 1.1f * Time.fixedDeltaTime;
-			if (base.transform.localScale.x > 0f)
+			float step = WALKING_SPEED * Time.fixedDeltaTime;
+			if (transform.localScale.x > 0f)
 			{
-				base.transform.position += Vector3.right * num;
-				if (base.transform.position.x >= goalPosition.x)
+				transform.position += Vector3.right * step;
+				if (transform.position.x >= goalPosition.x)
 				{
 					FinishedEndWalking();
 				}
 			}
 			else
 			{
-				base.transform.position -= Vector3.right * num;
-				if (base.transform.position.x <= goalPosition.x)
+				transform.position -= Vector3.right * step;
+				if (transform.position.x <= goalPosition.x)
 				{
 					FinishedEndWalking();
 				}
