@@ -97,10 +97,8 @@ public class ZuckoController : MonoBehaviour, PlayerPositionInterface, IPlayerIn
 
 	private void Start()
 	{
-		ZuckoAnimationController zuckoAnimationController = animationController;
-		zuckoAnimationController.backToIdleFromShot = (Action)Delegate.Combine(zuckoAnimationController.backToIdleFromShot, new Action(OnBackToIdleFromShot));
-		ZuckoAnimationController zuckoAnimationController2 = animationController;
-		zuckoAnimationController2.onShotCancel = (Action)Delegate.Combine(zuckoAnimationController2.onShotCancel, new Action(OnShotCancel));
+		animationController.backToIdleFromShot += OnBackToIdleFromShot;
+		animationController.onShotCancel += OnShotCancel;
 		turnLeftCollider = FindObjectOfType<TurnLeftColliders>();
 		SetZuckosOrientation();
 		walkingZones = FindObjectOfType<WalkingZones>();
@@ -208,7 +206,6 @@ public class ZuckoController : MonoBehaviour, PlayerPositionInterface, IPlayerIn
 
 	private Vector2 ApplyControllerSensibility(Vector2 vec)
 	{
-		_ = vec.magnitude;
 		float a = GamePrefManager.GetSensitivity();
 		currentVector.x = Mathf.Lerp(currentVector.x, vec.x, Mathf.Lerp(0.01f, 0.255f, a));
 		currentVector.y = Mathf.Lerp(currentVector.y, vec.y, Mathf.Lerp(0.01f, 0.255f, a));
