@@ -178,7 +178,7 @@ public class ZuckoController : MonoBehaviour, PlayerPositionInterface, IPlayerIn
 			Vector2 v = CalculateAimVector(shootDelta, true);
 			base.transform.localScale = ((v.x > 0f) ? forwardZuckoOrientation : backwardZuckoOrientation);
 			SetDebugData(v);
-			StartShotAnimationAndShot(v * 1.8f);
+			StartShotAnimationAndShot(v * MAX_MAGNITUDE);
 			soundController.StopGeiger();
 			if (inGameGui != null)
 			{
@@ -228,15 +228,15 @@ public class ZuckoController : MonoBehaviour, PlayerPositionInterface, IPlayerIn
 				vector *= 1.05f;
 			}
 			randomAngle += Time.deltaTime;
-			if (randomAngle > 1f)
+			if (randomAngle > MAX_RANDOM_ANGLE)
 			{
-				randomAngle = 1f;
+				randomAngle = MAX_RANDOM_ANGLE;
 			}
 			vector = Quaternion.Euler(0f, 0f, angle) * vector;
 		}
 		else
 		{
-			randomAngle = 0f;
+			randomAngle = MIN_RANDOM_ANGLE;
 		}
 		if (vector.y < 0f)
 		{
@@ -273,7 +273,7 @@ public class ZuckoController : MonoBehaviour, PlayerPositionInterface, IPlayerIn
 				ball.ExecuteShot(shootVector);
 			});
 		}
-		else if (shootVector.magnitude > 1.4399999f)
+		else if (shootVector.magnitude > STRONG_COEF * MAX_MAGNITUDE)
 		{
 			soundController.PlaySwingToBallStrong();
 			animationController.ExecuteStrongShot(delegate
@@ -281,9 +281,9 @@ public class ZuckoController : MonoBehaviour, PlayerPositionInterface, IPlayerIn
 				ball.ExecuteShot(shootVector);
 			});
 		}
-		else if (shootVector.magnitude > 0.9f)
+		else if (shootVector.magnitude > MEDIUM_COEF * MAX_MAGNITUDE)
 		{
-			if (Vector2.Angle(shootVector, Vector2.right) < 30f || Vector2.Angle(shootVector, Vector2.right) > 150f)
+			if (Vector2.Angle(shootVector, Vector2.right) < LOW_SWING_ANGLE || Vector2.Angle(shootVector, Vector2.right) > 150f)
 			{
 				soundController.PlaySwingToBallLowAngle();
 				animationController.ExecuteLowSwingShot(delegate
@@ -300,9 +300,9 @@ public class ZuckoController : MonoBehaviour, PlayerPositionInterface, IPlayerIn
 				});
 			}
 		}
-		else if (shootVector.magnitude > 0.54f)
+		else if (shootVector.magnitude > CHIP_COEF * MAX_MAGNITUDE)
 		{
-			if (Vector2.Angle(shootVector, Vector2.right) < 30f || Vector2.Angle(shootVector, Vector2.right) > 150f)
+			if (Vector2.Angle(shootVector, Vector2.right) < LOW_SWING_ANGLE || Vector2.Angle(shootVector, Vector2.right) > 150f)
 			{
 				soundController.PlaySwingToBallLowAngle();
 				animationController.ExecuteLowSwingShot(delegate
@@ -511,7 +511,7 @@ public class ZuckoController : MonoBehaviour, PlayerPositionInterface, IPlayerIn
 		ChangeZuckoState(ZuckoStates.MOVING);
 		if (ShouldWalkTo(position) || onlyWalk)
 		{
-			StartCoroutine(CompleteWalkToPos(position, Mathf.Abs((base.transform.position - position).x) / 1.1f));
+			StartCoroutine(CompleteWalkToPos(position, Mathf.Abs((base.transform.position - position).x) / WALKING_SPEED));
 		}
 		else if (flyingController.HavePath())
 		{
@@ -576,7 +576,7 @@ public class ZuckoController : MonoBehaviour, PlayerPositionInterface, IPlayerIn
 		{
 			soundController.PlayStartWalking();
 		});
-		yield return new WaitForSeconds(0.263f);
+		yield return new WaitForSeconds(START_WALK_DELAY);
 		float startTime2 = Time.time;
 		Vector3 startPos = base.transform.position;
 		while (Time.time - startTime2 < moveTime)
