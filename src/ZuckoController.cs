@@ -206,9 +206,9 @@ public class ZuckoController : MonoBehaviour, PlayerPositionInterface, IPlayerIn
 
 	private Vector2 ApplyControllerSensibility(Vector2 vec)
 	{
-		float a = GamePrefManager.GetSensitivity();
-		currentVector.x = Mathf.Lerp(currentVector.x, vec.x, Mathf.Lerp(0.01f, 0.255f, a));
-		currentVector.y = Mathf.Lerp(currentVector.y, vec.y, Mathf.Lerp(0.01f, 0.255f, a));
+		float sensitivity = GamePrefManager.GetSensitivity();
+		currentVector.x = Mathf.Lerp(currentVector.x, vec.x, Mathf.Lerp(0.01f, 0.255f, sensitivity));
+		currentVector.y = Mathf.Lerp(currentVector.y, vec.y, Mathf.Lerp(0.01f, 0.255f, sensitivity));
 		return currentVector;
 	}
 
@@ -556,11 +556,11 @@ public class ZuckoController : MonoBehaviour, PlayerPositionInterface, IPlayerIn
 		soundController.PlayStartFlight();
 		animationController.StartFlight();
 		shadowController.FadeOut();
-		float startTime2 = Time.time;
+		float startTime = Time.time;
 		Vector3 startPos = base.transform.position;
-		while (Time.time - startTime2 < moveTime)
+		while (Time.time - startTime < moveTime)
 		{
-			base.transform.position = Vector3.Lerp(startPos, position, (Time.time - startTime2) / moveTime);
+			base.transform.position = Vector3.Lerp(startPos, position, (Time.time - startTime) / moveTime);
 			yield return CommonConstants.WAIT_FOR_END_OF_FRAME;
 		}
 		animationController.StopFlight(ZuckoFinishedMoving, touchDown);
@@ -577,11 +577,11 @@ public class ZuckoController : MonoBehaviour, PlayerPositionInterface, IPlayerIn
 			soundController.PlayStartWalking();
 		});
 		yield return new WaitForSeconds(START_WALK_DELAY);
-		float startTime2 = Time.time;
+		float startTime = Time.time;
 		Vector3 startPos = base.transform.position;
-		while (Time.time - startTime2 < moveTime)
+		while (Time.time - startTime < moveTime)
 		{
-			base.transform.position = Vector3.Lerp(startPos, position, (Time.time - startTime2) / moveTime);
+			base.transform.position = Vector3.Lerp(startPos, position, (Time.time - startTime) / moveTime);
 			yield return CommonConstants.WAIT_FOR_END_OF_FRAME;
 		}
 		animationController.StopWalking(ZuckoFinishedMoving);
@@ -630,13 +630,13 @@ public class ZuckoController : MonoBehaviour, PlayerPositionInterface, IPlayerIn
 
 	protected void ChangeZuckoState(ZuckoStates newState)
 	{
-		bool flag = zuckoState == ZuckoStates.IDLE;
+		bool wasIdle = zuckoState == ZuckoStates.IDLE;
 		zuckoState = newState;
 		if (newState == ZuckoStates.IDLE)
 		{
 			idleSwitch?.Invoke(true);
 		}
-		else if (flag)
+		else if (wasIdle)
 		{
 			idleSwitch?.Invoke(false);
 		}
@@ -644,11 +644,11 @@ public class ZuckoController : MonoBehaviour, PlayerPositionInterface, IPlayerIn
 
 	private IEnumerator FlyToPos(Vector3 position, float moveTime, Action endAction = null)
 	{
-		float startTime2 = Time.time;
+		float startTime = Time.time;
 		Vector3 startPos = base.transform.position;
-		while (Time.time - startTime2 < moveTime)
+		while (Time.time - startTime < moveTime)
 		{
-			base.transform.position = Vector3.Lerp(startPos, position, (Time.time - startTime2) / moveTime);
+			base.transform.position = Vector3.Lerp(startPos, position, (Time.time - startTime) / moveTime);
 			yield return CommonConstants.WAIT_FOR_END_OF_FRAME;
 		}
 		endAction?.Invoke();
