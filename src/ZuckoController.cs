@@ -176,7 +176,7 @@ public class ZuckoController : MonoBehaviour, PlayerPositionInterface, IPlayerIn
 		if (zuckoState == ZuckoStates.SHOT_IN_PROGRESS)
 		{
 			Vector2 v = CalculateAimVector(shootDelta, true);
-			base.transform.localScale = ((v.x > 0f) ? forwardZuckoOrientation : backwardZuckoOrientation);
+			transform.localScale = (v.x > 0f) ? forwardZuckoOrientation : backwardZuckoOrientation;
 			SetDebugData(v);
 			StartShotAnimationAndShot(v * MAX_MAGNITUDE);
 			soundController.StopGeiger();
@@ -464,7 +464,7 @@ public class ZuckoController : MonoBehaviour, PlayerPositionInterface, IPlayerIn
 		shadowController.FadeOut();
 		animationController.StartFlight();
 		soundController.PlayInFlight();
-		StartCoroutine(FlyToPos(base.transform.position + new Vector3(0f, 0.5f, 0f), 0.5f));
+		StartCoroutine(FlyToPos(transform.position + new Vector3(0f, 0.5f, 0f), 0.5f));
 	}
 
 	public void StartJetPackWithDrop()
@@ -472,13 +472,13 @@ public class ZuckoController : MonoBehaviour, PlayerPositionInterface, IPlayerIn
 		ChangeZuckoState(ZuckoStates.IDLE_IN_FLIGHT);
 		shadowController.FadeOut();
 		animationController.StopInFlight();
-		StartCoroutine(FlyToPos(base.transform.position - new Vector3(0f, 0.5f, 0f), 0.25f, delegate
+		StartCoroutine(FlyToPos(transform.position - new Vector3(0f, 0.5f, 0f), 0.25f, delegate
 		{
 			if (zuckoState == ZuckoStates.IDLE_IN_FLIGHT)
 			{
 				animationController.StartFlight();
 				soundController.PlayInFlight();
-				StartCoroutine(FlyToPos(base.transform.position + new Vector3(0f, 0.7f, 0f), 0.5f));
+				StartCoroutine(FlyToPos(transform.position + new Vector3(0f, 0.7f, 0f), 0.5f));
 			}
 		}));
 	}
@@ -511,7 +511,7 @@ public class ZuckoController : MonoBehaviour, PlayerPositionInterface, IPlayerIn
 		ChangeZuckoState(ZuckoStates.MOVING);
 		if (ShouldWalkTo(position) || onlyWalk)
 		{
-			StartCoroutine(CompleteWalkToPos(position, Mathf.Abs((base.transform.position - position).x) / WALKING_SPEED));
+			StartCoroutine(CompleteWalkToPos(position, Mathf.Abs((transform.position - position).x) / WALKING_SPEED));
 		}
 		else if (flyingController.HavePath())
 		{
@@ -528,7 +528,7 @@ public class ZuckoController : MonoBehaviour, PlayerPositionInterface, IPlayerIn
 				animationController.StopFlight(ZuckoFinishedMoving, touchDown);
 				SetZuckosOrientation();
 				soundController.PlayFlightLanding(IsLandingInSand());
-				shadowController.FadeIn(base.transform.position);
+				shadowController.FadeIn(transform.position);
 			});
 		}
 		else
@@ -544,9 +544,9 @@ public class ZuckoController : MonoBehaviour, PlayerPositionInterface, IPlayerIn
 
 	private bool ShouldWalkTo(Vector3 position)
 	{
-		if (walkingZones != null && walkingZones.AreInSameZone(base.transform.position, position))
+		if (walkingZones != null && walkingZones.AreInSameZone(transform.position, position))
 		{
-			return Mathf.Abs((base.transform.position - position).x) < FlightDistance;
+			return Mathf.Abs((transform.position - position).x) < FlightDistance;
 		}
 		return false;
 	}
@@ -557,31 +557,31 @@ public class ZuckoController : MonoBehaviour, PlayerPositionInterface, IPlayerIn
 		animationController.StartFlight();
 		shadowController.FadeOut();
 		float startTime = Time.time;
-		Vector3 startPos = base.transform.position;
+		Vector3 startPos = transform.position;
 		while (Time.time - startTime < moveTime)
 		{
-			base.transform.position = Vector3.Lerp(startPos, position, (Time.time - startTime) / moveTime);
+			transform.position = Vector3.Lerp(startPos, position, (Time.time - startTime) / moveTime);
 			yield return CommonConstants.WAIT_FOR_END_OF_FRAME;
 		}
 		animationController.StopFlight(ZuckoFinishedMoving, touchDown);
 		SetZuckosOrientation();
 		soundController.PlayFlightLanding(IsLandingInSand());
-		shadowController.FadeIn(base.transform.position);
+		shadowController.FadeIn(transform.position);
 	}
 
 	private IEnumerator CompleteWalkToPos(Vector3 position, float moveTime)
 	{
-		base.transform.localScale = ((base.transform.position.x < position.x) ? forwardZuckoOrientation : backwardZuckoOrientation);
+		transform.localScale = (transform.position.x < position.x) ? forwardZuckoOrientation : backwardZuckoOrientation;
 		animationController.StartWalking(delegate
 		{
 			soundController.PlayStartWalking();
 		});
 		yield return new WaitForSeconds(START_WALK_DELAY);
 		float startTime = Time.time;
-		Vector3 startPos = base.transform.position;
+		Vector3 startPos = transform.position;
 		while (Time.time - startTime < moveTime)
 		{
-			base.transform.position = Vector3.Lerp(startPos, position, (Time.time - startTime) / moveTime);
+			transform.position = Vector3.Lerp(startPos, position, (Time.time - startTime) / moveTime);
 			yield return CommonConstants.WAIT_FOR_END_OF_FRAME;
 		}
 		animationController.StopWalking(ZuckoFinishedMoving);
@@ -608,13 +608,13 @@ public class ZuckoController : MonoBehaviour, PlayerPositionInterface, IPlayerIn
 
 	protected void SetZuckosOrientation()
 	{
-		if (turnLeftCollider != null && turnLeftCollider.ShouldTurnLeft(base.transform.position))
+		if (turnLeftCollider != null && turnLeftCollider.ShouldTurnLeft(transform.position))
 		{
-			base.transform.localScale = backwardZuckoOrientation;
+			transform.localScale = backwardZuckoOrientation;
 		}
 		else
 		{
-			base.transform.localScale = forwardZuckoOrientation;
+			transform.localScale = forwardZuckoOrientation;
 		}
 	}
 
@@ -645,10 +645,10 @@ public class ZuckoController : MonoBehaviour, PlayerPositionInterface, IPlayerIn
 	private IEnumerator FlyToPos(Vector3 position, float moveTime, Action endAction = null)
 	{
 		float startTime = Time.time;
-		Vector3 startPos = base.transform.position;
+		Vector3 startPos = transform.position;
 		while (Time.time - startTime < moveTime)
 		{
-			base.transform.position = Vector3.Lerp(startPos, position, (Time.time - startTime) / moveTime);
+			transform.position = Vector3.Lerp(startPos, position, (Time.time - startTime) / moveTime);
 			yield return CommonConstants.WAIT_FOR_END_OF_FRAME;
 		}
 		endAction?.Invoke();
@@ -656,7 +656,7 @@ public class ZuckoController : MonoBehaviour, PlayerPositionInterface, IPlayerIn
 
 	public Vector3 GetPosition()
 	{
-		return base.transform.position;
+		return transform.position;
 	}
 
 	public Vector3 getHeadPosition()
