@@ -55,9 +55,9 @@ namespace VeldeFen.GolfClubWasteland.Audio
 
 		private static IEnumerator ChangeParamValue(bool on)
 		{
-			int specialWaterLanguageValue = on ? 1 : 0;
+			int targetValue = on ? 1 : 0;
 			RuntimeManager.StudioSystem.getParameterByName(GLOBAL_REVERB_PARAM, out var start);
-			float diff = specialWaterLanguageValue - start;
+			float diff = targetValue - start;
 			float startTime = Time.time;
 			float normalizedTime;
 
