@@ -83,8 +83,8 @@ namespace VeldeFen.GolfClubWasteland.Gameplay
 
 		public void RunTo(Vector3 position)
 		{
-			TrackEntry test = spineAnimationState.SetAnimation(0, runLoop, true);
-			test.TimeScale = 3;
+			TrackEntry runEntry = spineAnimationState.SetAnimation(0, runLoop, true);
+			runEntry.TimeScale = 3;
 			
 			destination = position;
 			SetOrientation(destination.x > transform.position.x);
