@@ -71,7 +71,7 @@ namespace VeldeFen.GolfClubWasteland
 
         private void RegisterInputCallback()
         {
-            UnityEngine.InputSystem.Users.InputUser.onChange += (InputUser user, InputUserChange change, InputDevice arg3) =>
+            UnityEngine.InputSystem.Users.InputUser.onChange += (InputUser user, InputUserChange change, InputDevice device) =>
             {
                 if (loadingInProgress)
                     return;
@@ -309,8 +309,8 @@ namespace VeldeFen.GolfClubWasteland
 
         public bool IsNewWikiUnlocked(int numberOfStrikers)
         {
-            int countOfNotOpen    = 0;
-            int countOfSatisfied1 = 0;
+            int countOfOpen      = 0;
+            int countOfSatisfied = 0;
             
             int bestScore   = GetBestLevelScore(GetCurrentLevel().FileName);
             int wikiUnlock1 = GetCurrentLevel().WikiUnlock1;
@@ -318,22 +318,22 @@ namespace VeldeFen.GolfClubWasteland
             if (wikiUnlock1 > 0)
             {
                 if (bestScore > 0 && bestScore <= wikiUnlock1)
-                    ++countOfNotOpen;
+                    ++countOfOpen;
 
                 if (numberOfStrikers <= wikiUnlock1)
-                    ++countOfSatisfied1;
+                    ++countOfSatisfied;
             }
 
             if (wikiUnlock2 > 0)
             {
                 if (bestScore > 0 && bestScore <= wikiUnlock2)
-                    ++countOfNotOpen;
+                    ++countOfOpen;
 
                 if (numberOfStrikers <= wikiUnlock2)
-                    ++countOfSatisfied1;
+                    ++countOfSatisfied;
             }
 
-            return countOfSatisfied1 > countOfNotOpen;
+            return countOfSatisfied > countOfOpen;
         }
 
         private static bool GetIsControllerInUse()
