@@ -194,23 +194,23 @@ namespace com.veldefen.input
                         (Input.GetTouch(0).phase == TouchPhase.Ended &&
                          (Input.touchCount == 1 || Input.GetTouch(1).phase == TouchPhase.Ended)))
                     {
-                        var deltaMagnitudeThreshold = deltaMagnitudes.Sum();
-                        var deltaMagnitudeTimeThreshold = deltaMagnitudeTimes.Sum();
+                        var totalDeltaMagnitude = deltaMagnitudes.Sum();
+                        var totalDeltaTime = deltaMagnitudeTimes.Sum();
 
                         SwitchInputStateTo(State.FREE);
-                        cameraInput.SwipeZoom(deltaMagnitudeThreshold, deltaMagnitudeTimeThreshold);
+                        cameraInput.SwipeZoom(totalDeltaMagnitude, totalDeltaTime);
                     }
                     else
                     {
                         if (Input.touchCount == 2)
                         {
-                            var directionFromLeft = GetDeltaPosition(Input.GetTouch(0), Input.GetTouch(1));
+                            var midpointDelta = GetDeltaPosition(Input.GetTouch(0), Input.GetTouch(1));
                             var magnitude = GetDeltaMagnitude(Input.GetTouch(0), Input.GetTouch(1));
                             deltaMagnitudeTimes[touchIndex] = Input.GetTouch(0).deltaTime;
                             deltaMagnitudes[touchIndex++] = magnitude;
                             if (touchIndex == deltaMagnitudes.Length)
                                 touchIndex = 0;
-                            cameraInput.MoveAndZoom(directionFromLeft, magnitude); 
+                            cameraInput.MoveAndZoom(midpointDelta, magnitude); 
                         }
                         else if (Input.touchCount == 1)
                         {
