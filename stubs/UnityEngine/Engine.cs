@@ -143,7 +143,7 @@ namespace UnityEngine
 
         // An object that Destroy has been called on gets no more Start or Update.
         private static bool BeingDestroyed(Component component)
-            => destroyQueue.Any(d => d.time <= Time.time && (d.target == (Object)component || d.target == (Object)component.gameObject || component.transform.IsChildOf(d.target as GameObject)));
+            => destroyQueue.Any(d => d.time <= Time.time && (d.target == component || d.target == component.gameObject || component.transform.IsChildOf(d.target as GameObject)));
 
         internal static MethodInfo FindMethod(Type type, string name, int argCount)
         {
