@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace Example
 {
-    public static unsafe partial class Scenes
+    public static partial class Scenes
     {
         // The props of a level that trigger achievements, above the fairway, out of the ball's way; the golfer's idle zone on the fairway.
         static partial void AddAchievementObjects(Transform level)

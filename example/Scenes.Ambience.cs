@@ -7,7 +7,7 @@ using Gameplay.ActiveSceneElements.Implementations;
 
 namespace Example
 {
-    public static unsafe partial class Scenes
+    public static partial class Scenes
     {
         // A level's sounds and animated surroundings. Every level plays its atmosphere and its ball sounds; Hole03 has a puddle, a sand trap and a concrete wall,
         // Hole04 a giraffe, Hole05 winds and grain, Hole06 a tunnel, Hole07 seagulls and a squirrel, Hole08 a metro and a kid,

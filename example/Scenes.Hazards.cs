@@ -8,7 +8,7 @@ using VeldeFen.GolfClubWasteland.Gameplay;
 
 namespace Example
 {
-    public static unsafe partial class Scenes
+    public static partial class Scenes
     {
         // A level's hazards and active elements, on the fairway right of the tee: a pond and a thunder cloud in Hole01,
         // a switch with the door it drives, a pipe and a pair of platforms in Hole02, the others in Hole03 to Hole06.

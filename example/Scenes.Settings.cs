@@ -10,7 +10,7 @@ using UnityEngine.UI;
 
 namespace Example
 {
-    public static unsafe partial class Scenes
+    public static partial class Scenes
     {
         static partial void AddSettings(SettingsPanel settings)
         {
