@@ -5,7 +5,7 @@ using UnityEngine.InputSystem.Controls;
 
 namespace Example
 {
-    // Plays as a person would, through the input the host sets: a press, a click on a control, and a pull back with the mouse.
+    // Plays as a person would, through the input the host sets: a press, a click on a control, a drag, and a pull back with the mouse.
     public static class Player
     {
         public static void Press(ButtonControl button)
