@@ -110,7 +110,7 @@ namespace Game.Tests
             var levels = zoomed.GetComponentsInChildren<FullScreenLevelScrollElement>();
             Assert.Equal(4, levels.Length);
             var tapped = levels[level].GetComponent<RectTransform>();
-            Mouse.current.position.SetValue((Vector2)tapped.TransformPoint(new Vector3(tapped.rect.x + tapped.rect.width / 2f, tapped.rect.y + tapped.rect.height / 2f)));
+            Mouse.current.position.SetValue(tapped.TransformPoint(new Vector3(tapped.rect.x + tapped.rect.width / 2f, tapped.rect.y + tapped.rect.height / 2f)));
             for (int i = 0; i < taps; i++)
             {
                 Player.Press(Mouse.current.leftButton);

@@ -257,8 +257,7 @@ namespace Game.Tests
 
             // The mouse still walks him.
             var before = golfer.position.x;
-            var camera = Camera.main;
-            Mouse.current.position.SetValue((Vector2)camera.WorldToScreenPoint(golfer.position - new Vector3(2f, 0f)));
+            Mouse.current.position.SetValue(Camera.main.WorldToScreenPoint(golfer.position - new Vector3(2f, 0f)));
             Player.Press(Mouse.current.leftButton);
             Engine.Run(2f);
             Assert.True(golfer.position.x < before - 1f);
