@@ -9,8 +9,8 @@ using VeldeFen.GolfClubWasteland;
 namespace Example
 {
     // Starts the game as the Unity player would, then plays as a player would: past the title, into
-    // the first hole, one shot with the mouse; where the ball lands in the hole, the host stops it as
-    // physics would.
+    // the hole last played (the first, in a new save folder), one shot with the mouse; where the ball
+    // lands in the hole, the host stops it as physics would.
     public static class Program
     {
         public static void Main(string[] args)
