@@ -403,7 +403,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void InChallengeModeTheLastStrokeOfThePairExplodesTheBallAndRestartsTheLevelKeepingProgress()
+        public void InChallengeModeTheLastStrokeOfTheParExplodesTheBallAndRestartsTheLevelKeepingProgress()
         {
             StartToTitle();
             GamePrefManager.SetSceneScore("Hole02", 4);
