@@ -112,7 +112,7 @@ namespace UnityEngine
             InputSystem.InputSystem.RemoveListeners();
             foreach (var device in InputSystem.InputSystem.devices)
                 InputSystem.InputSystem.RaiseDeviceChange(device, InputSystem.InputDeviceChange.Removed);
-            Input.ResetInputAxes();
+            Input.Reset();
         }
 
         private static IEnumerable<MonoBehaviour> ActiveBehaviours()

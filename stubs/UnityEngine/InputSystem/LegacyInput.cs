@@ -57,7 +57,7 @@ namespace UnityEngine
 
         public static bool touchSupported { get; set; }
 
-        public static void ResetInputAxes()
+        internal static void Reset()
         {
             touchSupported = false;
             held.Clear();
