@@ -41,7 +41,7 @@ namespace Example
                     ((Transform)Get(platforms, "SecondPlatformTopPos")).localPosition = new Vector3(4f, 0f);
                     break;
                 case "Hole03":
-                    HazardsSendingTheBallBack(level, scene);
+                    OtherHazards(level, scene);
                     break;
                 case "Hole04":
                     ElementsSendingTheBallOn(level);
@@ -56,7 +56,7 @@ namespace Example
         }
 
         // Hole03: Ursula, a fire, a cow, a toxic pond, squirrels, a stone that makes a shot unlucky, and the point where the golfer walks out.
-        private static void HazardsSendingTheBallBack(Transform level, SceneController scene)
+        private static void OtherHazards(Transform level, SceneController scene)
         {
             Ursula(level, new Vector3(-8f, 0f));
             HazardPart<FireHazard>("Fire", level, new Vector3(-4f, -0.6f), new Vector2(2f, 1f));
