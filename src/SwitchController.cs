@@ -38,9 +38,9 @@ public class SwitchController : BaseSwitchController
                 {
                     PlayOnAnimation();
                     ball.SetUnLuckyShot();
-                    // Activating the switch incorrectly makes the golfer extra angry when he walks to the ball.
+                    // The golfer receives -1 stroke for activating the switch incorrectly. 
                     ball.IsExtraUnlucky = true;
-                    // It also unlocks the ButtonHitBarrels achievement.
+                    // We count +1 Wrong switch, like mislucky shot.
                     AchievementManager.instance.TryToTriggerAchievement(AchievementManager.AchievementID.ButtonHitBarrels);
                 }
                 break;
