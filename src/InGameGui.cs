@@ -273,7 +273,6 @@ public class InGameGui : FadePanel, IMenuInput {
             overlayLeft.gameObject.SetActive(false);
             overlayRight.gameObject.SetActive(false);
             camController = FindObjectOfType<CameraController>();
-            GameObject flag = GameObject.FindGameObjectWithTag("FlagTop");
             SceneController sceneController = FindObjectOfType<SceneController>();
             if (sceneController != null) {                
                 waitForLoad = StartCoroutine(StartLevelWhenLoaded(sceneController));
